@@ -1,0 +1,14 @@
+using Pelvirio.ApplicationFramework.Models.General;
+
+namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares
+{
+    /// <summary>
+    /// Fare endorsement, tagged with how it was produced.
+    /// </summary>
+    public class FareEndorsement : BookingFileItem
+    {
+        public enum EndorsementInfo {SystemGenerated, AgentGenerated, Override, OverrideWithED, SystemRestriction, ReissueType, MaskEntered}
+
+        public EndorsementInfo EndorsementType { get; set; }
+    }
+}

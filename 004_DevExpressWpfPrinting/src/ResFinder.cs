@@ -1,0 +1,7 @@
+namespace DevExpress.Wpf.Printing {
+	/// <summary>
+	/// Declares no members.
+	/// </summary>
+	public class ResFinder {
+	}
+}

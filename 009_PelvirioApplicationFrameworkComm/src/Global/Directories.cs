@@ -1,0 +1,10 @@
+namespace Pelvirio.ApplicationFramework.Common.Global
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class Directories
+    {
+
+    }
+}

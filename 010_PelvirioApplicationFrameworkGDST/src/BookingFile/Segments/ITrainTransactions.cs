@@ -1,0 +1,13 @@
+using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
+using System.Collections.Generic;
+
+namespace Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Segments
+{
+    /// <summary>
+    /// Reads train segments from the current booking.
+    /// </summary>
+    public interface ITrainTransactions
+    {
+        List<Train> GetTrains();
+    }
+}

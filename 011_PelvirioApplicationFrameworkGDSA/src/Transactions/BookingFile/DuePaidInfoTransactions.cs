@@ -1,0 +1,12 @@
+namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile
+{
+    using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile;
+    using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.BookingFile.Payment;
+
+    /// <summary>
+    /// This type has no members of its own.
+    /// </summary>
+    public class DuePaidInfoTransactions : IDuePaidInfoTransactions
+    {
+    }
+}

@@ -1,0 +1,627 @@
+using Pelvirio.ApplicationFramework.GDS;
+using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Helpers;
+using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Resources;
+using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Segments;
+using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Tickets;
+using Pelvirio.ApplicationFramework.Models;
+using Pelvirio.ApplicationFramework.Models.GDS.BookingFile;
+using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares;
+using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
+using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Tickets;
+using Pelvirio.ApplicationFramework.Models.General;
+using Pelvirio.ApplicationFramework.Shared.Helpers;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+
+namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Tickets
+{
+  /// <summary>
+  /// Turns the FA elements of the cached booking record into ticket numbers, summaries and full
+  /// electronic tickets, and turns its TK elements into ticketing arrangements.
+  /// </summary>
+  public class TicketTransactions : ITicketTransactions
+  {
+    /// <summary>
+    /// Static, so every instance shares it. GetTickets(flights, passengers) overwrites it, and a
+    /// null value makes the Flights property reload it from the booking file the next time it is
+    /// read.
+    /// </summary>
+    private static List<Flight> _flights;
+    /// <summary>
+    /// Holds the e-ticket response being decoded right now. It is static, so decoding two tickets
+    /// at the same time would make them overwrite each other.
+    /// </summary>
+    private static XDocument _currentETicketResponse;
+
+    /// <summary>
+    /// Loaded on first use only. Coupons are matched against these flights to decide
+    /// CouponIsForACurrentFlight and to choose segment associations.
+    /// </summary>
+    private static List<Flight> Flights
+    {
+      get
+      {
+        if (TicketTransactions._flights == null)
+        {
+          FlightTransactions flightTransactions = new FlightTransactions();
+          TicketTransactions._flights = flightTransactions.GetFlightsFromBookingFileDetailed();
+        }
+        return TicketTransactions._flights;
+      }
+    }
+
+    /// <summary>
+    /// Only FA elements whose free text matches the configured ticket-details pattern produce an
+    /// entry. Elements that do not match are skipped without any error.
+    /// </summary>
+    public List<TicketNumber> GetTicketNumbers()
+    {
+      List<TicketNumber> ticketNumberList = new List<TicketNumber>();
+      // If an element has no elementManagementData or segmentName, the filter throws
+      // NullReferenceException, because the chain has no null checks.
+      foreach (XElement element1 in GDSCache.GDSPNR.Descendants((XName) "dataElementsMaster").Descendants((XName) "dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element((XName) "elementManagementData").Element((XName) "segmentName").Value == "FA")))
+      {
+        // The group names read below (IssuingOffice, AirlineCode, TicketNum and the rest) must
+        // exist in the configured pattern. A group the pattern lacks comes back as an empty
+        // string.
+        Match match = Regex.Match(element1.Element((XName) "otherDataFreetext").Element((XName) "longFreetext").Value, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
+        if (match.Success)
+        {
+          AssociationsConverter associationsConverter = new AssociationsConverter(element1);
+          TicketActionDetails ticketActionDetails = new TicketActionDetails()
+          {
+            AgencyLocation = match.Groups["IssuingOffice"].Value
+          };
+          ticketNumberList.Add(new TicketNumber()
+          {
+            AirlineTicketCode = match.Groups["AirlineCode"].Value,
+            AirlineVendor = new Vendor()
+            {
+              Code = match.Groups["VendorCode"].Value
+            },
+            TicketTenDigitNumber = match.Groups["TicketNum"].Value,
+            TicketConjunctionEndRange = match.Groups["ConjunctionTkt"].Value,
+            OrigPassengerAssociation = associationsConverter.Passengers,
+            OrigSegmentAssociation = associationsConverter.Segments,
+            TicketPassengerType = match.Groups["PaxType"].Value,
+            TicketNumberStatusInternalUseOnly = match.Groups["Status"].Value,
+            TicketActionDetails = ticketActionDetails
+          });
+        }
+      }
+      return ticketNumberList;
+    }
+
+    /// <summary>
+    /// Uses the same FA pattern as GetTicketNumbers but also reads amount, IATA number, issue date
+    /// and status.
+    /// </summary>
+    public List<TicketSimple> GetTicketsSimple()
+    {
+      List<TicketSimple> ticketSimpleList = new List<TicketSimple>();
+      foreach (XElement element1 in GDSCache.GDSPNR.Descendants((XName) "dataElementsMaster").Descendants((XName) "dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element((XName) "elementManagementData").Element((XName) "segmentName").Value == "FA")))
+      {
+        string str = element1.Element((XName) "otherDataFreetext").Element((XName) "longFreetext").Value;
+        Match match = Regex.Match(str, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
+        if (match.Success)
+        {
+          AssociationsConverter associationsConverter = new AssociationsConverter(element1);
+          ticketSimpleList.Add(new TicketSimple()
+          {
+            Amount = !match.Groups["TicketValue"].Success ? new Money() : new Money()
+            {
+              AmountAsString = match.Groups["Amount"].Value,
+              Currency = match.Groups["Currency"].Value
+            },
+            IATACode = match.Groups["IATANumber"].Value,
+            PlatingCarrier = new Vendor()
+            {
+              Code = match.Groups["VendorCode"].Value
+            },
+            TicketDate = DateTimeConverter.ConvertSpecificFormat(match.Groups["DateOfIssue"].Value, "ddMMMyy"),
+            TicketNumber = new TicketNumber()
+            {
+              AirlineTicketCode = match.Groups["AirlineCode"].Value,
+              TicketTenDigitNumber = match.Groups["TicketNum"].Value,
+              TicketConjunctionEndRange = match.Groups["ConjunctionTkt"].Value,
+              TicketPassengerType = match.Groups["PaxType"].Value
+            },
+            Status = string.IsNullOrEmpty(match.Groups["Status"].Value) ? new Status() : new Status()
+            {
+              Code = match.Groups["Status"].Value,
+              Type = Status.StatusType.TicketState
+            },
+            TicketForLowCostCarrier = match.Groups["Status"].Success && match.Groups["Status"].Value == "L",
+            OrigData = str,
+            OrigNumber = Convert.ToInt32(element1.Element((XName) "elementManagementData").Element((XName) "lineNumber").Value),
+            OrigPassengerAssociation = associationsConverter.Passengers,
+            OrigSegmentAssociation = associationsConverter.Segments
+          });
+        }
+      }
+      return ticketSimpleList;
+    }
+
+    public List<Ticket> GetTickets()
+    {
+      return this.GetTickets((List<Flight>) null, (List<Passenger>) null);
+    }
+
+    /// <summary>
+    /// Passing null flights does not keep the earlier cache. It clears the cache so that the
+    /// booking file is read again. The passengers argument is not used.
+    /// </summary>
+    public List<Ticket> GetTickets(List<Flight> flights, List<Passenger> passengers)
+    {
+      TicketTransactions._flights = flights;
+      List<Ticket> retList = new List<Ticket>();
+      this.GetTicketNumbers().ForEach((Action<TicketNumber>) (item => retList.Add(TicketTransactions.GetTicketSpecificNumber(item))));
+      return retList;
+    }
+
+    /// <summary>
+    /// Returns an empty Ticket, not null, when no FA element carries this full number.
+    /// </summary>
+    public Ticket GetTicketSpecificNumber(string fullTicketNumber)
+    {
+      TicketNumber tktNumber = this.GetTicketNumbers().FirstOrDefault<TicketNumber>((Func<TicketNumber, bool>) (tkt => tkt.FullTicketNumber == fullTicketNumber));
+      if (tktNumber == null)
+        return new Ticket();
+      return TicketTransactions.GetTicketSpecificNumber(tktNumber);
+    }
+
+    /// <summary>
+    /// Builds one full ticket. A preloaded external response is used first, and the host is asked
+    /// only when none matches.
+    /// </summary>
+    private static Ticket GetTicketSpecificNumber(TicketNumber tktNumber)
+    {
+      if (GDSConnector.WebServicesModeOn)
+        return TicketTransactions.GetTicketSpecificNumber_WS(tktNumber);
+      // PassengerType is set only in this path. The web-services path leaves it unset.
+      Ticket curTicket = new Ticket()
+      {
+        Coupons = new List<Coupon>(),
+        Price = new FarePrice()
+        {
+          Taxes = new List<Tax>()
+        },
+        TicketNumber = tktNumber,
+        OrigPassengerAssociation = tktNumber.OrigPassengerAssociation,
+        OrigSegmentAssociation = tktNumber.OrigSegmentAssociation,
+        PassengerType = tktNumber.TicketPassengerType,
+        PlatingCarrier = tktNumber.AirlineVendor
+      };
+      bool flag = true;
+      if (GDSCache.ExternalGDSETickets != null)
+      {
+        // The external response is matched on its TicketNum attribute equal to the full ticket
+        // number. Responses without that attribute never match.
+        XElement element = GDSCache.ExternalGDSETickets.Descendants((XName) "response").Where<XElement>((Func<XElement, bool>) (resp =>
+        {
+          XAttribute xattribute = resp.Attribute((XName) "TicketNum");
+          return (xattribute != null ? xattribute.Value : (string) null) == tktNumber.FullTicketNumber;
+        })).FirstOrDefault<XElement>();
+        if (element != null)
+        {
+          flag = false;
+          // The matching response is copied into a document of its own, so the documentGroup
+          // search below cannot pick up another ticket's data.
+          TicketTransactions._currentETicketResponse = XDocument.Parse(element.ToString());
+        }
+      }
+      if (flag)
+      {
+        // Sent only when no external response matched. The reply is taken from the connector's
+        // last structured response.
+        GDSConnector.SendStructuredEntry(string.Format(JSONQueriesStandard.RetrieveETicket, (object) tktNumber.FullTicketNumber));
+        TicketTransactions._currentETicketResponse = GDSCache.LastStructuredResponse.RawResponse;
+      }
+      // Only the first documentGroup is read. Without one, or without pricingInfo, the ticket
+      // keeps only the number-derived fields.
+      XElement xelement1 = TicketTransactions._currentETicketResponse.Descendants((XName) "documentGroup").FirstOrDefault<XElement>();
+      if (xelement1 != null)
+      {
+        XElement xelement2 = xelement1.Element((XName) "pricingInfo");
+        if (xelement2 != null)
+        {
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element((XName) "priceTicketDetails")?.Elements((XName) "indicators").ToList<XElement>());
+          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element((XName) "productDateTimeDetails")?.Element((XName) "departureDate")?.Value, "ddMMyy");
+          XElement xelement3 = xelement1.Element((XName) "passenger");
+          if (xelement3 != null)
+            curTicket.PassengerName = new PassengerName()
+            {
+              Surname = xelement3.Element((XName) "paxDetails")?.Element((XName) "surname")?.Value,
+              FirstName = xelement3.Element((XName) "otherPaxDetails")?.Element((XName) "givenName")?.Value
+            };
+          // Must run before the form-of-payment step, which reads the currency of
+          // TotalPerPersonFare.
+          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element((XName) "fareInfo"));
+          foreach (XElement element in xelement1.Elements((XName) "taxInfo").Elements((XName) "taxDetails"))
+            curTicket.Price.Taxes.Add(new Tax()
+            {
+              Code = element.Element((XName) "type")?.Value,
+              Value = new Money()
+              {
+                AmountAsString = element.Element((XName) "rate")?.Value,
+                Currency = element.Element((XName) "currencyCode")?.Value
+              }
+            });
+          foreach (XElement element in xelement1.Elements((XName) "textData"))
+          {
+            string str1 = element.Element((XName) "freeTextQualification")?.Element((XName) "informationType")?.Value;
+            string str2 = element.Element((XName) "freeText")?.Value;
+            // Information type "10" adds an endorsement, and there may be several. Type "15" sets
+            // the fare construction, so the last one wins. Other types are ignored.
+            switch (str1)
+            {
+              case "10":
+                curTicket.Endorsements.Add(new FareEndorsement()
+                {
+                  OrigData = str2
+                });
+                break;
+              case "15":
+                curTicket.FareConstruction = str2;
+                break;
+            }
+          }
+          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element((XName) "fop")?.Element((XName) "formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
+          TicketTransactions.DecipherCoupon(curTicket, xelement1);
+          // Runs after DecipherCoupon so that every coupon gets the ticket's current passenger
+          // association.
+          curTicket.Coupons.ForEach((Action<Coupon>) (c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation));
+          TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
+          XElement xelement4 = xelement1.Element((XName) "originatorInfo");
+          if (xelement4 != null)
+          {
+            curTicket.IssuingAgent = xelement4.Element((XName) "originator")?.Value;
+            curTicket.IATANumber = xelement4.Element((XName) "originIdentification")?.Element((XName) "originatorId")?.Value;
+            curTicket.IssuingPCC = tktNumber.TicketActionDetails?.AgencyLocation;
+          }
+          XElement xelement5 = xelement1.Element((XName) "agent");
+          // When an agent element is present, its in-house id replaces the originator value set
+          // just above as IssuingAgent.
+          if (xelement5 != null)
+            curTicket.IssuingAgent = xelement5.Element((XName) "internalIdDetails")?.Element((XName) "inhouseId")?.Value;
+          XElement xelement6 = xelement1.Element((XName) "tourInfo");
+          if (xelement6 != null)
+            curTicket.TourCode = xelement6.Element((XName) "tourInformationDetails")?.Element((XName) "tourCode")?.Value;
+        }
+      }
+      return curTicket;
+    }
+
+    /// <summary>
+    /// Web-services version of the same decoding. It reads docGroup, productInfo, paxInfo and
+    /// textInfo, and it has no agent override.
+    /// </summary>
+    private static Ticket GetTicketSpecificNumber_WS(TicketNumber tktNumber)
+    {
+      Ticket curTicket = new Ticket()
+      {
+        Coupons = new List<Coupon>(),
+        Price = new FarePrice()
+        {
+          Taxes = new List<Tax>()
+        },
+        TicketNumber = tktNumber,
+        OrigPassengerAssociation = tktNumber.OrigPassengerAssociation,
+        OrigSegmentAssociation = tktNumber.OrigSegmentAssociation,
+        PlatingCarrier = tktNumber.AirlineVendor
+      };
+      GDSConnector.SendStructuredEntry(string.Format(XMLQueriesStandard.RetrieveEDoc, (object) "131", (object) tktNumber.FullTicketNumber, (object) "T"));
+      XElement xelement1 = GDSCache.LastStructuredResponse.RawResponse.Descendants((XName) "docGroup").FirstOrDefault<XElement>();
+      if (xelement1 != null)
+      {
+        XElement xelement2 = xelement1.Element((XName) "productInfo");
+        if (xelement2 != null)
+        {
+          // In this mode the indicators are taken from every descendant of priceTicketDetails, not
+          // only from the direct indicators children.
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element((XName) "priceTicketDetails")?.Descendants().ToList<XElement>());
+          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element((XName) "productDateTimeDetails")?.Element((XName) "departureDate")?.Value, "ddMMyy");
+          XElement xelement3 = xelement1.Element((XName) "paxInfo");
+          if (xelement3 != null)
+            curTicket.PassengerName = new PassengerName()
+            {
+              Surname = xelement3.Element((XName) "paxDetails")?.Element((XName) "surname")?.Value,
+              FirstName = xelement3.Element((XName) "otherPaxDetails")?.Element((XName) "givenName")?.Value
+            };
+          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element((XName) "fareInfo"));
+          foreach (XElement element in xelement1.Elements((XName) "taxInfo").Elements((XName) "taxDetails"))
+            curTicket.Price.Taxes.Add(new Tax()
+            {
+              Code = element.Element((XName) "type")?.Value,
+              Value = new Money()
+              {
+                AmountAsString = element.Element((XName) "rate")?.Value,
+                Currency = element.Element((XName) "currencyCode")?.Value
+              }
+            });
+          foreach (XElement element in xelement1.Elements((XName) "textInfo"))
+          {
+            string str1 = element.Element((XName) "freeTextQualification")?.Element((XName) "informationType")?.Value;
+            string str2 = element.Element((XName) "freeText")?.Value;
+            switch (str1)
+            {
+              case "10":
+                curTicket.Endorsements.Add(new FareEndorsement()
+                {
+                  OrigData = str2
+                });
+                break;
+              case "15":
+                curTicket.FareConstruction = str2;
+                break;
+            }
+          }
+          // Needs DecipherMonetaryDetails to have run first, for the currency.
+          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element((XName) "fop")?.Element((XName) "formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
+          TicketTransactions.DecipherCoupon(curTicket, xelement1);
+          curTicket.Coupons.ForEach((Action<Coupon>) (c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation));
+          TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
+          XElement xelement4 = xelement1.Element((XName) "originatorInfo");
+          if (xelement4 != null)
+          {
+            curTicket.IssuingAgent = xelement4.Element((XName) "originator")?.Value;
+            curTicket.IATANumber = xelement4.Element((XName) "originIdentification")?.Element((XName) "originatorId")?.Value;
+            curTicket.IssuingPCC = tktNumber.TicketActionDetails?.AgencyLocation;
+          }
+          XElement xelement5 = xelement1.Element((XName) "tourInfo");
+          if (xelement5 != null)
+            curTicket.TourCode = xelement5.Element((XName) "tourInformationDetails")?.Element((XName) "tourCode")?.Value;
+        }
+      }
+      return curTicket;
+    }
+
+    /// <summary>
+    /// The element names depend on the connection mode, so this method must be called only while
+    /// the mode matches the response being read.
+    /// </summary>
+    private static void DecipherCoupon(Ticket curTicket, XElement docGroup)
+    {
+      string str1 = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
+      string str2 = GDSConnector.WebServicesModeOn ? "couponGroup" : "couponInfoGroup";
+      string str3 = GDSConnector.WebServicesModeOn ? "leg" : "flightInfo";
+      string str4 = GDSConnector.WebServicesModeOn ? "pricingInfo" : "fareBaseInfo";
+      string str5 = GDSConnector.WebServicesModeOn ? "validityDates" : "validityDateInfo";
+      string str6 = GDSConnector.WebServicesModeOn ? "bookingStatus" : "statusInfo";
+      foreach (XElement element1 in docGroup.Elements((XName) str1).Elements((XName) str2))
+      {
+        // A coupon without a flight element is skipped completely.
+        XElement element2 = element1.Element((XName) str3);
+        if (element2 != null)
+        {
+          Flight couponFlight = new Flight()
+          {
+            StartPoint = element2.Element((XName) "boardPointDetails")?.Element((XName) "trueLocationId")?.Value,
+            Vendor = new Vendor()
+            {
+              Code = element2.Element((XName) "companyDetails")?.Element((XName) "marketingCompany")?.Value
+            },
+            FlightNumber = element2.Element((XName) "flightIdentification")?.Element((XName) "flightNumber")?.Value,
+            BookingClass = element2.Element((XName) "flightIdentification")?.Element((XName) "bookingClass")?.Value,
+            StartDateTime = DateTimeConverter.ConvertHostFormat(element2.Element((XName) "flightDate")?.Element((XName) "departureDate")?.Value, element2.Element((XName) "flightDate")?.Element((XName) "departureTime")?.Value, true, false),
+            EndPoint = element2.Element((XName) "offpointDetails")?.Element((XName) "trueLocationId")?.Value
+          };
+          // The first booked flight that matches by flight and class is taken. Without a match,
+          // the coupon gets the generic associations string and an empty vendor.
+          Flight flight = TicketTransactions.Flights.FirstOrDefault<Flight>((Func<Flight, bool>) (flt => flt.MatchesFlightAndClass(couponFlight)));
+          string tickDesg = (string) null;
+          string slashFare = element1.Element((XName) str4)?.Element((XName) "fareBasisDetails")?.Element((XName) "rateTariffClass")?.Value;
+          // A fare basis such as "YOW/CH" gives the ticket designator "CH". Only the part after
+          // the first slash is kept.
+          if (slashFare != null && slashFare.Contains('/'))
+            tickDesg = slashFare.Split('/')[1];
+          Coupon coupon = new Coupon()
+          {
+            CouponIsForACurrentFlight = flight != null,
+            CouponFlightSummaryDetailsFromTicketImage = couponFlight,
+            OrigSegmentAssociation = flight == null ? new StarString(GDSCache.AssociationsAndCharacter) : flight.OrigSegmentAssociation,
+            Number = Convert.ToInt32(element1.Element((XName) "couponInfo").Element((XName) "couponDetails").Element((XName) "cpnNumber").Value),
+            Status = new Status()
+            {
+              Code = "A-" + element1.Element((XName) "couponInfo")?.Element((XName) "couponDetails")?.Element((XName) "cpnStatus")?.Value,
+              Type = Status.StatusType.TicketState
+            },
+            CodedStatus = element1.Element((XName) str6)?.Element((XName) "statusCode")?.Value,
+            FareBasis = new FareBasis()
+            {
+              CodeForGDS = element1.Element((XName) str4)?.Element((XName) "fareBasisDetails")?.Element((XName) "rateTariffClass")?.Value,
+              NotValidAfter = TicketTransactions.GetTicketingDates(element1.Elements((XName) str5), "A"),
+              NotValidBefore = TicketTransactions.GetTicketingDates(element1.Elements((XName) str5), "B"),
+              Flight = flight,
+              Vendor = flight == null ? new Vendor() : flight.Vendor,
+              TicketDesignator = tickDesg
+            }
+          };
+          XElement baggageDetails = element1.Element((XName) "baggageInfo")?.Element((XName) "baggageDetails");
+          // Weight allowance joins the amount and the unit, so 20 and "K" give "20K". A piece
+          // allowance of 2 gives "2 PC". Anything else, or no baggage data, gives "0".
+          switch (baggageDetails?.Element((XName) "quantityCode")?.Value)
+          {
+            case "W":
+              coupon.FareBasis.BaggageAllowance = baggageDetails.Element((XName) "freeAllowance")?.Value + baggageDetails.Element((XName) "unitQualifier")?.Value;
+              break;
+            case "N":
+              coupon.FareBasis.BaggageAllowance = baggageDetails.Element((XName) "freeAllowance")?.Value + " PC";
+              break;
+            default:
+              coupon.FareBasis.BaggageAllowance = "0";
+              break;
+          }
+          curTicket.Coupons.Add(coupon);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Reads every descendant that has a typeQualifier. If a qualifier appears more than once, the
+    /// last one wins, and qualifiers that are not one character long are ignored.
+    /// </summary>
+    private static void DecipherMonetaryDetails(Ticket curTicket, XElement monetaryDetailsNode)
+    {
+      if (monetaryDetailsNode == null)
+        return;
+      foreach (XElement element in monetaryDetailsNode.Descendants().Where<XElement>((Func<XElement, bool>) (mdn => mdn.Element((XName) "typeQualifier") != null)))
+      {
+        string str = element.Element((XName) "typeQualifier")?.Value;
+        if (str != null)
+        {
+          switch (str.Length)
+          {
+            case 1:
+              switch (str[0])
+              {
+                case 'C':
+                  curTicket.Price.AdditionalCollectionInfo = new FareAdditionalCollection()
+                  {
+                    TotalAmount = new Money()
+                    {
+                      AmountAsString = element.Element((XName) "amount")?.Value,
+                      Currency = element.Element((XName) "currency")?.Value
+                    }
+                  };
+                  continue;
+                case 'E':
+                  curTicket.Price.BasePerPersonFareEquivalent = new Money()
+                  {
+                    AmountAsString = element.Element((XName) "amount")?.Value,
+                    Currency = element.Element((XName) "currency")?.Value
+                  };
+                  continue;
+                case 'F':
+                  XElement xelement1 = element.Element((XName) "amount");
+                  // decimal.Parse uses the current culture and throws on text that is not numeric.
+                  // A missing amount gives zero.
+                  curTicket.Price.CommissionAmount = xelement1 != null ? decimal.Parse(xelement1.Value) : Decimal.Zero;
+                  continue;
+                case 'G':
+                  XElement xelement2 = element.Element((XName) "amount");
+                  // Stored as a fraction, so 7.5 becomes 0.075.
+                  curTicket.Price.CommissionPercentage = (xelement2 != null ? decimal.Parse(xelement2.Value) : Decimal.Zero) / new Decimal(100);
+                  continue;
+                case 'H':
+                  curTicket.Price.BasePerPersonFareNet = new Money()
+                  {
+                    AmountAsString = element.Element((XName) "amount")?.Value,
+                    Currency = element.Element((XName) "currency")?.Value
+                  };
+                  continue;
+                case 'T':
+                  curTicket.Price.TotalPerPersonFare = new Money()
+                  {
+                    AmountAsString = element.Element((XName) "amount")?.Value,
+                    Currency = element.Element((XName) "currency")?.Value
+                  };
+                  continue;
+                case 'B':
+                  curTicket.Price.BasePerPersonFare = new Money()
+                  {
+                    AmountAsString = element.Element((XName) "amount")?.Value,
+                    Currency = element.Element((XName) "currency")?.Value
+                  };
+                  continue;
+                default:
+                  continue;
+              }
+            default:
+              continue;
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Returns default(DateTime), that is DateTime.MinValue, when no date with this qualifier
+    /// exists or when the date is empty.
+    /// </summary>
+    private static DateTime GetTicketingDates(
+      IEnumerable<XElement> nodesContainingDateInfo,
+      string qualifier)
+    {
+      // A dateAndTimeDetails element without a qualifier child throws inside the search.
+      string str = nodesContainingDateInfo?.Descendants((XName) "dateAndTimeDetails").FirstOrDefault<XElement>((Func<XElement, bool>) (datd => datd.Element((XName) "qualifier").Value == qualifier))?.Element((XName) "date")?.Value;
+      if (!string.IsNullOrEmpty(str))
+        return DateTimeConverter.ConvertSpecificFormat(str, "ddMMyy");
+      return new DateTime();
+    }
+
+    /// <summary>
+    /// Only document groups whose coupon has exchange media count. If several qualify, the last one
+    /// sets PreviousTicketNumber.
+    /// </summary>
+    private static void DecipherPreviousTicketInfo(Ticket curTicket, XElement docGroup)
+    {
+      string str1 = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
+      string couponGroupXmlNodeName = GDSConnector.WebServicesModeOn ? "couponGroup" : "couponInfoGroup";
+      string str2 = GDSConnector.WebServicesModeOn ? "docInfo" : "ticketInfo";
+      foreach (XElement element in docGroup.Descendants((XName) str1).Where<XElement>((Func<XElement, bool>) (dg => dg.Element((XName) couponGroupXmlNodeName)?.Element((XName) "couponInfo")?.Element((XName) "couponDetails")?.Element((XName) "cpnExchangeMedia") != null)))
+      {
+        XElement xelement = element.Element((XName) str2);
+        if (xelement != null)
+          curTicket.PreviousTicketNumber = xelement.Element((XName) "documentDetails")?.Element((XName) "number")?.Value;
+      }
+    }
+
+    /// <summary>
+    /// Every TK element with a ticket child gives one arrangement. For type "OK" it holds a
+    /// ticketing date, and for any other type it holds a queue date and time.
+    /// </summary>
+    public List<TicketArrangement> GetTicketArrangements()
+    {
+      List<TicketArrangement> ticketArrangementList = new List<TicketArrangement>();
+      foreach (XElement source in GDSCache.GDSPNR.Descendants((XName) "dataElementsMaster").Descendants((XName) "dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element((XName) "elementManagementData").Element((XName) "segmentName").Value == "TK")))
+      {
+        XElement xelement = source.Element((XName) "ticketElement")?.Element((XName) "ticket");
+        if (xelement != null)
+        {
+          TicketArrangement ticketArrangement = new TicketArrangement()
+          {
+            OrigNumber = Convert.ToInt32(source.Element((XName) "elementManagementData").Element((XName) "lineNumber").Value),
+            OrigData = xelement.Element((XName) "freetext")?.Value?.Trim() ?? string.Empty,
+            Type = xelement.Element((XName) "indicator").Value,
+            Vendor = xelement.Element((XName) "airlineCode") == null ? (Vendor) null : new Vendor()
+            {
+              Code = xelement.Element((XName) "airlineCode").Value
+            },
+            QueueBranch = xelement.Element((XName) "officeId")?.Value?.Trim(),
+            QueueNumber = xelement.Element((XName) "queueNumber")?.Value,
+            QueueCategory = xelement.Element((XName) "queueCategory")?.Value
+          };
+          // Without a time element, only the date in ddMMyy form is converted. The date element
+          // itself is required in both branches.
+          if (ticketArrangement.Type == "OK")
+            ticketArrangement.TicketingDate = xelement.Element((XName) "time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element((XName) "date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element((XName) "date").Value, xelement.Element((XName) "time").Value, true, false);
+          else
+            ticketArrangement.QueueDateTime = xelement.Element((XName) "time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element((XName) "date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element((XName) "date").Value, xelement.Element((XName) "time").Value, true, false);
+          // For a time-limit entry, a five-character office value is split into a city and an
+          // airline, so "PARAF" gives City "PAR" and Vendor "AF", and QueueBranch is then cleared.
+          // When QueueBranch is null, the exception is caught and the arrangement stays as built.
+          try
+          {
+            if (ticketArrangement.Type == "TL" && ticketArrangement.QueueBranch.Length == 5)
+            {
+              ticketArrangement.City = ticketArrangement.QueueBranch.Substring(0, 3);
+              ticketArrangement.Vendor = new Vendor()
+              {
+                Code = ticketArrangement.QueueBranch.Substring(3)
+              };
+              ticketArrangement.QueueBranch = string.Empty;
+            }
+          }
+          catch (Exception)
+          {
+          }
+          ticketArrangementList.Add(ticketArrangement);
+        }
+      }
+      return ticketArrangementList;
+    }
+  }
+}

@@ -1,0 +1,45 @@
+using LorviNix.Models;
+using LorviNix.ViewModels;
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+
+namespace LorviNix.Commands
+{
+	public class RefreshCommand : ICommand
+	{
+		private ItineraryGenerateOptions _model;
+		private ItineraryGenerateViewModel _vModel;
+
+		public RefreshCommand(ItineraryGenerateOptions model, ItineraryGenerateViewModel vModel)
+		{
+			this._model = model;
+			this._vModel = vModel;
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return true;
+		}
+
+		public event EventHandler CanExecuteChanged;
+
+		/// <summary>
+		/// The model refresh runs on a worker thread. CallRedraw and the view-model refresh run
+		/// after the await, on the context that invoked the command.
+		/// </summary>
+		public async void Execute(object parameter)
+		{
+			_vModel.ShowPleaseWait = true;
+			await Task.Run(() =>
+			{
+				_model.Refresh();
+			});
+			_model.CallRedraw();
+			_vModel.Refresh();
+			_vModel.ShowPleaseWait = false;
+		}
+
+	}
+}

@@ -1,0 +1,28 @@
+namespace DalmeVia.Authorisation
+{
+    /// <summary>
+    /// Main contact fields and OOH contact fields are kept separate. No field is validated, so any
+    /// may arrive null.
+    /// </summary>
+    public class AccountInfoRespDto
+    {
+        public string HostGDS { get; set; }
+        public string GDSID { get; set; }
+        public string PelvirioAccountNum { get; set; }
+        public string PelvirioAccountName { get; set; }
+        public string PelvirioOfficeID { get; set; }
+        public string PelvirioOfficeName { get; set; }
+        public string Name { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string City { get; set; }
+        public string County { get; set; }
+        public string Country { get; set; }
+        public string PostCode { get; set; }
+        public string MainPhone { get; set; }
+        public string MainFax { get; set; }
+        public string MainEmail { get; set; }
+        public string OOHPhone { get; set; }
+        public string OOHEmail { get; set; }
+    }
+}
