@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
+using DecoderSuite.Classes;
 using DecoderSuite.Modules;
 using DecoderSuite.Modules.Availability;
 using DecoderSuite.Modules.History;
@@ -65,6 +66,7 @@ namespace DecoderSuite
 
         private void ShowItinerary(object sender, RoutedEventArgs e)
         {
+            if (_bgWorker.IsBusy) return;
             ViewMode = "Decoder";
             mc = new ItineraryController();
             RunDecoder();
@@ -72,6 +74,7 @@ namespace DecoderSuite
 
         private void ShowAvailability(object sender, RoutedEventArgs e)
         {
+            if (_bgWorker.IsBusy) return;
             ViewMode = "Decoder";
             mc =
                 new AvailabilityController{ NumPages = cbNumPages.SelectedIndex + 1, IgnoreWL = chkIgnoreWL.IsChecked.Value, ExcludeCodeShare = chkIgnoreCodeShare.IsChecked.Value};
@@ -80,6 +83,7 @@ namespace DecoderSuite
 
         private void ShowTimeTable(object sender, RoutedEventArgs e)
         {
+            if (_bgWorker.IsBusy) return;
             ViewMode = "Decoder";
             mc = new TimeTableController(){ NumPages = cbNumPages.SelectedIndex + 1, ExcludeCodeShare = chkIgnoreCodeShare.IsChecked.Value};
             RunDecoder();
@@ -87,6 +91,7 @@ namespace DecoderSuite
 
         private void ShowShopping(object sender, RoutedEventArgs e)
         {
+            if (_bgWorker.IsBusy) return;
             ViewMode = "Decoder";
             mc = new ShoppingController{ ExcludeCodeShare = chkIgnoreCodeShare.IsChecked.Value};
             RunDecoder();
@@ -94,6 +99,7 @@ namespace DecoderSuite
 
         private void ShowHistory(object sender, RoutedEventArgs e)
         {
+            if (_bgWorker.IsBusy) return;
             ViewMode = "History";
             mc = new HistoryController();
             RunDecoder();
@@ -101,14 +107,15 @@ namespace DecoderSuite
 
         private void ShowLastResponse(object sender, RoutedEventArgs e)
         {
+            if (_bgWorker.IsBusy) return;
             ViewMode = "Decoder";
             mc = new LastRespController();
             RunDecoder();
         }
 
         /// <summary>
-        /// A click while a run is in progress starts no second run, though the spinner is shown and
-        /// the copy buttons are disabled.
+        /// The Show handlers return while a run is in progress, so the running worker keeps its
+        /// controller and view mode.
         /// </summary>
         private void RunDecoder()
         {
@@ -155,7 +162,7 @@ namespace DecoderSuite
                 string errCont = e.Error.Message;
                 // The hub message is used only for AmadeusJALRATO. Every other error shows the stack
                 // trace as well.
-                if (errCont.StartsWith("Pelvirio Hub communication failed") && (curGDS.GDSName == "AmadeusJALRATO"))
+                if (errCont.StartsWith("Pelvirio Hub communication failed") && (curGDS?.GDSName == "AmadeusJALRATO"))
                 {
                     errCont += Environment.NewLine + Environment.NewLine 
                         + "Please ensure the Fabrikam Hub is running and try again." 
@@ -163,7 +170,7 @@ namespace DecoderSuite
                         + "If problem persists, please report to Fabrikam Systems via support@fabrikam.example";
                     MessageBox.Show(errCont, "Error Occured", MessageBoxButton.OK, MessageBoxImage.Error);
                 } else { 
-                    errCont += " from " + curGDS.GDSName + Environment.NewLine + Environment.NewLine 
+                    errCont += " from " + curGDS?.GDSName + Environment.NewLine + Environment.NewLine 
                         + "Please ensure User is signed into the GDS and try again." 
                         + Environment.NewLine + Environment.NewLine 
                         + "If problem persists please report to Fabrikam Systems via support@fabrikam.example";
@@ -242,7 +249,7 @@ namespace DecoderSuite
                     TextViewer.Text = decodedData.ScreenText24;
                 }
             }
-            TextViewer.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
+            if (!decodedData.WaterMark) TextViewer.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
             MarginSelector.IsEnabled = decodedData.MarginEntryVisable;
             MarginSelector.Visibility = decodedData.MarginEntryVisable ? Visibility.Visible : Visibility.Hidden;
             TimeFormatSelector.Visibility = decodedData.TimeFormatSelectorVisible ? Visibility.Visible : Visibility.Hidden;
@@ -326,12 +333,12 @@ namespace DecoderSuite
         }
 
         /// <summary>
-        /// BackgroundWorker.RunWorkerAsync throws InvalidOperationException if a render is still
-        /// running.
+        /// While a render is running no second one starts: its completion shows the screens for
+        /// the radio button's state at that time, rendering them then if needed.
         /// </summary>
         private void PopulateDecoderScreen()
         {
-            _templateWorker.RunWorkerAsync(Format12.IsChecked.Value);
+            if (!_templateWorker.IsBusy) _templateWorker.RunWorkerAsync(Format12.IsChecked.Value);
         }
 
         private void PopulateHistoryView()
@@ -387,10 +394,6 @@ namespace DecoderSuite
                 if (decodedData == null || string.IsNullOrEmpty(decodedData.ScreenHtml)) return;
 
                 _log.Information("HTML Clipboard - Build Output");
-                // CF_HTML header for the clipboard. The doubled braces leave literal placeholders
-                // such as {StHt}, each six characters long, to be swapped for offsets once the
-                // whole string is built.
-                var clipboardStringBuilder = new System.Text.StringBuilder(string.Format("Version:0.9{0}StartHTML:{{StHt}}{0}EndHTML:{{EdHt}}{0}StartFragment:{{StFr}}{0}EndFragment:{{EdFr}}{0}<!DOCTYPE>{0}", Environment.NewLine));
                 var copyUpdatedScreen = false;
                 if (decodedData.ShowKeepUpdatesOption)
                 {
@@ -508,25 +511,8 @@ namespace DecoderSuite
                 {
                     _log.Information("HTML Clipboard - Get Outer HTML");
                     var literalHtml = htmlDocument.documentElement.outerHTML;
-                    // Strips newlines and tabs and turns \" into a single quote before the offsets
-                    // are measured, so the offsets match the final string.
-                    literalHtml = literalHtml.Replace("\n", "").Replace("\r", "").Replace("\t", "").Replace("\\\"", "'");
-                    clipboardStringBuilder.Append(literalHtml);
-                    var clipboardString = clipboardStringBuilder.ToString();
-
                     _log.Information("HTML Clipboard - Build Outlook Metadata");
-                    // Offsets are character indexes padded to six digits, which is the same length
-                    // as the placeholders. Up to 999999 the swap does not shift any offset:
-                    // "{StHt}" becomes "000123" and nothing moves.
-                    var htmlStart = clipboardString.IndexOf("<HTML", StringComparison.InvariantCultureIgnoreCase).ToString().PadLeft(6, '0');
-                    var htmlEnd = clipboardString.IndexOf("</HTML>", StringComparison.InvariantCultureIgnoreCase).ToString().PadLeft(6, '0');
-                    var frameStart = clipboardString.IndexOf("<BODY", StringComparison.InvariantCultureIgnoreCase).ToString().PadLeft(6, '0');
-                    // LastIndexOf is used so the fragment ends at the final closing body tag.
-                    var frameEnd = clipboardString.LastIndexOf("</BODY>", StringComparison.InvariantCultureIgnoreCase).ToString().PadLeft(6, '0');
-                    clipboardString = clipboardString.Replace("{StHt}", htmlStart);
-                    clipboardString = clipboardString.Replace("{EdHt}", htmlEnd);
-                    clipboardString = clipboardString.Replace("{StFr}", frameStart);
-                    clipboardString = clipboardString.Replace("{EdFr}", frameEnd);
+                    var clipboardString = ClipboardHtml.Build(literalHtml);
 
                     _log.Information("HTML Clipboard - place on clipboard");
                     PlaceOnClipboard("HTML", clipboardString, 5);
@@ -742,7 +728,6 @@ namespace DecoderSuite
                 {
                     var isPercentage = MUPct.IsChecked.Value;
                     var amt = decimal.Parse(MarkUpValue.Text);
-                    var cleanRegex = @"\d{1,}(?<Decimal>(.|,)\d{1,3})?";
                     
                     var activeScreen = decodedData.HideTextView ? (HTMLDocument)HTMLOnlyViewer.Document : (HTMLDocument)HTMLViewer.Document; 
 
@@ -756,22 +741,8 @@ namespace DecoderSuite
                             var origVal = svalOrig.ToString();
                             if (!string.IsNullOrEmpty(currentMarkupVal) && !string.IsNullOrEmpty(origVal))
                             {
-                                var currentMarkupValMatch = System.Text.RegularExpressions.Regex.Match(currentMarkupVal, cleanRegex);
-                                var origValMatch = System.Text.RegularExpressions.Regex.Match(origVal, cleanRegex);
-                                if (currentMarkupValMatch.Success && origValMatch.Success)
-                                {
-                                    var origAmount = decimal.Parse(origValMatch.Value);
-                                    var currAmount = decimal.Parse(currentMarkupValMatch.Value);
-                                    // Each apply starts from FAMOrig, so repeated applies do not
-                                    // compound. With FAMOrig "USD 120.50", FAMBase "100.00" and 10
-                                    // percent, the result is 120.50 + 100 × 10 / 100 = 130.50,
-                                    // shown as "USD 130.50". With an amount of 10 it would be
-                                    // 130.50 as well.
-                                    var newAmount = isPercentage ? origAmount + ((currAmount * amt)) / 100 : origAmount + amt;
-                                    var dpGroup = origValMatch.Groups["Decimal"];
-                                    var dpCount = dpGroup.Success ? dpGroup.Length-1 : 0; // The Decimal group includes the separator.
-                                    ((IHTMLElement)upNode).innerText = System.Text.RegularExpressions.Regex.Replace(origVal, cleanRegex, newAmount.ToString(GetFormatString(dpCount)));
-                                }
+                                var markedUp = FareMarkup.Apply(origVal, currentMarkupVal, amt, isPercentage);
+                                if (markedUp != null) ((IHTMLElement)upNode).innerText = markedUp;
                             }
                         }
                     }
@@ -784,16 +755,6 @@ namespace DecoderSuite
             }
         }
 
-       
-        /// <summary>
-        /// Builds a fixed-decimals format string: 0 gives "0", and 2 gives "0.00".
-        /// </summary>
-        private string GetFormatString(int numDecPlaces)
-        {
-            var retString = "0";
-            if (numDecPlaces > 0) retString += ".";
-            return retString.PadRight(numDecPlaces + retString.Length, '0');
-        }
 
         private void TextBlock_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {

@@ -25,6 +25,18 @@ namespace DecoderSuite.Modules.Availability
         public bool IgnoreWL { get; set; }
         public bool ExcludeCodeShare { get; set; }
 
+        protected virtual string ProductCode => PRODUCT_CODE;
+        protected virtual string ScreenName => "Availability";
+        protected virtual string SampleHtml => Properties.Resources.AvailHtml;
+        protected virtual string SampleText => Properties.Resources.AvailText;
+
+        protected virtual Pelvirio.ApplicationFramework.Models.General.AvailOrTimetableResponse GetFlights(IGDS gds)
+        {
+            return IgnoreWL
+                ? gds.FlightTransactions.GetFlightsFromAvailability(NumPages, "[1-9A]")
+                : gds.FlightTransactions.GetFlightsFromAvailability(NumPages, null);
+        }
+
         public DecoderViewModel Run(IGDS gds)
         {
             var returnDVM = new DecoderViewModel();
@@ -37,9 +49,7 @@ namespace DecoderSuite.Modules.Availability
                 _log.Information("Retrieve Flights From Availability");
                 // With IgnoreWL, the "[1-9A]" pattern goes to the GDS, and the filter below keeps
                 // only flights carrying an AvailClasses property.
-                availResp = IgnoreWL
-                    ? gds.FlightTransactions.GetFlightsFromAvailability(NumPages, "[1-9A]")
-                    : gds.FlightTransactions.GetFlightsFromAvailability(NumPages, null);
+                availResp = GetFlights(gds);
 
                 if (IgnoreWL)
                     availResp.AvailOrTTFlights = availResp.AvailOrTTFlights.Where(flt => flt.CustomProperties.Any(cp => cp.Key.Contains("AvailClasses"))).ToList();
@@ -65,7 +75,7 @@ namespace DecoderSuite.Modules.Availability
                     ScreenHtml24 = "<html/>",
                     ScreenText = "",
                     WaterMark = false,
-                    AuthResponse = "Unable to capture any Availability information, please check the GDS and try again"
+                    AuthResponse = "Unable to capture any " + ScreenName + " information, please check the GDS and try again"
                 };
             }
 
@@ -100,7 +110,7 @@ namespace DecoderSuite.Modules.Availability
             _log.Information("Check Authorisation using SOAID:{PelvirioSOAId} and GDS:{GDS}", sessInfo.PelvirioSOAID, sessInfo.HostGDS);
             // The licence is checked only after flights are read. LatestVersion is set whether or
             // not the agency is authorised.
-            var authResp = ProductAuthorisation.IsPCCAuthorisedWithDetails(PRODUCT_CODE,
+            var authResp = ProductAuthorisation.IsPCCAuthorisedWithDetails(ProductCode,
                                                                            sessInfo.PelvirioSOAID,
                                                                            sessInfo.HostGDS);
             LatestVersion = authResp.LatestVersion;
@@ -112,8 +122,8 @@ namespace DecoderSuite.Modules.Availability
             {
                 return new DecoderViewModel
                 {
-                    ScreenHtml = Properties.Resources.AvailHtml,
-                    ScreenText = Properties.Resources.AvailText,
+                    ScreenHtml = SampleHtml,
+                    ScreenText = SampleText,
                     WaterMark = true,
                     AuthResponse = authResp.Message + Environment.NewLine + sessInfo.PelvirioSOAID
                 };
@@ -121,8 +131,8 @@ namespace DecoderSuite.Modules.Availability
 
             _log.Information("Retrieve Templates with SOAID-{PelvirioSOAId} AcctNum-{AcctNum} ProfileName-{ProfileName}",
                             sessInfo.PelvirioSOAID, sessInfo.GenPNRInfo.AccountNumber, sessInfo.GenPNRInfo.ProfileName);
-            string htmlTemplate = ProductCustomisation.GetCustomisation(sessInfo.PelvirioSOAID, sessInfo.HostGDS, sessInfo.GenPNRInfo.AccountNumber, sessInfo.GenPNRInfo.ProfileName, PRODUCT_CODE, "HTML");
-            string textTemplate = ProductCustomisation.GetCustomisation(sessInfo.PelvirioSOAID, sessInfo.HostGDS, sessInfo.GenPNRInfo.AccountNumber, sessInfo.GenPNRInfo.ProfileName, PRODUCT_CODE, "TEXT");
+            string htmlTemplate = ProductCustomisation.GetCustomisation(sessInfo.PelvirioSOAID, sessInfo.HostGDS, sessInfo.GenPNRInfo.AccountNumber, sessInfo.GenPNRInfo.ProfileName, ProductCode, "HTML");
+            string textTemplate = ProductCustomisation.GetCustomisation(sessInfo.PelvirioSOAID, sessInfo.HostGDS, sessInfo.GenPNRInfo.AccountNumber, sessInfo.GenPNRInfo.ProfileName, ProductCode, "TEXT");
 
             // GDS CO2 figures are fetched only when the template asks for them and the GDS is
             // Amadeus or AmadeusJALRATO. Other GDSs skip this without notice.

@@ -43,7 +43,7 @@ namespace DecoderSuite.Modules.LastResponse
                                  };
             returnDVM.Data = capContent;
             // Each line gets its own monospace pre, so the screen's columns stay aligned.
-            returnDVM.HTMLTemplate = "<html><head><meta http-equiv='Content-Type' content='text/html;charset=utf-8' /></head><body><table>#foreach($rl in $Response)<tr><td><pre style=\"font-family: 'Consolas', 'Courier New', Courier, monospace; display: inline;\">$rl</pre></td></tr>#end</table></body><html></html>";
+            returnDVM.HTMLTemplate = "<html><head><meta http-equiv='Content-Type' content='text/html;charset=utf-8' /></head><body><table>#foreach($rl in $Response)<tr><td><pre style=\"font-family: 'Consolas', 'Courier New', Courier, monospace; display: inline;\">$rl</pre></td></tr>#end</table></body></html>";
             // The text output puts each screen line on its own CRLF-ended line.
             returnDVM.TextTemplate = "#foreach($rl in $Response)$rl\r\n#end";
             returnDVM.WaterMark = false;
