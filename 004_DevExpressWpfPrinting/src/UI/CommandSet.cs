@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.Export.Text;
 using DevExpress.XtraPrinting.Localization;
 using DevExpress.XtraPrinting.Native;
-using DevExpress.XtraPrinting.Printing;
 namespace DevExpress.Wpf.Printing.UI {
 	/// <summary>
 	/// Holds enabled state only for the commands given to the constructor, and every one of them

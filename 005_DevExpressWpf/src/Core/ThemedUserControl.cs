@@ -18,7 +18,7 @@ namespace DevExpress.Wpf.Core {
 		ICollection<ResourceContainer> ISupportDXThemes.GetThemeResources() {
 			return new List<ResourceContainer>() { 
 				new ResourceContainer() { Name = "Azure", TargetType = typeof(ThemedUserControl), RelativePath = "Azure\\UserControl" } ,
-				new ResourceContainer() { Name = "Office2007Blue", TargetType = typeof(ThemedUserControl), RelativePath = "Azure\\UserControl" },
+				new ResourceContainer() { Name = "Office2007Blue", TargetType = typeof(ThemedUserControl), RelativePath = "Office2007Blue\\UserControl" },
 			};
 		}
 	}

@@ -76,7 +76,7 @@ namespace DevExpress.Wpf.Core.FrameworkElements {
 			Window.Hide();
 		}
 		bool IWindow.Contains(MouseEventArgs e) {
-			return window.Contains(e);
+			return Window.Contains(e);
 		}
 		bool IWindow.IsVisible {
 			get { return Window.IsVisible; }
@@ -86,20 +86,20 @@ namespace DevExpress.Wpf.Core.FrameworkElements {
 			set { Window.ShowBorder = value; }
 		}
 		DevExpress.Wpf.Utils.Themes.ThemeManager IWindow.ThemeManager {
-			get { return window.ThemeManager; }
-			set { window.ThemeManager = value; }
+			get { return Window.ThemeManager; }
+			set { Window.ThemeManager = value; }
 		}
 		double IWindow.Width {
-			get { return window.Width; }
-			set { window.Width = value; }
+			get { return Window.Width; }
+			set { Window.Width = value; }
 		}
 		double IWindow.Height {
-			get { return window.Height; }
-			set { window.Height = value; }
+			get { return Window.Height; }
+			set { Window.Height = value; }
 		}
 		bool? IWindow.DialogResult {
-			get { return window.DialogResult; }
-			set { window.DialogResult = value; }
+			get { return Window.DialogResult; }
+			set { Window.DialogResult = value; }
 		}
 		object IWindow.Owner {
 			get { return Window.Owner; }

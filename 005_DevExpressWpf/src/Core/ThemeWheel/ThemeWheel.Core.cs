@@ -7,9 +7,8 @@ using System.Windows.Media;
 using System.Windows.Markup;
 using System.Windows.Controls;
 using System.Windows.Data;
-using DevExpress.Wpf.Core.ColorSystems.Rgb;
 using DevExpress.Wpf.Core.ColorSystems;
-using DevExpress.Wpf.Core.Skins;
+using Hsb = DevExpress.Wpf.Core.ColorSystems.Hsb;
 using System.Windows.Media.Media3D;
 
 namespace DevExpress.Wpf.Core.ThemeWheel {
@@ -395,7 +394,7 @@ namespace DevExpress.Wpf.Core.ThemeWheel {
             set {
                 if (!CanSetBase) throw new InvalidOperationException("Base index can not be set for this rule.");
                 if (IsEmpty) throw new InvalidOperationException("Base index can not be set for rule is empty.");
-                if (baseIndexCore < -1 || baseIndexCore > currentGroup.Count) throw new IndexOutOfRangeException("Invalid base index value.");
+                if (value < -1 || value >= currentGroup.Count) throw new IndexOutOfRangeException("Invalid base index value.");
                 baseIndexCore = value;
             }
         }
