@@ -31,9 +31,7 @@ namespace DevExpress.Wpf.Printing {
 	}
 	public class VisualDataNodeLink : IDisposable {
 		public VisualDataNodeLink(IRootDataNodeSource source) {
-			Source = source;
 		}
-		public IRootDataNodeSource Source { get; private set; }
 		public string DocumentName { get; set; }
 		static void Refuse() {
 			throw new NotSupportedException("The printing engine is not part of this stand-in.");

@@ -12,12 +12,10 @@ namespace DevExpress.Wpf.Core {
 	[AttributeUsage(AttributeTargets.Class)]
 	public class DXToolboxBrowsableAttribute : Attribute {
 		public DXToolboxBrowsableAttribute() : this(true) { }
-		public DXToolboxBrowsableAttribute(bool browsable) { Browsable = browsable; }
-		public bool Browsable { get; private set; }
+		public DXToolboxBrowsableAttribute(bool browsable) { }
 	}
 	public class DXBrowsableAttribute : Attribute {
-		public DXBrowsableAttribute(bool browsable) { Browsable = browsable; }
-		public bool Browsable { get; private set; }
+		public DXBrowsableAttribute(bool browsable) { }
 	}
 	/// <summary>
 	/// An adorner that shows one child over the adorned element.
