@@ -143,7 +143,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             return result;
         }
 
-        public static DateTime ConvertLongHostFormat(string longFormatDateOnly, string matchingTime)
+        public static DateTime ConvertLongHostFormat(string longFormatDateOnly, string matchingTime = "")
         {
             if (string.IsNullOrEmpty(longFormatDateOnly)) { return System.DateTime.Now; }
 
@@ -162,7 +162,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
         ///         E.g. 3 of 04Sep16 - Would better be 3 of 04Sep Year?Sep as ReferredEndDateTime not factual yet. - Would then default to same year. Caters for testing Years.
         /// <param name="calculatingDOB">The flag determining if this is for DateOfBirth - Assumes new CultureInfo("en-US").</param>
         /// <returns></returns>
-        public static DateTime ConvertHostFormat(string hostDate, string matchingTime, bool calculateIfDateInFuture, bool calculatingDOB = false)
+        public static DateTime ConvertHostFormat(string hostDate, string matchingTime, bool calculateIfDateInFuture = false, bool calculatingDOB = false)
         {
             try
             {
@@ -222,7 +222,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             }
         }
 
-        public static DateTime ConvertHostFormat(string hostDate, string matchingTime, string timeIndicator, bool calculateIfDateInFuture)
+        public static DateTime ConvertHostFormat(string hostDate, string matchingTime, string timeIndicator, bool calculateIfDateInFuture = true)
         {
             matchingTime = Convert12HrTimeTo24hrTime(matchingTime, timeIndicator);
             return ConvertHostFormat(hostDate, matchingTime, calculateIfDateInFuture, false);
@@ -234,7 +234,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
         /// <param name="hostDateAndTime">24hour time ddMMMHHmm separated by a T</param>
         /// <param name="calculateIfDateInFuture">Should additional year be calculated *IF* it is in the future.</param>
         /// <returns>Date</returns>
-        public static DateTime ConvertHostFormat(string hostDateAndTime, bool calculateIfDateInFuture)
+        public static DateTime ConvertHostFormat(string hostDateAndTime, bool calculateIfDateInFuture = false)
         {
             if (string.IsNullOrEmpty(hostDateAndTime)) { return System.DateTime.MinValue; }
 
@@ -267,7 +267,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             return System.DateTime.Now;
         }
 
-        public static DateTime ConvertHostFormatWithDateTimeOffset(string hostDateAndTime, bool calculateIfDateInFuture)
+        public static DateTime ConvertHostFormatWithDateTimeOffset(string hostDateAndTime, bool calculateIfDateInFuture = false)
         {
             if (string.IsNullOrEmpty(hostDateAndTime)) { return System.DateTime.MinValue; }
 
@@ -539,7 +539,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
         /// <param name="dayChgInd">The day CHG ind.</param>
         /// <param name="dayChgNum">The day CHG num.</param>
         /// <returns></returns>
-        public static int CalculateDayChange(string dayChgInd, string dayChgNum)
+        public static int CalculateDayChange(string dayChgInd, string dayChgNum = "")
         {
             // "<" and "¥" are treated as "-" and "+" with dayChgNum kept; this skips the
             // empty-number defaults below, so an empty number then throws in Convert.

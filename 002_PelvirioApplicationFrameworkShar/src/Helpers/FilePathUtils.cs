@@ -10,7 +10,12 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
     public class FilePathUtils
     {
 
-        public enum ZENMETRATransLogType { Structured, Cryptic, JSON, Basic };
+        public enum ZENMETRATransLogType
+        {
+            Structured, Cryptic, JSON, Basic,
+            STRUCTURED, CRYPTIC, Decoder, GDSResponse, Raw, GDSPNR, Error, Errors, ThrustCarbonComms,
+            SendingSingle, SendingSingleSibel, SessionTransaction, TransactionLogging, TransactionLogs
+        };
         static string _tempFolderPath = null;
         public static string TempFolderName { get; set; } = "General";
 
@@ -138,6 +143,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             string transLogFileName = "ZENMETRATransLog-" + System.DateTime.Now.ToString("yyyyMMddHHmmssff") + "-" + sLogTypeDesc + ".txt";
 
             // Write the STructure format Request:   Response: requests etc..
+            CheckAndCreateFolder(LogsFolder);
             File.AppendAllText(Path.Combine(LogsFolder, transLogFileName), fileContents);
         }
 

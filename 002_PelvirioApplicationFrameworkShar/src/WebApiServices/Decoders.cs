@@ -62,11 +62,10 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
                 FlightVendorCodeCache.Add(ticketingCode, ret.CarrierCode);
             }
             // CarrierInfoCache is keyed by carrier code, so a null carrier code cannot be added;
-            // Add throws if GetCarrierInfo cached the same carrier code first, which the scan
-            // above prevents only when AirlineTicketCode on that entry matches.
+            // an entry GetCarrierInfo already cached for the same carrier code is replaced.
             if ((ret.CarrierCode != null) && !DisableCache)
             {
-                CarrierInfoCache.Add(ret.CarrierCode, ret);
+                CarrierInfoCache[ret.CarrierCode] = ret;
             }
             return ret.CarrierCode;
 
@@ -433,9 +432,9 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
                 }
                 else
                 {
-                    // Add throws if this two-letter key is already present, which can happen when
-                    // a different three-letter spelling resolves to an already cached country.
-                    CountryInfoCache.Add(ret.TwoLetterCode, ret);
+                    // An alias that resolves to an already cached country (e.g. "UK" to "GB")
+                    // replaces that entry.
+                    CountryInfoCache[ret.TwoLetterCode] = ret;
                 }
             }
             return ret;
