@@ -25,21 +25,21 @@ namespace Pelvirio.ApplicationFramework.Models.General
             StarredString = "ALL";
         }
 
-        public StarString(string andCharacter, int associationInt, bool useIntAsNumberOfItems)
+        public StarString(string associationsAndCharacter, int paxNum, bool markFirst = false)
         {
-            AndCharacter = andCharacter;
-            if (useIntAsNumberOfItems)
+            AndCharacter = associationsAndCharacter;
+            if (markFirst)
             {
                 var associationCollection = new List<int>();
-                // With useIntAsNumberOfItems, 3 becomes the items 1, 2 and 3. Zero or less gives
-                // an empty list, which Store turns into "ALL".
-                for (var i = 1; i <= associationInt; i++){associationCollection.Add(i);}
+                // With markFirst, 3 marks the first items 1, 2 and 3. Zero or less gives an empty
+                // list, which Store turns into "ALL".
+                for (var i = 1; i <= paxNum; i++){associationCollection.Add(i);}
 
                 Store(associationCollection);
             }
             else
             {
-                Store(associationInt.ToString());
+                Store(paxNum.ToString());
             }
         }
 
@@ -204,7 +204,7 @@ namespace Pelvirio.ApplicationFramework.Models.General
             
             var gdsString = new StringBuilder();
             var splitString = StarredString.Split('*');
-            if (splitString.Length > 1)
+            if (StarredString != "ALL")
             {
                 for (var i = 0; i < splitString.Length; i++)
                 {
@@ -219,7 +219,7 @@ namespace Pelvirio.ApplicationFramework.Models.General
             }
             else
             {
-                // A single number or "ALL" always gives "1.1", whichever passenger was stored.
+                // "ALL" gives "1.1".
                 gdsString.Append("1.1");
             }
             return gdsString.ToString();
@@ -293,17 +293,17 @@ namespace Pelvirio.ApplicationFramework.Models.General
         }
 
         /// <summary>
-        /// Zero never matches. specificLookup stops "ALL" from matching every number, so only
-        /// numbers that are actually listed return true.
+        /// Zero never matches. markFirst (a specific lookup) stops "ALL" from matching every
+        /// number, so only numbers that are actually listed return true.
         /// </summary>
-        public bool Contains(int number, bool specificLookup)
+        public bool Contains(int value, bool markFirst = false)
         {
-            if (number == 0)
+            if (value == 0)
             {
                return false;
             }
 
-            if (!specificLookup)
+            if (!markFirst)
             {
                 if (StarredString == "ALL")
                 {
@@ -314,7 +314,7 @@ namespace Pelvirio.ApplicationFramework.Models.General
             var numberArray = StarredString.Split('*');
             foreach (var n in numberArray)
             {
-                if (n == number.ToString())
+                if (n == value.ToString())
                 {
                     return true;
                 }
@@ -322,10 +322,18 @@ namespace Pelvirio.ApplicationFramework.Models.General
             return false;
         }
 
-        public bool Contains(string number, bool specificLookup)
+        /// <summary>
+        /// With stringInNumericWithWhitespaceRequirementsPresent the text may hold several numbers
+        /// ("1*2*3", "1 2") and any one held here matches.
+        /// </summary>
+        public bool Contains(string number, bool specificLookup = false, bool stringInNumericWithWhitespaceRequirementsPresent = false)
         {
             if (string.IsNullOrEmpty(number)) { return false; }
             if (number == "ALL") { return !specificLookup; }
+            if (stringInNumericWithWhitespaceRequirementsPresent)
+            {
+                return Regex.Split(number, @"\D+").Where(n => n.Length > 0).Any(n => Contains(n, specificLookup));
+            }
             // Throws if the text is not a whole number.
             var intNumber = Convert.ToInt32(number);
             return Contains(intNumber, specificLookup);

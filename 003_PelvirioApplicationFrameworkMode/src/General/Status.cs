@@ -14,7 +14,14 @@ namespace Pelvirio.ApplicationFramework.Models.General
             Status,
             Action,
             ETicket,
-            Fare
+            Fare,
+            TicketStatus,
+            TicketState,
+            Special,
+            Segment,
+            Code,
+            Booking,
+            AirTravel
         }
 
         private string _statusGroup;

@@ -26,7 +26,14 @@ namespace Pelvirio.ApplicationFramework.Models.General
             Hotel,
             Car,
             Rail,
-            Other
+            Other,
+            Rental,
+            Operating,
+            None,
+            Undefined,
+            Tour,
+            Supplier,
+            Airline
         }
 
         public Vendor()
@@ -41,6 +48,10 @@ namespace Pelvirio.ApplicationFramework.Models.General
             // The carrier code comes from the ticketing code, and the ticketing code is kept so
             // that Populate does not overwrite the given value unless Populate runs.
             _code = Decoders.GetFlightVendorCodeFromTicketingCode(ticketingcode);
+        }
+
+        public Vendor(string code, VendorType type) : this(code, type, false)
+        {
         }
 
         public Vendor(string code, VendorType type, bool getLongName)
@@ -77,18 +88,21 @@ namespace Pelvirio.ApplicationFramework.Models.General
                     switch (Type)
                     {
                         case VendorType.Flight:
+                        case VendorType.Airline:
                             Populate();
                             break;
                         case VendorType.Hotel:
                             _name = Decoders.GetHotelVendorName(Code, GetLongName);
                             break;
                         case VendorType.Car:
+                        case VendorType.Rental:
+                        case VendorType.Supplier:
                             _name = Decoders.GetCarVendorName(Code, GetLongName);
                             break;
                         case VendorType.Rail:
                             Populate();
                             break;
-                        // Vendors of type Other show their code as the name.
+                        // Other vendor types show their code as the name.
                         default:
                             _name = Code;
                             break;
@@ -205,14 +219,14 @@ namespace Pelvirio.ApplicationFramework.Models.General
 
         private void Populate()
         {
-            // Runs at most once, and only for flight or rail vendors that have a code. For hotel
-            // and car vendors the detail getters stay empty.
-            if (HasPopulated || string.IsNullOrEmpty(Code) || (Type != VendorType.Flight && Type != VendorType.Rail))
+            // Runs at most once, and only for flight (airline) or rail vendors that have a code. For
+            // hotel and car vendors the detail getters stay empty.
+            if (HasPopulated || string.IsNullOrEmpty(Code) || (Type != VendorType.Flight && Type != VendorType.Airline && Type != VendorType.Rail))
             {
                 return;
             }
             
-            if (Type == VendorType.Flight)
+            if (Type != VendorType.Rail)
             {
                 var response = Decoders.GetCarrierInfo(Code);
 

@@ -48,7 +48,7 @@ namespace Pelvirio.ApplicationFramework.Models.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to ^[A-Za-z0-9]{2,6}$.
+        ///   Looks up a localized string similar to (?&lt;Start&gt;\d+)\s*-\s*(?&lt;End&gt;\d+)|(?&lt;Single&gt;\d+).
         /// </summary>
         internal static string HostAssociation {
             get {

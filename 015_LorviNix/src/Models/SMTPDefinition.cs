@@ -3,7 +3,7 @@ using System.Xml.Linq;
 
 namespace LorviNix.Models
 {
-    public class SMTPDefinition
+    public class SMTPDefinition : Pelvirio.ApplicationFramework.Models.General.EmailSending.ISMTPDefinition
     {
         public Action<object> CloseAction { get; set; }
         public string FromEmailAddress { get; set; }

@@ -25,11 +25,15 @@ namespace Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Remarks
         List<ItineraryRmk> GetItineraryRemarksUnassociated();
         List<ItineraryRmk> GetItineraryRemarksAssociated();
         List<ItineraryRmk> GetItineraryRemarksAssociatedWith(Segment segment);
-        bool SendItineraryRemark(string text);
+        /// <summary>
+        /// AmadeusEntryOverride is the remark entry Amadeus uses ("RIR" by default, e.g. "RII"); other
+        /// systems ignore it.
+        /// </summary>
+        bool SendItineraryRemark(string text, string AmadeusEntryOverride = "RIR");
         /// <summary>
         /// segNum is the segment number, passed as text, that the remark is tied to.
         /// </summary>
-        bool SendAssociatedItineraryRemark(string segNum, string text);
+        bool SendAssociatedItineraryRemark(string segNum, string text, string AmadeusEntryOverride = "RIR");
 
         List<VendorRmk> GetVendorRemarks(); // This is ALL vendor remarks, both associated and unassociated
 

@@ -9,8 +9,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Rules
     public interface IRuleTransactions
     {
         /// <summary>
-        /// source and sourceReferenceNumber pick which fare the rules come from.
+        /// source and sourceReferenceNumber pick which fare the rules come from; empty means the
+        /// connector's default (every stored fare).
         /// </summary>
-        List<RuleSimple> GetRulesSimpleFromPNR(string source, string sourceReferenceNumber);
+        List<RuleSimple> GetRulesSimpleFromPNR(string source = "", string sourceReferenceNumber = "");
     }
 }

@@ -38,6 +38,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares
             }
         }
         public string FareBrandName { get; set; }                      //Airline specific fare family
+        public string BrandName { get => FareBrandName; set => FareBrandName = value; }
         public List<FareRule> FareRules { get; set; }                  //schema: RulesFareRules, AdditionalFullFareRuleText(., if ota ns2)
         public Flight Flight { get; set; }
         public string MinMax { get; set; }

@@ -7,7 +7,8 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares
     /// </summary>
     public class FareEndorsement : BookingFileItem
     {
-        public enum EndorsementInfo {SystemGenerated, AgentGenerated, Override, OverrideWithED, SystemRestriction, ReissueType, MaskEntered}
+        public enum EndorsementInfo {SystemGenerated, AgentGenerated, Override, OverrideWithED, SystemRestriction, ReissueType, MaskEntered,
+            Endorsement, InternalEndorsement, AirlineEndorsement, OnDEndorsement, ReissueFareRule, RefundableFareRule, Remark}
 
         public EndorsementInfo EndorsementType { get; set; }
     }

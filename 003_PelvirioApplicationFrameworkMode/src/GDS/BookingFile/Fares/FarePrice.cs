@@ -26,18 +26,17 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares
         public Money BasePerPersonFare { get; set; }             //selling currency e.g. AUD
         private Money _basePerPersonFareEquivalent;
         /// <summary>
-        /// An equivalent set with no currency falls back to the base fare. A null equivalent stays
-        /// null, with no fallback.
+        /// An equivalent that is not set, or set with no currency, falls back to the base fare.
         /// </summary>
-        public Money BasePerPersonFareEquivalent { get { if (_basePerPersonFareEquivalent != null && string.IsNullOrEmpty(_basePerPersonFareEquivalent.Currency)) { return this.BasePerPersonFare; } else { return _basePerPersonFareEquivalent; } } set { _basePerPersonFareEquivalent = value; } }   //nonselling
+        public Money BasePerPersonFareEquivalent { get { if (_basePerPersonFareEquivalent == null || string.IsNullOrEmpty(_basePerPersonFareEquivalent.Currency)) { return this.BasePerPersonFare; } else { return _basePerPersonFareEquivalent; } } set { _basePerPersonFareEquivalent = value; } }   //nonselling
         public Money TotalPerPersonFare { get; set; }            //base fare + taxes + fees (from TP, PQ, PHI)
 
         public Money BasePerPersonFareNet { get; set; }          //selling currency e.g. AUD
         private Money _basePerPersonFareEquivalentNet;
         /// <summary>
-        /// Same fallback for net: an equivalent with no currency returns BasePerPersonFareNet.
+        /// Same fallback for net: an equivalent not set or with no currency returns BasePerPersonFareNet.
         /// </summary>
-        public Money BasePerPersonFareEquivalentNet { get { if (_basePerPersonFareEquivalentNet != null && string.IsNullOrEmpty(_basePerPersonFareEquivalentNet.Currency)) { return this.BasePerPersonFareNet; } else { return _basePerPersonFareEquivalentNet; } } set { _basePerPersonFareEquivalentNet = value; } }   //nonselling
+        public Money BasePerPersonFareEquivalentNet { get { if (_basePerPersonFareEquivalentNet == null || string.IsNullOrEmpty(_basePerPersonFareEquivalentNet.Currency)) { return this.BasePerPersonFareNet; } else { return _basePerPersonFareEquivalentNet; } } set { _basePerPersonFareEquivalentNet = value; } }   //nonselling
         public Money TotalPerPersonFareNet { get; set; }         //base fare + taxes + fees (from TP, PQ, PHI)
 
         public Money BasePerPersonFareOriginalSelling { get; set; }  //selling currency e.g. AUD
@@ -45,7 +44,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares
         /// <summary>
         /// Same fallback for the original selling base fare.
         /// </summary>
-        public Money BasePerPersonFareEquivalentOriginalSelling { get { if (_basePerPersonFareEquivalentOriginalSelling != null && string.IsNullOrEmpty(_basePerPersonFareEquivalentOriginalSelling.Currency)) { return this.BasePerPersonFareOriginalSelling; } else { return _basePerPersonFareEquivalentOriginalSelling; } } set { _basePerPersonFareEquivalentOriginalSelling = value; } }   //nonselling
+        public Money BasePerPersonFareEquivalentOriginalSelling { get { if (_basePerPersonFareEquivalentOriginalSelling == null || string.IsNullOrEmpty(_basePerPersonFareEquivalentOriginalSelling.Currency)) { return this.BasePerPersonFareOriginalSelling; } else { return _basePerPersonFareEquivalentOriginalSelling; } } set { _basePerPersonFareEquivalentOriginalSelling = value; } }   //nonselling
         public Money TotalPerPersonFareOriginalSelling { get; set; }         //base fare + taxes + fees (from TP, PQ, PHI)
 
         public Money BasePerPersonFareNewSelling { get; set; }   //selling currency e.g. AUD
@@ -53,7 +52,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares
         /// <summary>
         /// Same fallback for the new selling base fare.
         /// </summary>
-        public Money BasePerPersonFareEquivalentNewSelling { get { if (_basePerPersonFareEquivalentNewSelling != null && string.IsNullOrEmpty(_basePerPersonFareEquivalentNewSelling.Currency)) { return this.BasePerPersonFareNewSelling; } else { return _basePerPersonFareEquivalentNewSelling; } } set { _basePerPersonFareEquivalentNewSelling = value; } }   //nonselling
+        public Money BasePerPersonFareEquivalentNewSelling { get { if (_basePerPersonFareEquivalentNewSelling == null || string.IsNullOrEmpty(_basePerPersonFareEquivalentNewSelling.Currency)) { return this.BasePerPersonFareNewSelling; } else { return _basePerPersonFareEquivalentNewSelling; } } set { _basePerPersonFareEquivalentNewSelling = value; } }   //nonselling
         public Money TotalPerPersonFareNewSelling { get; set; }  //base fare + taxes + fees (from TP, PQ, PHI)
 
         public List<Tax> Taxes { get; set; }

@@ -1,4 +1,3 @@
-using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.General;
 using Pelvirio.ApplicationFramework.Models.General;
 
 namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Offers

@@ -1,6 +1,5 @@
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Models.General;
-using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Exchange;
 
 namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Remarks
 {

@@ -194,7 +194,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 // An empty result from the decoder is requested again on the next read.
                 if (string.IsNullOrEmpty(_rateCategoryDescription))
                 {
-                    _rateCategoryDescription = Framework.Shared.WebApiServices.Decoders.GetCarRateCategoryName(RateCategoryCode);
+                    _rateCategoryDescription = ApplicationFramework.Shared.WebApiServices.Decoders.GetCarRateCategoryName(RateCategoryCode);
                 }
 
                 return _rateCategoryDescription;
@@ -220,7 +220,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 // An empty result from the decoder is requested again on the next read.
                 if (string.IsNullOrEmpty(_rateTypeDescription))
                 {
-                    _rateTypeDescription = Framework.Shared.WebApiServices.Decoders.GetCarRateTypeName(RateTypeCode);
+                    _rateTypeDescription = ApplicationFramework.Shared.WebApiServices.Decoders.GetCarRateTypeName(RateTypeCode);
                 }
 
                 return _rateTypeDescription;
@@ -233,7 +233,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
             {
                 if (string.IsNullOrEmpty(_rateTypeSingularDescription))
                 {
-                    _rateTypeSingularDescription = Framework.Shared.WebApiServices.Decoders.GetCarRateSingularName(RateTypeCode);
+                    _rateTypeSingularDescription = ApplicationFramework.Shared.WebApiServices.Decoders.GetCarRateSingularName(RateTypeCode);
                 }
 
                 return _rateTypeSingularDescription;

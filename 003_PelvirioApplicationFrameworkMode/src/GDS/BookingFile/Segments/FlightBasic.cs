@@ -124,8 +124,8 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
 
         public string FlightNumber
         {
-            // Trims spaces and leading zeros, so "0012" reads "12"; throws if never set.
-            get { return _flightNumber.Trim().TrimStart('0'); }
+            // Trims spaces and leading zeros, so "0012" reads "12"; empty if never set.
+            get { return (_flightNumber ?? string.Empty).Trim().TrimStart('0'); }
             set { _flightNumber = value; }
         }
         public bool IsLowCostFlight { get; set; }

@@ -58,7 +58,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 {
                     // With no codeshare operator, an empty operator code is sent.
                     string operatorCode = CodeShareOperator != null ? CodeShareOperator.Code : string.Empty;
-                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = Framework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
+                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
                     _bookingClassName = ret.ClassName;
                     _bookingClassNameSentenceCase = ret.ClassNameSentenceCase;
                     _bookingCabinName = ret.CabinName;
@@ -82,7 +82,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 if (string.IsNullOrEmpty(_bookingCabinNameSentenceCase) && !string.IsNullOrEmpty(BookingClass))
                 {
                     string operatorCode = CodeShareOperator != null ? CodeShareOperator.Code : string.Empty;
-                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = Framework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
+                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
                     _bookingClassName = ret.ClassName;
                     _bookingClassNameSentenceCase = ret.ClassNameSentenceCase;
                     _bookingCabinName = ret.CabinName;
@@ -108,7 +108,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 if (string.IsNullOrEmpty(_bookingClassName) && !string.IsNullOrEmpty(BookingClass))
                 {
                     string operatorCode = CodeShareOperator != null ? CodeShareOperator.Code : string.Empty;
-                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = Framework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
+                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
                     _bookingClassName = ret.ClassName;
                     _bookingClassNameSentenceCase = ret.ClassNameSentenceCase;
                     _bookingCabinName = ret.CabinName;
@@ -132,7 +132,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 if (string.IsNullOrEmpty(_bookingClassNameSentenceCase) && !string.IsNullOrEmpty(BookingClass))
                 {
                     string operatorCode = CodeShareOperator != null ? CodeShareOperator.Code : string.Empty;
-                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = Framework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
+                    DalmeVia.EncodeDecode.ClassAndCabinInfoRespDto ret = ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinNameExtended(Vendor.Code, BookingClass, FlightNumber, operatorCode, EquipmentCode, StartPointIATA.Code, StartPointIATA.CountryTwoLetterCode, StartPointIATA.Continent, EndPointIATA.Code, EndPointIATA.CountryTwoLetterCode, EndPointIATA.Continent, StartDateTime);
                     _bookingClassName = ret.ClassName;
                     _bookingClassNameSentenceCase = ret.ClassNameSentenceCase;
                     _bookingCabinName = ret.CabinName;
@@ -259,7 +259,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 // result is fetched again on the next read.
                 if (string.IsNullOrEmpty(_equipmentDecoded) && !string.IsNullOrEmpty(EquipmentCode))
                 {
-                    DalmeVia.EncodeDecode.EquipmentInfoRespDto equipInfo = Framework.Shared.WebApiServices.Decoders.GetFlightEquipmentDecode(EquipmentCode);
+                    DalmeVia.EncodeDecode.EquipmentInfoRespDto equipInfo = ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightEquipmentDecode(EquipmentCode);
                     _equipmentDecoded = equipInfo.Name;
                     _equipmentDecodedShortName = equipInfo.ShortName;
                     _equipmentDecodedShortCode = equipInfo.ShortCode;
@@ -280,7 +280,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
             {
                 if (string.IsNullOrEmpty(_equipmentDecodedShortName) && !string.IsNullOrEmpty(EquipmentCode))
                 {
-                    DalmeVia.EncodeDecode.EquipmentInfoRespDto equipInfo = Framework.Shared.WebApiServices.Decoders.GetFlightEquipmentDecode(EquipmentCode);
+                    DalmeVia.EncodeDecode.EquipmentInfoRespDto equipInfo = ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightEquipmentDecode(EquipmentCode);
                     _equipmentDecoded = equipInfo.Name;
                     _equipmentDecodedShortName = equipInfo.ShortName;
                     _equipmentDecodedShortCode = equipInfo.ShortCode;
@@ -297,7 +297,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 // This lookup refreshes only the short name and the short code.
                 if (string.IsNullOrEmpty(_equipmentDecodedShortCode) && !string.IsNullOrEmpty(EquipmentCode))
                 {
-                    DalmeVia.EncodeDecode.EquipmentInfoRespDto equipInfo = Framework.Shared.WebApiServices.Decoders.GetFlightEquipmentDecode(EquipmentCode);
+                    DalmeVia.EncodeDecode.EquipmentInfoRespDto equipInfo = ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightEquipmentDecode(EquipmentCode);
                     _equipmentDecodedShortName = equipInfo.ShortName;
                     _equipmentDecodedShortCode = equipInfo.ShortCode;
                 }

@@ -42,7 +42,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 // and cabin fields through ref.
                 if (string.IsNullOrEmpty(_bookingCabinName) && !string.IsNullOrEmpty(BookingClass))
                 {
-                    Framework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinName(Vendor.Code, BookingClass, ref _bookingClassName, ref _bookingCabinName);
+                    ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinName(Vendor.Code, BookingClass, ref _bookingClassName, ref _bookingCabinName);
                 }
 
                 return _bookingCabinName;
@@ -61,7 +61,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
             {
                 if (string.IsNullOrEmpty(_bookingClassName) && !string.IsNullOrEmpty(BookingClass))
                 {
-                    Framework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinName(Vendor.Code, BookingClass, ref _bookingClassName, ref _bookingCabinName);
+                    ApplicationFramework.Shared.WebApiServices.Decoders.GetFlightClassAndCabinName(Vendor.Code, BookingClass, ref _bookingClassName, ref _bookingCabinName);
                 }
 
                 return _bookingClassName;

@@ -1,0 +1,26 @@
+using Pelvirio.ApplicationFramework.Models.General;
+
+namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile
+{
+    /// <summary>
+    /// Base of every element read from a booking file: the text, id and number the element had when
+    /// read (Orig*) and as now held (Current*), with its passenger and segment associations.
+    /// </summary>
+    public abstract class BookingFileItem : BaseModel
+    {
+        #region Properties
+
+        public string OrigData { get; set; }
+        public string OrigID { get; set; }
+        public int OrigNumber { get; set; }
+        public StarString OrigPassengerAssociation { get; set; }
+        public StarString OrigSegmentAssociation { get; set; }
+
+        public string CurrentData { get; set; }
+        public int CurrentNumber { get; set; }
+        public StarString CurrentPassengerAssociation { get; set; }
+        public StarString CurrentSegmentAssociation { get; set; }
+
+        #endregion
+    }
+}
