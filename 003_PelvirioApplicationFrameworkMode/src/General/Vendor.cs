@@ -50,11 +50,7 @@ namespace Pelvirio.ApplicationFramework.Models.General
             _code = Decoders.GetFlightVendorCodeFromTicketingCode(ticketingcode);
         }
 
-        public Vendor(string code, VendorType type) : this(code, type, false)
-        {
-        }
-
-        public Vendor(string code, VendorType type, bool getLongName)
+        public Vendor(string code, VendorType type, bool getLongName = false)
         {
             Code = code;
             Type = type;
