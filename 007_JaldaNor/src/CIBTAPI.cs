@@ -15,7 +15,10 @@ namespace JaldaNor
     public class CIBTAPI
     {
         private static readonly ILogger _log = Pelvirio.ApplicationFramework.Shared.Helpers.SerilogHelper.ZENMETRALogger.ForContext<CIBTAPI>();
-        private static readonly string BaseURL = "https://api.rennetia.com/api/v1/";
+        /// <summary>
+        /// Base address of the RENNETIA API, to which the visa-check path is appended.
+        /// </summary>
+        public static string BaseURL { get; set; } = "https://api.rennetia.com/api/v1/";
 
         /// <summary>
         /// Created lazily without a lock; two threads may each build one, which is harmless since

@@ -8,12 +8,17 @@ using static Pelvirio.ApplicationFramework.Common.ThrustCarbon.ThrustCarbonEndpo
 namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
 {
 
-    internal class ThrustCarbonComms
+    public class ThrustCarbonComms
     {
+        /// <summary>
+        /// Base address of the Thrust Carbon API, to which the endpoint paths are appended.
+        /// </summary>
+        public static string BaseAddress { get; set; } = "https://app.thrustcarbon.com/api/2/";
+
         static readonly Dictionary<EndpointEnum, string> EndpointURIs = new Dictionary<EndpointEnum, string>{
-            {EndpointEnum.CalculateSegmentEmission, "https://app.thrustcarbon.com/api/2/emission"},
-            {EndpointEnum.CalculateBatchSegmentEmission, "https://app.thrustcarbon.com/api/2/emission/batch"},
-            {EndpointEnum.CalculateSuggestion, "https://app.thrustcarbon.com/api/2/engage/suggestions/journey"}
+            {EndpointEnum.CalculateSegmentEmission, "emission"},
+            {EndpointEnum.CalculateBatchSegmentEmission, "emission/batch"},
+            {EndpointEnum.CalculateSuggestion, "engage/suggestions/journey"}
         };
 
         internal static async Task<string> SendToThrustCarbon(string RequestToSend, EndpointEnum Endpoint, string bearerToken)
@@ -31,7 +36,7 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                 var req = new HttpRequestMessage
                 {
                     Method = HttpMethod.Post,
-                    RequestUri = new Uri(EndpointURIs[Endpoint]),
+                    RequestUri = new Uri(BaseAddress + EndpointURIs[Endpoint]),
                     Headers = {
                         { System.Net.HttpRequestHeader.Authorization.ToString(), $"Bearer {bearerToken}" },
                         { System.Net.HttpRequestHeader.ContentType.ToString(), "application/json" },
