@@ -7,6 +7,7 @@ using Ical.Net;
 using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
 using Ical.Net.Serialization;
+using Calendar = Ical.Net.Calendar;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Models.General;
 using NodaTime;
@@ -341,9 +342,7 @@ namespace Pelvirio.ApplicationFramework.Common.General
                             StringBuilder builder = new StringBuilder();
                             foreach (AdditionalInfo info in anc.AdditionalInfo)
                             {
-                                // Each entry's data is used as the format string, so a literal
-                                // brace in the data makes AppendFormat throw a FormatException.
-                                builder.AppendFormat(info.Data + System.Environment.NewLine);
+                                builder.Append(info.Data + System.Environment.NewLine);
                             }
 
                             eventToAdd.Description = builder.ToString();
@@ -379,7 +378,7 @@ namespace Pelvirio.ApplicationFramework.Common.General
                         // An unknown end gives a zero-length event at the departure time.
                         eventToAdd.End = eventToAdd.Start;
                     }
-                    else if (train.EndPointIATA != null && string.IsNullOrEmpty(train.EndPointIATA.Code))
+                    else if (train.EndPointIATA == null || string.IsNullOrEmpty(train.EndPointIATA.Code))
                     {
                         eventToAdd.End = new CalDateTime(ConvertToUTCTime(train.StartPointIATA, train.EndDateTime), true);
                     }

@@ -66,11 +66,14 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                         return await TCAPI.GetBatchEmissionResponse(segmentsToSend, this.ThrustCarbonConfiguration);
                     }).ContinueWith((resp) =>
                     {
-                        // Response entries are keyed "0", "1", ... and must line up with the order
-                        // of segmentsToSend.
-                        for (int y = 0; y < resp.Result.Segments.Count(); y++)
+                        // Response entries are keyed "0", "1", ... in the order of segmentsToSend; a
+                        // route the response omits stays without data.
+                        for (int y = 0; y < segmentsToSend.Count; y++)
                         {
-                            this.ThrustCarbonCache[segmentsToSend[y].ThrustCarbonMatchKey] = resp.Result.Segments[y.ToString()];
+                            if (resp.Result.Segments.TryGetValue(y.ToString(), out EmissionResponse emission))
+                            {
+                                this.ThrustCarbonCache[segmentsToSend[y].ThrustCarbonMatchKey] = emission;
+                            }
                         }
                     }).Wait();
                 }
@@ -87,9 +90,9 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                 if (flights.Any())
                 {
                     decimal totalAllFlights = 0;
-                    // Every flight carries the same total for all flights; a flight with null data
-                    // throws here.
-                    flights.ForEach(flt => totalAllFlights += flt.ThrustCarbonData.TonnesOfEmissions);
+                    // Every flight carries the same total for all flights; a flight without data
+                    // adds nothing.
+                    flights.ForEach(flt => totalAllFlights += flt.ThrustCarbonData?.TonnesOfEmissions ?? 0);
                     flights.ForEach(flt => flt.ThrustCarbonTonnesOfEmissionsTotalFlights = totalAllFlights);
                 }
 
@@ -98,7 +101,7 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                 if (hotels.Any())
                 {
                     decimal totalAllHotels = 0;
-                    hotels.ForEach(htl => totalAllHotels += htl.ThrustCarbonData.TonnesOfEmissions);
+                    hotels.ForEach(htl => totalAllHotels += htl.ThrustCarbonData?.TonnesOfEmissions ?? 0);
                     hotels.ForEach(htl => htl.ThrustCarbonTonnesOfEmissionsTotalHotels = totalAllHotels);
                 }
 
@@ -107,7 +110,7 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                 if (cars.Any())
                 {
                     decimal totalAllCars = 0;
-                    cars.ForEach(car => totalAllCars += car.ThrustCarbonData.TonnesOfEmissions);
+                    cars.ForEach(car => totalAllCars += car.ThrustCarbonData?.TonnesOfEmissions ?? 0);
                     cars.ForEach(car => car.ThrustCarbonTonnesOfEmissionsTotalCars = totalAllCars);
                 }
             }
@@ -148,7 +151,7 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                             {
                                 // Add throws on a duplicate key, so running this twice on the same
                                 // flights lands in the catch.
-                                fwc.CustomProperties.Add("CO2" + cabin, fwc?.ThrustCarbonData.KgsOfEmissions);
+                                fwc.CustomProperties.Add("CO2" + cabin, fwc.ThrustCarbonData?.KgsOfEmissions);
                                 fwc.ThrustCarbonDataFromAvailability.Add(cabin, fwc?.ThrustCarbonData);
                                 // Cleared so the next cabin does not reuse this cabin's data from
                                 // the segment or skip the request.
@@ -191,9 +194,7 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                 {
                     seg.ThrustCarbonData = resp.Result.EmissionSummary;
                     seg.ThrustCarbonData.Suggestions = new List<AlternativeSuggestion>();
-                    // The null-conditional still leads to an exception if the suggestions are
-                    // null, since foreach needs a collection.
-                    foreach (var sug in resp.Result?.AlternativeSuggestions)
+                    foreach (var sug in resp.Result.AlternativeSuggestions ?? new Dictionary<string, AlternativeSuggestion>())
                     {
                         seg.ThrustCarbonData.Suggestions.Add(sug.Value);
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Pelvirio.ApplicationFramework.GDS;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares;
@@ -23,21 +24,20 @@ namespace Pelvirio.ApplicationFramework.Common.GDS.BookingFile.Segments
             BookingFileTrains.ForEach(trn => retSegments.Add(trn));
             BookingFileAncillaries.ForEach(aux => retSegments.Add(aux));
             BookingFileArrivalUnknown.ForEach(arnk => retSegments.Add(arnk));
-            if (ExternalFlights != null) ExternalFlightsBasic.ForEach(extFlt => retSegments.Add(extFlt));
-            if (ExternalHotels != null) ExternalHotelsBasic.ForEach(extHtl => retSegments.Add(extHtl));
-            if (ExternalCars != null) ExternalCarsBasic.ForEach(extCar => retSegments.Add(extCar));
+            if (ExternalFlightsBasic != null) ExternalFlightsBasic.ForEach(extFlt => retSegments.Add(extFlt));
+            if (ExternalHotelsBasic != null) ExternalHotelsBasic.ForEach(extHtl => retSegments.Add(extHtl));
+            if (ExternalCarsBasic != null) ExternalCarsBasic.ForEach(extCar => retSegments.Add(extCar));
             if (ExternalTrains != null) ExternalTrains.ForEach(extTrain => retSegments.Add(extTrain));
             if (ExternalAncillary != null) ExternalAncillary.ForEach(extAux => retSegments.Add(extAux));
             if (ExternalArrivalUnknown != null) ExternalArrivalUnknown.ForEach(extArnk => retSegments.Add(extArnk));
 
             // 30/12/1899 is the OLE Automation zero date, so a segment with no real start date
-            // formats to this value. The text compare uses an explicit dd/MM/yyyy pattern with "/"
-            // literal-escaped by culture rules, so a culture whose date separator isn't "/" would
-            // never match.
+            // formats to this value. The text compare uses the invariant culture, whose date
+            // separator is "/".
             var zeroDatedSegs =
                 retSegments.Where(
                     seg =>
-                        seg.StartDateTime.Date.ToString("dd/MM/yyyy") == "30/12/1899");
+                        seg.StartDateTime.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) == "30/12/1899");
             if (zeroDatedSegs.Any())
             {
                 // A zero-dated segment takes the start of the segment whose OrigNumber is one
@@ -85,7 +85,7 @@ namespace Pelvirio.ApplicationFramework.Common.GDS.BookingFile.Segments
             var zeroDatedSegs =
                 retSegments.Where(
                     seg =>
-                        seg.StartDateTime.Date.ToString("dd/MM/yyyy") == "30/12/1899" ||
+                        seg.StartDateTime.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) == "30/12/1899" ||
                         seg.StartDateTime.Equals(DateTime.MinValue));
             if (zeroDatedSegs.Any())
             {

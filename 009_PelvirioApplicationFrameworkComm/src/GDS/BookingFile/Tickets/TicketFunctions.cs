@@ -72,14 +72,8 @@ namespace Pelvirio.ApplicationFramework.Common.GDS.BookingFile.Tickets
                         Array.ForEach(cpn.OrigSegmentAssociation.StarredString.Split('*'),
                             segment =>
                             {
-                                var existing = matrix.Where(s => cpn.OrigPassengerAssociation.Contains(s.Passenger, false) & s.Segment == segment);
-
-                                if (existing.Any())
-                                {
-                                    // Only one entry is removed per segment reference, even if the
-                                    // passenger association matches several passengers.
-                                    matrix.Remove(existing.FirstOrDefault());
-                                }
+                                // A coupon shared by several passengers covers each of them.
+                                matrix.RemoveAll(s => cpn.OrigPassengerAssociation.Contains(s.Passenger, false) & s.Segment == segment);
                             }
                         );
                     }
