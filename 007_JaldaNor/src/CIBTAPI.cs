@@ -4,6 +4,7 @@ using RestSharp;
 using Serilog;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Net;
 
 namespace JaldaNor
@@ -15,10 +16,13 @@ namespace JaldaNor
     public class CIBTAPI
     {
         private static readonly ILogger _log = Pelvirio.ApplicationFramework.Shared.Helpers.SerilogHelper.ZENMETRALogger.ForContext<CIBTAPI>();
+        public const string BaseURLSetting = "RENNETIABaseURL";
+
         /// <summary>
-        /// Base address of the RENNETIA API, to which the visa-check path is appended.
+        /// Base address of the RENNETIA API, to which the visa-check path is appended: the program's
+        /// appSettings key "RENNETIABaseURL", else the service's own address.
         /// </summary>
-        public static string BaseURL { get; set; } = "https://api.rennetia.com/api/v1/";
+        public static string BaseURL { get; set; } = ConfigurationManager.AppSettings[BaseURLSetting] ?? "https://api.rennetia.com/api/v1/";
 
         /// <summary>
         /// Created lazily without a lock; two threads may each build one, which is harmless since

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -10,10 +11,13 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
 
     public class ThrustCarbonComms
     {
+        public const string BaseAddressSetting = "ThrustCarbonBaseAddress";
+
         /// <summary>
-        /// Base address of the Thrust Carbon API, to which the endpoint paths are appended.
+        /// Base address of the Thrust Carbon API, to which the endpoint paths are appended: the
+        /// program's appSettings key "ThrustCarbonBaseAddress", else the service's own address.
         /// </summary>
-        public static string BaseAddress { get; set; } = "https://app.thrustcarbon.com/api/2/";
+        public static string BaseAddress { get; set; } = ConfigurationManager.AppSettings[BaseAddressSetting] ?? "https://app.thrustcarbon.com/api/2/";
 
         static readonly Dictionary<EndpointEnum, string> EndpointURIs = new Dictionary<EndpointEnum, string>{
             {EndpointEnum.CalculateSegmentEmission, "emission"},
