@@ -12,5 +12,17 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:40200/desktop")]
+        public string DesktopEndpoint {
+            get {
+                return ((string)(this["DesktopEndpoint"]));
+            }
+            set {
+                this["DesktopEndpoint"] = value;
+            }
+        }
     }
 }
