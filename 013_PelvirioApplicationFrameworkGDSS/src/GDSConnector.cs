@@ -70,7 +70,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre
 
         // @Method SendCrypticEntry
         // @Description Sends a cryptic entry to Sabre
-        public static void SendCrypticEntry(string cryptic, bool transmit, bool autoMoveDown)
+        public static void SendCrypticEntry(string cryptic, bool transmit = true, bool autoMoveDown = false)
         {
             if (GDSConnector.WebServicesModeOn)
                 WebServicesAPI.SendCrypticEntry(cryptic, transmit, autoMoveDown);

@@ -11,7 +11,6 @@ using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.ServiceRequests
 using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Remarks;
 using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Rules;
 using Unity;
-using Unity.Attributes;
 using Pelvirio.ApplicationFramework.Models.General;
 using Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.ContactData;
 using Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile;

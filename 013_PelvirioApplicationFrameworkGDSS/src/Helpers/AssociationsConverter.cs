@@ -2,6 +2,7 @@ using Pelvirio.ApplicationFramework.GDS.Sabre.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 

@@ -75,9 +75,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
 
         public StructuredResponse SendStructuredEntry(string query)
         {
-            // The connector's return value is not used. The result is read from GDSCache, which
-            // this code relies on the connector to update.
-            var response = GDSConnector.SendStructuredEntry(query);
+            // The result is read from GDSCache, which this code relies on the connector to update.
+            GDSConnector.SendStructuredEntry(query);
             return GDSCache.LastStructuredResponse;
         }
 
@@ -87,9 +86,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
         }
         public CrypticResponse SendCrypticEntry(string cryptic, bool transmit, bool autoMoveDown)
         {
-            // As with structured entries, the cached last response is returned instead of the
-            // connector's result.
-            var response = GDSConnector.SendCrypticEntry(cryptic, transmit, autoMoveDown);
+            // As with structured entries, the cached last response is returned.
+            GDSConnector.SendCrypticEntry(cryptic, transmit, autoMoveDown);
             return GDSCache.LastCrypticResponse;
         }
         

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelvirio.ApplicationFramework.GDS.Exceptions;
+using System.Xml.Linq;
 using Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile;
 using Pelvirio.ApplicationFramework.GDS.Transactions;
 using Pelvirio.ApplicationFramework.Models.GDS.Queues;

@@ -1,5 +1,4 @@
 using System;
-using Pelvirio.ApplicationFramework.GDS.Exceptions;
 using Pelvirio.ApplicationFramework.GDS.Transactions;
 using Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile;
 using System.Collections.Generic;
@@ -38,6 +37,11 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
         /// Lazily derived from the security token on first read, unless a value was set earlier;
         /// the result is cached for the instance.
         /// </summary>
+        /// <summary>
+        /// A Galileo setting: kept, not used here.
+        /// </summary>
+        public bool UseGalileoUTADAA { get; set; }
+
         public bool UseTestSystem
         {
             get

@@ -2,9 +2,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
 {
     using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.BookingFile;
     using System.Linq;
+    using System.Xml.Linq;
     using System;
     using Pelvirio.ApplicationFramework.Shared.Helpers;
-    using static Pelvirio.ApplicationFramework.Shared.Constants.ExceptionConstants;
 
     public class BookingFileTransactions : IBookingFileTransactions
     {

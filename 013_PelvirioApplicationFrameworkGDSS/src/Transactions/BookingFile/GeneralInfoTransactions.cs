@@ -3,6 +3,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
     using Models.GDS.BookingFile;
     using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile;
     using System.Linq;
+    using System.Xml.Linq;
     using Pelvirio.ApplicationFramework.Shared.Helpers;
 
     public class GeneralInfoTransactions : IGeneralInfoTransactions

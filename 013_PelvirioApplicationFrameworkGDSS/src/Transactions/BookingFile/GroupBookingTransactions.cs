@@ -1,5 +1,6 @@
 namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
 {
+    using System.Xml.Linq;
     using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile;
     using System.Collections.Generic;
     using Pelvirio.ApplicationFramework.Models.GDS.BookingFile;

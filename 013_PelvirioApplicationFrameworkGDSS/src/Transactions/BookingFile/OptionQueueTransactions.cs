@@ -7,5 +7,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
     /// </summary>
     public class OptionQueueTransactions : IOptionQueueTransactions
     {
+        public System.Collections.Generic.List<Models.GDS.BookingFile.OptionQueue> GetOptionQueueElements()
+        {
+            return new System.Collections.Generic.List<Models.GDS.BookingFile.OptionQueue>();
+        }
     }
 }

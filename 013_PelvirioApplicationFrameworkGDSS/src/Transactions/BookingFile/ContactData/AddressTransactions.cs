@@ -2,6 +2,7 @@ using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.ContactData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.ContactData
 {

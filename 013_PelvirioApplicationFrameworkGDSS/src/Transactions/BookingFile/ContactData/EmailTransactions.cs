@@ -1,9 +1,9 @@
+using System.Xml.Linq;
 using System;
 using System.Collections.Generic;
 using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.ContactData;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ContactData;
 using Pelvirio.ApplicationFramework.Models.General;
-using Pelvirio.ApplicationFramework.Shared.Exceptions;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 
 namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.ContactData

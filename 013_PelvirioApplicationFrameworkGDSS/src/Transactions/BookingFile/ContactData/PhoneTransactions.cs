@@ -1,3 +1,4 @@
+using System.Xml.Linq;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -6,7 +7,6 @@ using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ContactData;
 using Pelvirio.ApplicationFramework.Models.General;
 
 
-using Pelvirio.ApplicationFramework.Shared.Exceptions;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 
 namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.ContactData

@@ -67,6 +67,13 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Fares
             return GDSCache.GDSFares.Descendants(GDSCache.SNSOpenResPQTkt + "Details").Where(detail => detail.Attribute("status") == null || detail.Attribute("status").Value == "A").Any();
         }
 
+        /// <summary>
+        /// Simple fares are not read from this booking source.
+        /// </summary>
+        public List<FareSimple> GetFaresSimple() {
+            return new List<FareSimple>();
+        }
+
         public List<StoredFare> GetStoredFares() {
             // Clearing the flights makes the lazy getter reload them from the booking file, using
             // the detail level chosen next.

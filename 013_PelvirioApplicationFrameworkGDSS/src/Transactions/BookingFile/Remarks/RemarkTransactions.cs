@@ -24,7 +24,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Remar
             {
                 if (this._passengers == null)
                 {
-                    Passengers.PassengerTransactions pt = new Passengers.PassengerTransactions();
+                    PassengerTransactions pt = new PassengerTransactions();
                     _passengers = pt.GetPassengersBasic();
                     pt = null;
                 }

@@ -395,7 +395,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                 }
             }
 
-            Helpers.AvailabilityClassesHelper.DecodeAvailabilityClassesExtended(availOrTTResponse.AvailOrTTFlights);
+            GDS.Helpers.AvailabilityClassesHelper.DecodeAvailabilityClassesExtended(availOrTTResponse.AvailOrTTFlights);
             return availOrTTResponse;
         }
         /// <summary>

@@ -1,0 +1,51 @@
+using System;
+using System.Net.Sockets;
+using Pelvirio.ApplicationFramework.GDS;
+using Pelvirio.ApplicationFramework.GDS.Sabre;
+
+namespace Pelvirio.ApplicationFramework.DependancyManager
+{
+    /// <summary>
+    /// Hands every program its GDS connector: a new, registered instance for the GDS named, or for the
+    /// one whose desktop host answers on this machine. One line per GDS in each method.
+    /// </summary>
+    public static class GDSSelector
+    {
+        /// <summary>
+        /// The connector for a GDS name as the programs pass it (SABRE, GALILEO, AMADEUS)
+        /// </summary>
+        public static IGDS GetGDS(string gdsName)
+        {
+            switch (gdsName)
+            {
+                case "SABRE": return new GDSSabre().RegisterTransactions();
+                default: throw new NotSupportedException("No connector for GDS " + gdsName);
+            }
+        }
+
+        /// <summary>
+        /// The connector whose desktop host answers on this machine, reached as its comms code reaches it
+        /// </summary>
+        public static IGDS GetGDS()
+        {
+            if (Answers(GDS.Sabre.Comms.DesktopAPI.EndpointURL)) return GetGDS("SABRE");
+            throw new InvalidOperationException("No GDS desktop host answers on this machine");
+        }
+
+        private static bool Answers(string url)
+        {
+            var uri = new Uri(url);
+            using (var client = new TcpClient())
+            {
+                try
+                {
+                    return client.ConnectAsync(uri.Host, uri.Port).Wait(1000) && client.Connected;
+                }
+                catch (AggregateException)
+                {
+                    return false;
+                }
+            }
+        }
+    }
+}
