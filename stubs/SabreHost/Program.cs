@@ -2,7 +2,7 @@
 // It holds the bookings it is given as files and answers the requests that 013's templates and cryptic
 // entries send, from those bookings and from what earlier requests changed. Data folder (--data):
 //   Bookings/*.xml        GetReservationRS documents, one booking each
-//   Queues.txt            optional, one line per queue: "<queue> <locator> <locator> ..."
+//   Queues.txt            optional, one line per queue: "<queue> <locator>[/<prefatory code>] ..."
 //   Screen1.txt, ...      the agent's last screen, page by page (a page ending "¥" continues)
 //   Command.txt           the agent's last command
 //   CarLocations/<location code>.xml   a LocationDetails element
@@ -45,6 +45,7 @@ class SabreHost
     readonly bool _cert;
     readonly Dictionary<string, XElement> _bookings = new();
     readonly Dictionary<string, List<string>> _queues = new();
+    readonly Dictionary<string, string> _prefatoryCodes = new();
     readonly Dictionary<string, List<string>> _history = new();
     readonly Dictionary<string, Session> _sessions = new();
     readonly Session _desktop;
@@ -67,7 +68,8 @@ class SabreHost
         var queues = Path.Combine(_data, "Queues.txt");
         if (File.Exists(queues))
             foreach (var parts in File.ReadAllLines(queues).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(p => p.Length > 0))
-                _queues[parts[0]] = parts.Skip(1).ToList();
+                foreach (var entry in parts.Skip(1).Select(e => e.Split('/')))
+                    Enqueue(parts[0], entry[0], entry.Length > 1 ? entry[1] : null);
         for (int i = 1; File.Exists(Path.Combine(_data, $"Screen{i}.txt")); i++)
             _screen.Add(File.ReadAllText(Path.Combine(_data, $"Screen{i}.txt")));
     }
@@ -139,7 +141,7 @@ class SabreHost
             case "QueueMoveRQ":
                 return Outcome("QueueMoveRS", Move(Attr(rq, "FromQueue", "Number"), Attr(rq, "ToQueue", "Number")));
             case "QueuePlaceRQ":
-                return Outcome("QueuePlaceRS", Place(session, rq.Descendants().Where(e => e.Name.LocalName == "QueueIdentifier").Select(e => (string)e.Attribute("Number")).ToList()));
+                return Outcome("QueuePlaceRS", Place(session, rq.Descendants().Where(e => e.Name.LocalName == "QueueIdentifier").ToList()));
             case "VerifyFlightDetailsRQ":
                 return FlightDetails(Attr(rq, "MarketingAirline", "Code"), Attr(rq, "FlightSegment", "FlightNumber"), Attr(rq, "OriginLocation", "LocationCode"), Attr(rq, "DestinationLocation", "LocationCode"));
             case "VehLocDetailsRQ":
@@ -306,7 +308,7 @@ class SabreHost
         {
             if (session.BookingList == null) return "¥NO LIST";
             var queue = entry.Substring(3);
-            QueueList(queue).AddRange(session.BookingList.Where(l => !QueueList(queue).Contains(l)));
+            session.BookingList.ForEach(l => Enqueue(queue, l, null));
             return $"ON Q {queue} - {session.BookingList.Count} PNRS";
         }
         if (entry == "MD" || entry == "1*")
@@ -370,10 +372,20 @@ class SabreHost
 
     List<string> QueueList(string queue) => _queues.TryGetValue(queue, out var list) ? list : _queues[queue] = new List<string>();
 
+    void Enqueue(string queue, string locator, string prefatoryCode)
+    {
+        if (!QueueList(queue).Contains(locator))
+            QueueList(queue).Add(locator);
+        if (!string.IsNullOrEmpty(prefatoryCode))
+            _prefatoryCodes[queue + "/" + locator] = prefatoryCode;
+    }
+
     XElement QueueCount(string queue) => new XElement(S2011 + "QueueCountRS",
         new XElement(Stl + "ApplicationResults", new XAttribute("status", "Complete"), new XElement(Stl + "Success")),
         new XElement(S2011 + "QueueInfo", _queues.Where(q => string.IsNullOrEmpty(queue) || q.Key == queue)
-            .Select(q => new XElement(S2011 + "QueueIdentifier", new XAttribute("Number", q.Key), new XAttribute("Count", q.Value.Count)))));
+            .Select(q => new XElement(S2011 + "QueueIdentifier", new XAttribute("Number", q.Key), new XAttribute("Count", q.Value.Count),
+                q.Value.Where(l => _prefatoryCodes.ContainsKey(q.Key + "/" + l)).GroupBy(l => _prefatoryCodes[q.Key + "/" + l])
+                    .Select(g => new XElement(S2011 + "PrefatoryInstructionCode", new XAttribute("Code", g.Key), new XAttribute("Count", g.Count())))))));
 
     string SignIn(Session session, string queue)
     {
@@ -416,12 +428,12 @@ class SabreHost
         return null;
     }
 
-    string Place(Session session, List<string> queues)
+    string Place(Session session, List<XElement> queues)
     {
         if (session.Locator == null)
             return "NO PNR IN AAA";
-        foreach (var q in queues.Where(q => !QueueList(q).Contains(session.Locator)))
-            QueueList(q).Add(session.Locator);
+        foreach (var q in queues)
+            Enqueue((string)q.Attribute("Number"), session.Locator, (string)q.Attribute("PrefatoryInstructionCode"));
         return null;
     }
 

@@ -16,6 +16,8 @@ namespace Pelvirio.ApplicationFramework.Models.General
 
         public string WebServicesURLOverride { get; set; }
 
+        public string RestServicesURLOverride { get; set; }
+
         public string AmadeusWSAP { get; set; }
 
         public bool Sessioned { get; set; } = true;

@@ -76,9 +76,10 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Comms
                 GDSCache.LastStructuredResponse.Clear();
                 GDSCache.LastStructuredResponse.LastEntrySent = serviceQueryString;
                 
-                // A token containing "/CRT." selects the certification host. Reading SecurityToken
-                // may itself open a session first.
-                string url = (SecurityToken.Contains("/CRT.")) ? "https://api.cert.platform.sabre.com" : "https://api.platform.sabre.com";
+                // The override wins; otherwise a token containing "/CRT." selects the certification
+                // host. Reading SecurityToken may itself open a session first.
+                string url = !string.IsNullOrEmpty(Credentials.RestServicesURLOverride) ? Credentials.RestServicesURLOverride
+                    : (SecurityToken.Contains("/CRT.")) ? "https://api.cert.platform.sabre.com" : "https://api.platform.sabre.com";
 
                 string json = CommonAPI.CommonPostRestQuery(method, serviceQueryString, bodyAsJson, url, SecurityToken);
 
@@ -90,7 +91,6 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Comms
 
                 GDSCache.LastStructuredResponse.JSONResponse = json;
                 GDSCache.LastStructuredResponse.RawResponse = response;
-                GDSCache.LastStructuredResponse.ErrorReturned = false;
 
             }catch(Exception e) {
                 GDSCache.LastStructuredResponse.ErrorReturned = true;

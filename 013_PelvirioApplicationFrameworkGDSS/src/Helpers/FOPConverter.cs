@@ -20,7 +20,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Helpers
             // A missing type attribute throws NullReferenceException. An unknown value falls to
             // FOPNone.
             string type = paymentElement.Attribute("type").Value;
-            int LineNumber = string.IsNullOrEmpty(paymentElement.Attribute("RPH")?.Value) ? 1 : Convert.ToInt32(paymentElement.Attribute("sequence").Value);
+            int LineNumber = string.IsNullOrEmpty(paymentElement.Attribute("sequence")?.Value) ? 1 : Convert.ToInt32(paymentElement.Attribute("sequence").Value);
             // Descendants matches Details at any depth under Other. XElement.Value is never null,
             // so in practice only the placeholder text is filtered out.
             var additionalInfoData = paymentElement.Descendants(GDSCache.SNSEDoc + "Other").Descendants(GDSCache.SNSEDoc + "Details").Where(od => od.Value != null && !od.Value.Contains("Intentionally left empty"));

@@ -81,9 +81,13 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
                 NickName = System.String.Empty
             };
 
-            // The reply gives no category breakdown, so the whole count is filed under one
-            // synthetic category "0".
+            // The whole count is filed under the synthetic category "0"; the bookings placed with a
+            // prefatory instruction code are also counted under that code as their category.
             returnValue.Categories.Add(new QueueCategory() { CategoryId = "0", CategoryName = "NonCat", NumInCategory = returnValue.TotalNumberOnQueue });
+            foreach (var code in queueInfo.Elements(GDSCache.SNS2011 + "PrefatoryInstructionCode"))
+            {
+                returnValue.Categories.Add(new QueueCategory() { CategoryId = code.Attribute("Code").Value, CategoryName = code.Attribute("Code").Value, NumInCategory = Convert.ToInt32(code.Attribute("Count").Value) });
+            }
             return returnValue;
         }
         /// <summary>

@@ -151,11 +151,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
             string activeArea = string.Empty;
             foreach (Match matchItem in matches)
             {
-                // Group name "UserID" differs in case from "UserId" read in GetSessionInfo; group
-                // lookup is case-sensitive, so the pattern decides which one matches.
-                if (matchItem.Groups["UserID"].Success)
+                if (matchItem.Groups["UserId"].Success)
                 {
-                    currentUser = matchItem.Groups["UserID"].Value;
+                    currentUser = matchItem.Groups["UserId"].Value;
                 }
                 if (matchItem.Groups["ActiveArea"].Success)
                 {

@@ -108,7 +108,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
             
             // The cache is reset after ignoring so later reads do not see the discarded booking.
             InitialiseGDSPNR();
-            return !GDSCache.LastStructuredResponse.ErrorReturned;
+            return retrieve || !GDSCache.LastStructuredResponse.ErrorReturned;
         }
 
         public bool DoesBookingFileExist()

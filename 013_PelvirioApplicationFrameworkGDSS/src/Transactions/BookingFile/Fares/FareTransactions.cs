@@ -115,7 +115,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Fares
                     FareEntry = transInfoNode?.Element(GDSCache.SNSOpenResPQTkt + "InputEntry")?.Value,
                     Status = new Status {
                         Type = Status.StatusType.Booking,
-                        Code = fareDetails.Attribute("status").Value
+                        Code = fareDetails.Attribute("status")?.Value
                     },
                     TourCode = miscInfoNode?.Element(GDSCache.SNSOpenResPQTkt + "TourNumber")?.Value ?? string.Empty,
                     CorpAcctID = miscInfoNode?.Element(GDSCache.SNSOpenResPQTkt + "CorpIdOrAcctCd")?.Value ?? string.Empty,

@@ -151,7 +151,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                     {
                         newCar.DropOffLocationDetails = this.GetAdditionalVehicleLocationInformation(newCar, returnLocation, newCar.EndPoint);
                     }
-                    else if (newCar.StartPoint != newCar.EndPoint)
+                    else if (newCar.EndPoint != null && newCar.StartPoint != newCar.EndPoint)
                     {
                         // An empty name makes the lookup use EndPoint as the code directly.
                         newCar.DropOffLocationDetails = this.GetAdditionalVehicleLocationInformation(newCar, string.Empty, newCar.EndPoint);

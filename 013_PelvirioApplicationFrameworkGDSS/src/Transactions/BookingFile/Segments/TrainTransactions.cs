@@ -37,7 +37,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                 // come from prefixed Text lines; otherwise the structured elements are read.
                 if (textNodes.Any()) //Text based train from format PNR
                 {
-                    var train = DecipherTrainText(item, textNodes);
+                    var train = DecipherTrainText(item, item.Elements(GDSCache.SNSGetRes + "Text"));
 
                     // A null result means the entry could not be parsed, so it is skipped rather
                     // than failing the whole list.
@@ -88,7 +88,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                     OrigNumber = Convert.ToInt32(lineNum),
                     OrigSegmentAssociation = new StarString(GDSCache.AssociationsAndCharacter, lineNum),
                     IsPassive = true,
-                    Source = textNodes.First().Value.Replace("TRAIN*",""),
+                    Source = textNodes.First(tn => tn.Value.StartsWith("TRAIN*")).Value.Replace("TRAIN*",""),
                     StartDateTime = DateTimeConverter.ConvertHostFormat(string.Format("{0}T{1}", startDate, departTime.ToString("HH:mm:ss")), true),
                     StartPoint = departure[0],
                     StartPointDecoded = origin.Element(GDSCache.SNSGetRes + "LocationCode").Value,
