@@ -7,9 +7,9 @@ namespace mshtml
     /// <summary>
     /// A partial MSHTML node interface, equated by GUID through TypeIdentifier. removeChild must be
     /// called on the node's parent, which parentNode reaches. attributes comes back as a late-bound
-    /// IDispatch object. The GUID, DispIds and order must match COM.
+    /// IDispatch object. Calls go through IDispatch, so the GUID and DispIds must match COM.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("3050F5DA-98B5-11CF-BB82-00AA00BDCE0B")]
+    [ComImport, TypeIdentifier, Guid("3050F5DA-98B5-11CF-BB82-00AA00BDCE0B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLDOMNode
     {
         //
@@ -28,7 +28,7 @@ namespace mshtml
         // Returns:
         //     Retrieves collection of all attributes and their values for the object.
         [DispId(-2147417062)]
-        object attributes { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(-2147417062)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+        dynamic attributes { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(-2147417062)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
 
         //
         // Summary:

@@ -6,10 +6,10 @@ namespace mshtml
 {
     /// <summary>
     /// A partial declaration of the MSHTML document interface. TypeIdentifier makes it equivalent
-    /// to other definitions sharing this GUID. The GUID, DispIds and member order must stay as the
+    /// to other definitions sharing this GUID. The interface is called through IDispatch, so the GUID and DispIds must stay as the
     /// COM interface defines them.
     /// </summary>
-    [ComImport, Guid("332C4425-26CB-11D0-B483-00C04FD90119"), TypeIdentifier]
+    [ComImport, Guid("332C4425-26CB-11D0-B483-00C04FD90119"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLDocument2 : IHTMLDocument
     {
         //

@@ -6,9 +6,9 @@ namespace mshtml
 {
     /// <summary>
     /// A partial MSHTML element interface, equated by GUID through TypeIdentifier. The GUID,
-    /// DispIds and member order must match the COM interface.
+    /// DispIds must match the COM interface, which is called through IDispatch.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("3050F1FF-98B5-11CF-BB82-00AA00BDCE0B")]
+    [ComImport, TypeIdentifier, Guid("3050F1FF-98B5-11CF-BB82-00AA00BDCE0B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLElement
     {
         //

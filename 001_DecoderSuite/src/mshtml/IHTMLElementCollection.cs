@@ -7,9 +7,9 @@ using System.Runtime.InteropServices;
 namespace mshtml
 {
     /// <summary>
-    /// The GUID, DispIds and member order must match the COM interface.
+    /// Called through IDispatch: the GUID and DispIds must match the COM interface.
     /// </summary>
-    [ComImport, DefaultMember("item"), Guid("3050F21F-98B5-11CF-BB82-00AA00BDCE0B"), TypeIdentifier]
+    [ComImport, DefaultMember("item"), Guid("3050F21F-98B5-11CF-BB82-00AA00BDCE0B"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IHTMLElementCollection : IEnumerable
     {
         [DispId(1500)]
