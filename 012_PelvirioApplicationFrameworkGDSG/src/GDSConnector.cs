@@ -6,6 +6,7 @@ using System.Collections;
 using System.Linq;
 using System.Diagnostics;
 using System.IO;
+using System.Xml.Linq;
 
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 using Pelvirio.ApplicationFramework.Models.General;
@@ -152,7 +153,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo {
         /// <param name="cryptic">The string representation of the cryptic command</param>
         /// <param name="transmit">Determines whether the command is transmitted for processing on the GDS</param>
         /// <param name="autoMoveDown">Determines the next sent command will moved down the Galileo screen</param>
-        public static void SendCrypticEntry(String cryptic, Boolean transmit, Boolean autoMoveDown) {
+        public static void SendCrypticEntry(String cryptic, Boolean transmit, Boolean autoMoveDown = false) {
             if (WebServicesModeOn) {
                 WebServicesAPI.SendCrypticEntry(cryptic, transmit, autoMoveDown);
             } else {

@@ -1,6 +1,5 @@
 using Pelvirio.ApplicationFramework.Models.General;
 using Unity;
-using Unity.Attributes;
 using Pelvirio.ApplicationFramework.GDS.Galileo.Comms;
 using Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.ContactData;
 using Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Fares;

@@ -36,12 +36,12 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
         {
             string connectionName = string.Empty;
             // A file in the user's Personal folder takes precedence over the name the COM
-            // partition manager reports. Its whole text, including any newline, is returned.
+            // partition manager reports. Its text is returned without surrounding blanks or newline.
             string connectionNameFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + @"\PelvirioCurrentConnectionName.txt";
 
             if (File.Exists(connectionNameFile))
             {
-                connectionName = File.ReadAllText(connectionNameFile);
+                connectionName = File.ReadAllText(connectionNameFile).Trim();
             }
             else
             {

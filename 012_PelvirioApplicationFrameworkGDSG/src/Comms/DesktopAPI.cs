@@ -64,9 +64,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
 			catch (Exception ex)
 			{
 				GDSCache.LastStructuredResponse.ErrorReturned = true;
-				// Message and stack trace are inserted without escaping, so a message containing
-				// markup characters makes this Parse throw out of the catch block.
-				GDSCache.LastStructuredResponse.RawResponse = XDocument.Parse($"<Error><Message>{ex.Message}</Message><StackTrace>{ex.StackTrace}</StackTrace></Error>");
+				GDSCache.LastStructuredResponse.RawResponse = new XDocument(new XElement("Error", new XElement("Message", ex.Message), new XElement("StackTrace", ex.StackTrace)));
 			}
 			finally
 			{

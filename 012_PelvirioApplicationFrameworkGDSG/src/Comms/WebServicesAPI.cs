@@ -99,7 +99,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
 			catch (Exception ex)
 			{
                 GDSCache.LastStructuredResponse.ErrorReturned = true;
-                GDSCache.LastStructuredResponse.RawResponse = XDocument.Parse($"<Error><Message>{ex.Message}</Message><StackTrace>{ex.StackTrace}</StackTrace></Error>");
+                GDSCache.LastStructuredResponse.RawResponse = new XDocument(new XElement("Error", new XElement("Message", ex.Message), new XElement("StackTrace", ex.StackTrace)));
 			}
             finally
             {
@@ -123,15 +123,26 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
 				// save request
                 GDSCache.LastCrypticResponse.LastEntrySent = cryptic;
 
-				// Terminal entries always use the session token, even when Credentials.Sessioned
-				// is false; without transmit nothing is sent.
+				// Terminal entries need a session: the sessioned mode's own, otherwise one opened for
+				// this entry and ended after it. Without transmit nothing is sent.
 				if (transmit)
 				{
-					string result = GalWS.SubmitTerminalTransaction(SecurityToken, cryptic, string.Empty);
-					
-					GDSCache.LastCrypticResponse.RawResponse = result;
-					GDSCache.LastCrypticResponse.ResponseLines = ConstructDictionary(result);
-					GDSCache.LastCrypticResponse.ErrorReturned = false;
+					string token = Credentials.Sessioned ? SecurityToken : GalWS.BeginSession(Credentials.APIMainID);
+					try
+					{
+						string result = GalWS.SubmitTerminalTransaction(token, cryptic, string.Empty);
+
+						GDSCache.LastCrypticResponse.RawResponse = result;
+						GDSCache.LastCrypticResponse.ResponseLines = ConstructDictionary(result);
+						GDSCache.LastCrypticResponse.ErrorReturned = false;
+					}
+					finally
+					{
+						if (!Credentials.Sessioned)
+						{
+							GalWS.EndSession(token);
+						}
+					}
 				}
 			}
             catch (Exception ex)
@@ -193,7 +204,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
             }
 			catch (Exception ex)
             {
-                GDSCache.LastStructuredResponse.RawResponse = XDocument.Parse($"<Error><Message>{ex.Message}</Message><StackTrace>{ex.StackTrace}</StackTrace></Error>");
+                GDSCache.LastStructuredResponse.RawResponse = new XDocument(new XElement("Error", new XElement("Message", ex.Message), new XElement("StackTrace", ex.StackTrace)));
                 GDSCache.LastStructuredResponse.ErrorReturned = true;
             }
 			finally

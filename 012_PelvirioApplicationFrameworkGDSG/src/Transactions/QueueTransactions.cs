@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using Pelvirio.ApplicationFramework.GDS.Galileo.Resources;
 
 namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
@@ -136,6 +137,15 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
             return false;
         }
 
+        /// <summary>
+        /// Ends the current booking file (without redisplay) and leaves the queue.
+        /// </summary>
+        public bool EndBookingFileAndExitQueue(string recievedFrom)
+        {
+            var bft = new Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.BookingFileTransactions();
+            return bft.EndCurrentBookingFile(false, recievedFrom, false) && this.IgnoreBookingFileAndExitQueue();
+        }
+
         public bool IgnoreOntoQueue()
         {
             var bft = new Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.BookingFileTransactions();
@@ -154,10 +164,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
             }
             if (!result)
             {
-                // The QUEUE EMPTY check result is never used, and any failure is reported as
-                // success.
+                // Ending the last booking of a queue reports QUEUE EMPTY, which is still a success.
                 var emptymsg = GDSCache.LastStructuredResponse.ErrorMessages.All(em => em.Contains("QUEUE EMPTY"));
-                result = true;
+                result = emptymsg;
             }
             return result;
         }
@@ -177,9 +186,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
             {
                 GDSConnector.SendCrypticEntry($"QB{origQueueNumber}/{newQueueNumber}-950", true);
             }
-            // Only the last cryptic response is checked, and the value returned is its error flag,
-            // so true here means the final move reported an error.
-            return GDSCache.LastCrypticResponse.ErrorReturned;
+            // Only the last cryptic response is checked: true when the final move reported no error.
+            return !GDSCache.LastCrypticResponse.ErrorReturned;
         }
 
         public bool BounceToQueue(List<QueueBounceData> bounceData)

@@ -1,6 +1,4 @@
 using Pelvirio.ApplicationFramework.GDS.Galileo.Resources;
-using Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.Queue;
-using Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.Session;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -87,7 +85,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile
             GDSConnector.SendStructuredEntry(GDSConnector.UseLatestDFL.Value ? string.Format(XMLQueriesStandard.EndCurrentPNR, retOrEnd, emailInput, receivedFromName) : string.Format(XMLQueriesStandard.EndCurrentPNR_OldDFL, retOrEnd, emailInput, receivedFromName));
 
             // ValidatePNREnd can call EndCurrentBookingFile again, so one end request may resend
-            // the entry when custom checks or only warnings come back.
+            // the entry once when custom checks or only warnings come back.
             var badErrors = ValidatePNREnd(retrieve, receivedFromName, sendEmail);
             if (badErrors.Any())
             {
@@ -160,6 +158,28 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile
         }
 
         /// <summary>
+        /// True while an end is being repeated, so that it goes out twice at most.
+        /// </summary>
+        private bool _resending;
+
+        /// <summary>
+        /// Sends the end again (the host takes a repeated end as accepting its warnings and custom
+        /// checks) and returns that end's errors.
+        /// </summary>
+        private List<string> ResendEnd(bool retrieve, string receivedFromName, bool sendEmail)
+        {
+            _resending = true;
+            try
+            {
+                return EndCurrentBookingFile(retrieve, receivedFromName, sendEmail) ? new List<string>() : GDSCache.LastStructuredResponse.ErrorMessages;
+            }
+            finally
+            {
+                _resending = false;
+            }
+        }
+
+        /// <summary>
         /// Checks the response to an end transaction for custom check rule messages and end transaction messages
         /// </summary>
         /// <returns>The error messages that stop the booking file from being ended</returns>
@@ -183,22 +203,20 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile
                     return errors;
                 }
 
-                // Other custom check messages lead to one more end entry, and its errors replace
-                // the list built so far.
-                if (!EndCurrentBookingFile(retrieve, receivedFromName, sendEmail))
-                    errors = GDSCache.LastStructuredResponse.ErrorMessages;
+                // Other custom check messages lead to one more end entry, whose errors are the
+                // result.
+                if (!_resending)
+                    return ResendEnd(retrieve, receivedFromName, sendEmail);
             }
 
-            // The end messages are read from the response captured before any resend above.
             var endMessages = response.Descendants("EndTransaction").Descendants("EndTransactMessage");
             if (endMessages.Any())
             {
-                // When every message is a warning ("W") the end is sent again; any other type
-                // returns all message texts as errors.
-                if (endMessages.All(msg => msg.Element("TypeInd").Value == "W"))
+                // When every message is a warning ("W") the end is sent once more; warnings on the
+                // repeated end, or any other type, return all message texts as errors.
+                if (endMessages.All(msg => msg.Element("TypeInd").Value == "W") && !_resending)
                 {
-                    if (!EndCurrentBookingFile(retrieve, receivedFromName, sendEmail))
-                        errors = GDSCache.LastStructuredResponse.ErrorMessages;
+                    return ResendEnd(retrieve, receivedFromName, sendEmail);
                 }
                 else
                 {

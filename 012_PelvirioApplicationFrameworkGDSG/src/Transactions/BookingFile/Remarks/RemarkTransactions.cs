@@ -134,12 +134,11 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Rem
         }
 
         /// <summary>
-        /// Always wraps the entry in CDATA, whatever the web services mode, unlike the general
-        /// remark send.
+        /// Sends a free-text invoice remark (FT keyword).
         /// </summary>
         public bool SendInvoiceRemarkFreeText(string text)
         {
-            var crypticEntry = new StringBuilder("<![CDATA[");
+            var crypticEntry = new StringBuilder();
 
             if (GDSConnector.CurrentHostIsApollo)
             {
@@ -150,9 +149,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Rem
                 crypticEntry.Append("DI.FT-");
             }
 
-            crypticEntry.AppendFormat("{0}]]>", text);
+            crypticEntry.Append(text);
 
-            GDSConnector.SendCrypticEntry(crypticEntry.ToString(), true, false);
+            GDSConnector.SendCrypticEntry(DesktopEntry(crypticEntry.ToString()), true, false);
             return !GDSCache.LastCrypticResponse.ErrorReturned;
         }
         #endregion Invoice Remarks
@@ -239,11 +238,11 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Rem
 
                 GDSConnector.SendCrypticEntry(GDSConnector.CurrentHostIsApollo
                     ? string.IsNullOrEmpty(segNum)
-                        ? $"<![CDATA[RMU:{text.Substring(0, toNextDelimiter)}]]>"                     // Unassociated
-                        : $"<![CDATA[RMA{segNum}:{text.Substring(0, toNextDelimiter)}]]>"             // Associated
+                        ? DesktopEntry($"RMU:{text.Substring(0, toNextDelimiter)}")                     // Unassociated
+                        : DesktopEntry($"RMA{segNum}:{text.Substring(0, toNextDelimiter)}")             // Associated
                     : string.IsNullOrEmpty(segNum)
-                        ? $"<![CDATA[RI.{text.Substring(0, toNextDelimiter)}]]>"                      // Unassociated
-                        : $"<![CDATA[RI.S{segNum}*{text.Substring(0, toNextDelimiter)}]]>",           // Associated
+                        ? DesktopEntry($"RI.{text.Substring(0, toNextDelimiter)}")                      // Unassociated
+                        : DesktopEntry($"RI.S{segNum}*{text.Substring(0, toNextDelimiter)}"),           // Associated
                     true,
                     false);
 
@@ -256,17 +255,26 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Rem
             // The remainder, at most 70 characters, is always sent, even when it is empty.
             GDSConnector.SendCrypticEntry(GDSConnector.CurrentHostIsApollo
                 ? string.IsNullOrEmpty(segNum)
-                    ? $"<![CDATA[RMU:{text}]]>"                     // Unassociated
-                    : $"<![CDATA[RMA{segNum}:{text}]]>"             // Associated
+                    ? DesktopEntry($"RMU:{text}")                     // Unassociated
+                    : DesktopEntry($"RMA{segNum}:{text}")             // Associated
                 : string.IsNullOrEmpty(segNum)
-                    ? $"<![CDATA[RI.{text}]]>"                      // Unassociated
-                    : $"<![CDATA[RI.S{segNum}*{text}]]>",           // Associated
+                    ? DesktopEntry($"RI.{text}")                      // Unassociated
+                    : DesktopEntry($"RI.S{segNum}*{text}"),           // Associated
                 true,
                 false);
 
             if (GDSCache.LastCrypticResponse.ErrorReturned) { success = false; }
 
             return success;
+        }
+
+        /// <summary>
+        /// The desktop terminal takes an entry as character data; web services mode sends it as it
+        /// is.
+        /// </summary>
+        private static string DesktopEntry(string entry)
+        {
+            return GDSConnector.WebServicesModeOn ? entry : $"<![CDATA[{entry}]]>";
         }
 
         #endregion Itinerary Remarks

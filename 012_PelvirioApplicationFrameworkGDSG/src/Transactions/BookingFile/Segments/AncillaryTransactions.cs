@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Models.General;
 using Pelvirio.ApplicationFramework.Models.GDS;
+using GeneralEnums = Pelvirio.ApplicationFramework.Models.GDS.GeneralEnums;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 using System.Text.RegularExpressions;

@@ -534,7 +534,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
 			T baseCar = new T
 			{
 				OrigNumber = Convert.ToInt32(item.Element("SegNum").Value),
-				OrigSegmentAssociation = new StarString(item.Element("SegNum").Value),
+				OrigSegmentAssociation = new StarString(GDSCache.AssociationsAndCharacter, item.Element("SegNum").Value),
 				StartDateTime = DateTimeConverter.ConvertLongHostFormat(item.Element("StartDt").Value, item.Element("StartTm").Value),
 				StartPoint = item.Element("Airp").Value,
 				Status = new Status { Code = item.Element("Status").Value },

@@ -362,7 +362,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                         string availFollowClassChange = $"A*C0{flight.CurrentNumber}";
                         GDSConnector.SendCrypticEntry(availFollowClassChange, true, false);
                         // Re-process the set
-                        int origMatchFlight = flightsInPage.Count;
+                        int origMatchFlight = i;
                         foreach (Match match in Regex.Matches(GDSCache.LastCrypticResponse.ToString(),
                                      ZENMETRAConfigHelper.RegExFromSOA("Travelport_AvailabilityApollo")))
                         {
@@ -374,10 +374,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                             else if (match.Groups["AddClasses"].Success)
                             {
                                 List<string> addClasses = GetFlightsCommon.HandleAvailabilityAdditionalClasses(match);
-                                // origMatchFlight starts at flightsInPage.Count, one past the last
-                                // index, and is only reset by a main flight line. The reply must
-                                // therefore list the flight line before any additional-class line,
-                                // or this index throws ArgumentOutOfRangeException.
+                                // origMatchFlight starts at the flight the entry was made for and
+                                // is moved by a main flight line.
                                 flightsInPage[origMatchFlight].AvailabilityAdditionalClassesEntryHasBeenMade = true;
                                 ((List<string>)flightsInPage[origMatchFlight].CustomProperties["AvailClasses"]).AddRange(addClasses);
                             }

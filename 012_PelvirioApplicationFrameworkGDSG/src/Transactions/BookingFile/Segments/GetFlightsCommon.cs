@@ -1,9 +1,7 @@
 using Pelvirio.ApplicationFramework.GDS.Galileo.Resources;
 using Pelvirio.ApplicationFramework.Models.Comparers;
-using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.BookingManager;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Models.General;
-using Pelvirio.ApplicationFramework.Shared.Extensions;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 using System;
 using System.Collections.Generic;

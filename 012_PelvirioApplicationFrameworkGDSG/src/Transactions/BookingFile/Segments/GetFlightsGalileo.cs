@@ -356,7 +356,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                             if ((availabilitySegment.CustomProperties.Count > 0) && availabilitySegment.CustomProperties.All(cp => cp.Value.ToString() != "Economy"))
                             {
                                 GDSConnector.SendCrypticEntry("A@#" + availabilitySegment.CurrentNumber.ToString(), true, false);
-                                int indexOfAvailSegment = availabilitySegments.Count;
+                                int indexOfAvailSegment = i;
 
                                 foreach (Match match in Regex.Matches(GDSCache.LastCrypticResponse.ToString(), ZENMETRAConfigHelper.RegExFromSOA("Travelport_Availability")))
                                 {

@@ -19,8 +19,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Tic
 {
     /// <summary>
     /// Reads electronic tickets from the booking record and links each one to the booked passengers
-    /// and flights. The flight and passenger lists are static, so every instance shares them, and
-    /// they persist between calls.
+    /// and flights. The flight and passenger lists are static, so every instance shares them; each
+    /// read sets or reloads them, so no booking's lists are used for another.
     /// </summary>
     public class TicketTransactions : ITicketTransactions
     {
@@ -94,6 +94,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Tic
         public List<TicketSimple> GetTicketsSimple()
         {
             List<TicketSimple> retList = new List<TicketSimple>();
+            _passengers = null;
+            _flights = null;
             GetTicketNumbers().ForEach(item =>
             {
                 //Status comes from the first coupon that is neither open nor used, otherwise from the first coupon
@@ -141,6 +143,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Tic
             // The first three characters are the airline ticket code and the rest is the ten-digit
             // number. For example, "1234567890123" splits into "123" and "4567890123". Input
             // shorter than three characters throws.
+            _passengers = null;
+            _flights = null;
             return GetTicketSpecificNumber(new TicketNumber() { AirlineTicketCode = fullTicketNumber.Substring(0, 3), TicketTenDigitNumber = fullTicketNumber.Substring(3) });
         }
         private static Ticket GetTicketSpecificNumber(TicketNumber tktNumber)
