@@ -67,6 +67,13 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Fares
             return GDSCache.GDSFares.Descendants(GDSCache.SNSOpenResPQTkt + "Details").Where(detail => detail.Attribute("status") == null || detail.Attribute("status").Value == "A").Any();
         }
 
+        /// <summary>
+        /// Simple fares are not read from this booking source.
+        /// </summary>
+        public List<FareSimple> GetFaresSimple() {
+            return new List<FareSimple>();
+        }
+
         public List<StoredFare> GetStoredFares() {
             // Clearing the flights makes the lazy getter reload them from the booking file, using
             // the detail level chosen next.
@@ -108,7 +115,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Fares
                     FareEntry = transInfoNode?.Element(GDSCache.SNSOpenResPQTkt + "InputEntry")?.Value,
                     Status = new Status {
                         Type = Status.StatusType.Booking,
-                        Code = fareDetails.Attribute("status").Value
+                        Code = fareDetails.Attribute("status")?.Value
                     },
                     TourCode = miscInfoNode?.Element(GDSCache.SNSOpenResPQTkt + "TourNumber")?.Value ?? string.Empty,
                     CorpAcctID = miscInfoNode?.Element(GDSCache.SNSOpenResPQTkt + "CorpIdOrAcctCd")?.Value ?? string.Empty,
