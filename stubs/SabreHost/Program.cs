@@ -7,7 +7,7 @@
 //   Command.txt           the agent's last command
 //   CarLocations/<location code>.xml   a LocationDetails element
 //   Hotels/<hotel code>.xml            a HotelDetailsInfo element
-//   Tickets/<13-digit number>.xml      an electronic document (DocumentDetailsDisplay element)
+//   Tickets/<13-digit number>.xml      an electronic document (its DocumentDetailsDisplay and Agent elements)
 // Options: --pcc, --user, --sign, --lniata (the desktop agent), --cert (tokens of the test system).
 using System.Globalization;
 using System.Text;
@@ -178,7 +178,7 @@ class SabreHost
             : new XElement(EDocStl + "Error", new XElement(EDocStl + "Message", "TICKET NUMBER NOT FOUND"));
         return new XElement(EDoc + "GetElectronicDocumentRS",
             new XElement(EDocStl + "STL_Header.RS", new XElement(EDocStl + "Results", result)),
-            File.Exists(file) ? Into(EDoc, XElement.Load(file)) : null);
+            File.Exists(file) ? Into(EDoc, XElement.Load(file)).Elements() : null);
     }
 
     static XElement Outcome(string rs, string error) => error == null

@@ -16,7 +16,11 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile
         public StarString OrigPassengerAssociation { get; set; }
         public StarString OrigSegmentAssociation { get; set; }
 
-        public string CurrentData { get; set; }
+        private string _currentData;
+        /// <summary>
+        /// The data as it stands now: the original data until something changes it.
+        /// </summary>
+        public string CurrentData { get => _currentData ?? OrigData; set => _currentData = value; }
         public int CurrentNumber { get; set; }
         public StarString CurrentPassengerAssociation { get; set; }
         public StarString CurrentSegmentAssociation { get; set; }
