@@ -233,9 +233,10 @@ public static class Structured
 
     private static IEnumerable<XElement> TicketNumbers(Context context)
     {
-        var numbers = context.Working?.Descendants("AdditionalPsgrFareInfo").Select(a => Value(a, "TkNum")).Where(n => n.Length == 13).Distinct() ?? Enumerable.Empty<string>();
+        var numbers = context.Working?.Descendants("AdditionalPsgrFareInfo").Select(a => Value(a, "TkNum").Split('-')).Where(n => n[0].Length == 13).GroupBy(n => n[0]).Select(g => g.First())
+            ?? Enumerable.Empty<string[]>();
         return new[] { new XElement("TicketNumberData", numbers.Select(n => new XElement("ETicketNum",
-            new XElement("TkType", "E"), new XElement("AirV", n.Substring(0, 3)), new XElement("FirstTkNum", n.Substring(3)), new XElement("LastTkNum", "")))) };
+            new XElement("TkType", "E"), new XElement("AirV", n[0].Substring(0, 3)), new XElement("FirstTkNum", n[0].Substring(3)), new XElement("LastTkNum", n.Length > 1 ? n[1] : "")))) };
     }
 
     private static void Display(HostData host, Context context, XElement reply)
@@ -250,18 +251,18 @@ public static class Structured
         reply.Add(new XElement("SessionInfo", new XElement("AreaInfoResp", new XElement("Sys", "1G"), areas)));
         if (booking == null)
         {
-            reply.Add(new XElement("GenPNRInfo", new XElement("RecLoc"), new XElement("QInd", "N"), new XElement("GlobInd", "N"), new XElement("CurAgncyPCC", context.Pcc)));
+            // An empty work area: a new booking file of this agent and office, with no record locator yet.
+            reply.Add(new XElement("GenPNRInfo", new XElement("RecLoc"), new XElement("CreatingAgntSignOn", context.Pcc + context.Agent),
+                new XElement("OwningAgncyPCC", context.Pcc), new XElement("CurAgncyPCC", context.Pcc), new XElement("CreationDt", DateTime.UtcNow.ToString("yyyyMMdd")),
+                new XElement("InUseInd", "N"), new XElement("SimultaneousUpdInd", "N"), new XElement("OrigBkLocn", context.Pcc),
+                new XElement("TkNumExistInd", "N"), new XElement("FareDataExistsInd", "N"), new XElement("QInd", "N"), new XElement("GlobInd", "N")));
             return;
         }
-        foreach (var element in booking.Elements().Where(e => e.Name != "SessionInfo"))
+        reply.Add(booking.Elements().Where(e => e.Name != "SessionInfo").Select(e => new XElement(e)));
+        foreach (var info in reply.Descendants("GenPNRInfo"))
         {
-            var copy = new XElement(element);
-            if (copy.Name == "GenPNRInfo")
-            {
-                copy.SetElementValue("QInd", context.OnQueue == null ? "N" : "Y");
-                copy.SetElementValue("CurAgncyPCC", context.Pcc);
-            }
-            reply.Add(copy);
+            info.SetElementValue("QInd", context.OnQueue == null ? "N" : "Y");
+            info.SetElementValue("CurAgncyPCC", context.Pcc);
         }
     }
 }

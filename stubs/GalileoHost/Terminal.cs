@@ -251,7 +251,7 @@ public static class Terminal
                 break;
         }
         var last = context.Working.Descendants(element.Name).LastOrDefault();
-        if (last != null) last.AddAfterSelf(element); else context.Working.Add(element);
+        if (last != null) last.AddAfterSelf(element); else (context.Working.Element("PNRBFRetrieve") ?? context.Working).Add(element);
         return new List<string> { " *" };
     }
 
