@@ -54,7 +54,8 @@ namespace Pelvirio.ApplicationFramework.DependancyManager
             {
                 try
                 {
-                    return client.ConnectAsync(uri.Host, uri.Port).Wait(1000) && client.Connected;
+                    // Mono needs about two seconds for its first asynchronous connect.
+                    return client.ConnectAsync(uri.Host, uri.Port).Wait(5000) && client.Connected;
                 }
                 catch (AggregateException)
                 {
