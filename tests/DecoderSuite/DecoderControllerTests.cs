@@ -5,16 +5,18 @@ using DecoderSuite.Modules.History;
 using DecoderSuite.Modules.Itinerary;
 using DecoderSuite.Modules.LastResponse;
 using DecoderSuite.Modules.Shopping;
+using DecoderSuite.Modules.TimeTable;
 using Pelvirio.ApplicationFramework.DependancyManager;
+using Pelvirio.Tests.Galileo;
 using Pelvirio.Tests.Sabre;
 using Xunit;
 
 namespace Pelvirio.Tests.DecoderSuite
 {
     /// <summary>
-    /// Each decoder as Window1 runs it: the GDS from GDSSelector (the Sabre desktop link, pointed at
-    /// the Sabre host stand-in), then the controller's Run. The company web API stand-in refuses
-    /// every licence.
+    /// Each decoder as Window1 runs it: the GDS from GDSSelector (the Sabre desktop link pointed at
+    /// the Sabre host stand-in; for the timetable, Galileo in web services mode against its
+    /// stand-in), then the controller's Run. The company web API stand-in refuses every licence.
     /// </summary>
     public class DecoderControllerTests
     {
@@ -53,6 +55,20 @@ namespace Pelvirio.Tests.DecoderSuite
                 Assert.False(decoded.WaterMark);
                 Assert.StartsWith("Unable to capture any Availability information", decoded.AuthResponse);
                 Assert.Equal("<html/>", decoded.ScreenHtml24);
+            }
+        }
+
+        [Fact]
+        public void ARefusedTimetableReadsTheAgentsTimetableScreenThenShowsItsSample()
+        {
+            using (var host = new GalileoHostSession())
+            {
+                host.Gds.HostTransactions.SendCrypticEntry("TTLHRJFK10MAR", true, false);
+                var controller = new TimeTableController { NumPages = 1 };
+                var decoded = controller.Run(host.Gds);
+
+                AssertSampleScreen(decoded, "Sample Timetable", "XQ1");
+                Assert.Contains("'dstimetabledecoder1'", decoded.AuthResponse);
             }
         }
 
@@ -99,7 +115,7 @@ namespace Pelvirio.Tests.DecoderSuite
             }
         }
 
-        private static void AssertSampleScreen(global::DecoderSuite.DecoderViewModel decoded, string title)
+        private static void AssertSampleScreen(global::DecoderSuite.DecoderViewModel decoded, string title, string office = "A1B2")
         {
             Assert.True(decoded.WaterMark);
             Assert.Null(decoded.Data);
@@ -109,7 +125,7 @@ namespace Pelvirio.Tests.DecoderSuite
             Assert.Equal(decoded.ScreenHtml, decoded.ScreenHtml24);
             Assert.Equal(decoded.ScreenText, decoded.ScreenText24);
             Assert.StartsWith("Not authorised", decoded.AuthResponse);
-            Assert.EndsWith(Environment.NewLine + "A1B2", decoded.AuthResponse);
+            Assert.EndsWith(Environment.NewLine + office, decoded.AuthResponse);
         }
     }
 }
