@@ -26,7 +26,14 @@ namespace Pelvirio.ApplicationFramework.Models.General
             Hotel,
             Car,
             Rail,
-            Other
+            Other,
+            Rental,
+            Operating,
+            None,
+            Undefined,
+            Tour,
+            Supplier,
+            Airline
         }
 
         public Vendor()
@@ -43,7 +50,7 @@ namespace Pelvirio.ApplicationFramework.Models.General
             _code = Decoders.GetFlightVendorCodeFromTicketingCode(ticketingcode);
         }
 
-        public Vendor(string code, VendorType type, bool getLongName)
+        public Vendor(string code, VendorType type, bool getLongName = false)
         {
             Code = code;
             Type = type;
@@ -77,18 +84,21 @@ namespace Pelvirio.ApplicationFramework.Models.General
                     switch (Type)
                     {
                         case VendorType.Flight:
+                        case VendorType.Airline:
                             Populate();
                             break;
                         case VendorType.Hotel:
                             _name = Decoders.GetHotelVendorName(Code, GetLongName);
                             break;
                         case VendorType.Car:
+                        case VendorType.Rental:
+                        case VendorType.Supplier:
                             _name = Decoders.GetCarVendorName(Code, GetLongName);
                             break;
                         case VendorType.Rail:
                             Populate();
                             break;
-                        // Vendors of type Other show their code as the name.
+                        // Other vendor types show their code as the name.
                         default:
                             _name = Code;
                             break;
@@ -205,14 +215,14 @@ namespace Pelvirio.ApplicationFramework.Models.General
 
         private void Populate()
         {
-            // Runs at most once, and only for flight or rail vendors that have a code. For hotel
-            // and car vendors the detail getters stay empty.
-            if (HasPopulated || string.IsNullOrEmpty(Code) || (Type != VendorType.Flight && Type != VendorType.Rail))
+            // Runs at most once, and only for flight (airline) or rail vendors that have a code. For
+            // hotel and car vendors the detail getters stay empty.
+            if (HasPopulated || string.IsNullOrEmpty(Code) || (Type != VendorType.Flight && Type != VendorType.Airline && Type != VendorType.Rail))
             {
                 return;
             }
             
-            if (Type == VendorType.Flight)
+            if (Type != VendorType.Rail)
             {
                 var response = Decoders.GetCarrierInfo(Code);
 
