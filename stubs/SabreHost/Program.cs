@@ -423,7 +423,8 @@ class SabreHost
     {
         if (from == null || to == null || !_queues.ContainsKey(from))
             return "QUEUE EMPTY - " + from;
-        QueueList(to).AddRange(_queues[from]);
+        foreach (var locator in _queues[from])
+            Enqueue(to, locator, _prefatoryCodes.TryGetValue(from + "/" + locator, out var code) ? code : null);
         _queues[from].Clear();
         return null;
     }

@@ -37,6 +37,20 @@ namespace Pelvirio.Tests.Sabre
         }
 
         [Fact]
+        public void OnTheDesktopTheSessionIsTheAgentsOwn()
+        {
+            using (new SabreHostSession())
+            {
+                var info = GDSSelector.GetGDS().SessionTransactions.GetGDSSessionInfo();
+
+                Assert.False(info.SessionError);
+                Assert.Equal("1234", info.UserID);
+                Assert.Equal("A1B2", info.CurrentPCC);
+                Assert.Equal("AB", info.UserAlias);
+            }
+        }
+
+        [Fact]
         public void TheBookingReadsAsTheItineraryProgramsReadIt()
         {
             using (var host = new SabreHostSession())
