@@ -107,11 +107,13 @@ namespace Pelvirio.Tests.Sabre
 
                 Assert.True(gds.RemarkTransactions.SendGeneralRemark("", "", "itinerary sent by e-mail"));
                 Assert.True(gds.RemarkTransactions.SendItineraryRemark("PLEASE CHECK IN ONLINE", "RIR"));
+                Assert.True(gds.RemarkTransactions.SendInvoiceRemarkFreeText("offer 12"));
                 Assert.True(gds.BookingFileTransactions.EndCurrentBookingFile(true, "PELVIRIOITIN", false));
 
                 Assert.True(gds.BookingFileTransactions.RetrieveSpecificBookingFile("QWERTY", false, false, null));
                 Assert.Contains("ITINERARY SENT BY E-MAIL", gds.RemarkTransactions.GetGeneralRemarks().Select(r => r.OrigData));
                 Assert.Contains("PLEASE CHECK IN ONLINE", gds.RemarkTransactions.GetItineraryRemarks().Select(r => r.OrigData));
+                Assert.Equal("OFFER 12", gds.RemarkTransactions.GetInvoiceRemarks().Single().OrigData);
                 Assert.Equal("PELVIRIOITIN", gds.GeneralInfoTransactions.GetGeneralInfo().ReceivedFrom);
             }
         }
