@@ -31,9 +31,6 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Comms
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "text/xml; charset=utf-8";
-            var action = XDocument.Parse(query).Descendants().FirstOrDefault(e => e.Name.LocalName == "Action")?.Value;
-            if (!string.IsNullOrEmpty(action))
-                request.Headers.Add("SOAPAction", action);
             byte[] body = Encoding.UTF8.GetBytes(query);
             using (var stream = request.GetRequestStream())
                 stream.Write(body, 0, body.Length);
