@@ -22,7 +22,6 @@ using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.ServiceRequests;
 using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Tickets;
 using Unity;
-using Unity.Attributes;
 using Pelvirio.ApplicationFramework.Models.General;
 
 namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO

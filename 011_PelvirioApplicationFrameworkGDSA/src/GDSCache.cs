@@ -3,7 +3,6 @@ using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Resources;
 using Pelvirio.ApplicationFramework.Models.GDS;
 using System.Linq;
 using System.Xml.Linq;
-using Pelvirio.ApplicationFramework.Shared.General;
 
 namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO
 {

@@ -43,7 +43,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO
                 DesktopAPISignalR.SendCrypticEntryToScreen(cryptic, transmit);
         }
 
-        public static void SendCrypticEntry(string cryptic, bool transmit, bool autoMoveDown)
+        /// <summary>
+        /// One form for every caller: a bare entry is transmitted without paging. Both links give
+        /// the whole reply of the entry and keep the agent's display, so ignoreMore, makeVisible
+        /// and flushSynchroniousResponse change nothing.
+        /// </summary>
+        public static void SendCrypticEntry(string cryptic, bool transmit = true, bool autoMoveDown = false, bool ignoreMore = false, bool makeVisible = false, bool flushSynchroniousResponse = false)
         {
             if (WebServicesModeOn)
                 WebServicesAPI.SendCrypticEntry(cryptic, transmit, autoMoveDown);

@@ -110,10 +110,16 @@ namespace AmadeusHub
             foreach (var element in Nodes(body, "dataElementsIndiv").SelectMany(Items))
             {
                 var added = element.DeepClone().AsObject();
+                // The request's element names become the reply's: freetextData and miscellaneousRemark/remarks.
                 if (added["freetextData"] is JsonNode freetext)
                 {
                     added.Remove("freetextData");
                     added["otherDataFreetext"] = freetext;
+                }
+                if (added["miscellaneousRemark"]?["remarks"] is JsonNode remark)
+                {
+                    added.Remove("miscellaneousRemark");
+                    added["extendedRemark"] = new JsonObject { ["structuredRemark"] = remark.DeepClone() };
                 }
                 AddElement(added);
             }
@@ -121,7 +127,8 @@ namespace AmadeusHub
             if (code == "10" || code == "11")
                 File.WriteAllText(BookingFile(_current, "PNR_Retrieve"), _booking.ToJsonString());
             // 11 and 21 keep the booking displayed (21 as it was last saved); 10 and 20 close it.
-            Load(code == "11" || code == "21" ? _current : "");
+            if (code == "10" || code == "11" || code == "20" || code == "21")
+                Load(code == "11" || code == "21" ? _current : "");
             return reply;
         }
 
@@ -152,7 +159,7 @@ namespace AmadeusHub
         {
             string action = Leaf(body, "actionCode");
             string screen = action == null
-                ? SignIn(Leaf(body, "queueNumber") + "C" + (Leaf(body, "itemNumber") ?? "0"))
+                ? SignIn(Leaf(body, "number") + "C" + (Leaf(body, "itemNumber") ?? "0"))
                 : action == "216" ? Exit() : action == "217" ? Remove() : Ignore();
             if (screen.StartsWith("QUEUE") || screen.StartsWith("ENTRY") || screen == "END OF QUEUE")
                 return Error("QueueMode_ProcessQueueReply", screen == "END OF QUEUE" ? "79E" : "926", screen);

@@ -18,6 +18,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
         private static HubConnection? _zenmetraHubConnection;
         private static string UserAlias { get; set; }  = string.Empty;
         private static string SpecificOID { get; set; }  = string.Empty;
+        private const int MaxTimeoutResends = 5;
         private static List<string> PossibleErrors = new List<string>() { "No Active Connection Found", "Amadeus session is currently locked - please unlock and try again" };
 
         private static HubConnection ZENMETRAHubConnection
@@ -136,8 +137,10 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
                         using (AmadeusMultiUserPrompt amadeusPrompt = new AmadeusMultiUserPrompt(allUserAliases))
                         {
                             amadeusPrompt.ShowDialog();
-                            UserAlias = amadeusPrompt.UserAliasEntered;
-                            File.WriteAllText(userAliasFilePath, UserAlias);
+                            // The file keeps what was typed, a comma list included; this session
+                            // uses the first alias of it that the hub reports.
+                            File.WriteAllText(userAliasFilePath, amadeusPrompt.UserAliasEntered);
+                            UserAlias = amadeusPrompt.UserAliasEntered.Split(',').Intersect(allUserAliases).First();
                         }
 
                     }
@@ -256,6 +259,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
                 }
                 else
                 {
+                    // Reset before the conversion, which sets the flag when the reply is not one
+                    // JSON object with a single root.
+                    GDSCache.LastStructuredResponse.ErrorReturned = false;
                     XDocument asXML = ConvertJSONStringtoXML(hubResponse, etrProcessing);
 
                     if (GDSConnector.TransactionLoggingOn)
@@ -265,7 +271,6 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
                     // Overwrites the JSON stored during conversion with the hub's original text.
                     GDSCache.LastStructuredResponse.JSONResponse = hubResponse;
                     GDSCache.LastStructuredResponse.RawResponse = asXML;
-                    GDSCache.LastStructuredResponse.ErrorReturned = false;
                 }
             }
             catch (Exception ex)
@@ -342,9 +347,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
                 {
                     string hubResponse = SendCrypticEntryInternal(cryptic);
 
-                    // Timeouts are retried with the same entry, with no limit on the number of
-                    // attempts.
-                    while (hubResponse.Contains("UNABLE TO PROCESS - TIMEOUT"))
+                    // Timeouts are retried with the same entry, up to MaxTimeoutResends times; the
+                    // last timeout reply is then kept as the answer.
+                    for (int resend = 0; resend < MaxTimeoutResends && hubResponse.Contains("UNABLE TO PROCESS - TIMEOUT"); resend++)
                     {
                         hubResponse = SendCrypticEntryInternal(cryptic);
                     }
@@ -488,8 +493,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
             foreach (var entry in entries)
             {
                 SendCrypticEntry(entry, true, false);
-                // Each entry adds the same LastCrypticResponse cache object to the list.
-                returnVal.Add(GDSCache.LastCrypticResponse);
+                // Each entry adds a copy of its reply: the cache object is reused by the next send.
+                returnVal.Add(new CrypticResponse() { RawResponse = GDSCache.LastCrypticResponse.RawResponse, ResponseLines = GDSCache.LastCrypticResponse.ResponseLines, ErrorReturned = GDSCache.LastCrypticResponse.ErrorReturned, LastEntrySent = entry });
             }
             return returnVal;
         }
@@ -541,7 +546,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
         {
             if (_zenmetraHubConnection != null)
             {
-                DesktopAPISignalR.RunSynchronous.Do(() => { return ZENMETRAHubConnection.StopAsync(); });
+                DesktopAPISignalR.RunSynchronous.Do(() => { return _zenmetraHubConnection.StopAsync(); });
 
                 _zenmetraHubConnection = null;
             }

@@ -1,5 +1,4 @@
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Resources;
-using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Utilities;
 using Pelvirio.ApplicationFramework.GDS.Transactions;
 using Pelvirio.ApplicationFramework.Models.Exceptions;
 using Pelvirio.ApplicationFramework.Models.GDS.Queues;
@@ -450,7 +449,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions
             foreach (var bounce in bounceData)
             {
                 // build XML query for Bounce to specified queues
-                string dateRange = String.IsNullOrEmpty(bounce.DateRange) ? string.Empty : String.Format("/<subQueueInfo><subQueueInfoDetails><identificationType>{0}</identificationType></subQueueInfoDetails></subQueueInfo>", bounce.DateRange);
+                string dateRange = String.IsNullOrEmpty(bounce.DateRange) ? string.Empty : String.Format("<subQueueInfo><subQueueInfoDetails><identificationType>{0}</identificationType></subQueueInfoDetails></subQueueInfo>", bounce.DateRange);
                 string officeID = String.IsNullOrEmpty(bounce.OfficeID) ? string.Empty : String.Format("<targetOffice><internalIdDetails><inhouseId>{0}</inhouseId></internalIdDetails></targetOffice>", bounce.OfficeID);
                 sbBounce.AppendFormat(XMLQueriesStandard.QueueBounceQueueGroup, bounce.QueueNumber, bounce.Category, dateRange, officeID);
             }

@@ -12,6 +12,28 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions
     {
         public bool UseTestSystem { get; set; }
 
+        /// <summary>
+        /// The agent signs in at the hub's terminal (or through web services credentials), so the
+        /// connector offers no sign-on or sign-off of its own and answers false, as it does for
+        /// other requests its host does not offer. The Galileo-only setting has no effect here.
+        /// </summary>
+        public bool UseGalileoUTADAA { get; set; }
+
+        public bool SignOn(string agentSign, string password)
+        {
+            return false;
+        }
+
+        public bool SignOnIfRequired(string agentSign, string password)
+        {
+            return false;
+        }
+
+        public bool SignOff()
+        {
+            return false;
+        }
+
         public bool EmulateGDSID(string agentSign, string password, string gdsID, string amadeusSubType)
         {
             try

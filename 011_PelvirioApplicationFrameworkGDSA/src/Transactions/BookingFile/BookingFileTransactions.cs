@@ -37,8 +37,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         }
 
         /// <summary>
-        /// The return value is inconsistent: in web services mode it can be true for an error or
-        /// for success, and in the other mode it is true only when an error was returned.
+        /// Returns true when the booking was retrieved, false on an error.
         /// </summary>
         public bool RetrieveSpecificBookingFile(string recLoc, bool ignoreFirst, bool branchRetrieve, string branchPCC)
         {
@@ -57,12 +56,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 if (GDSConnector.WebServicesModeOn)
                 {
                     if (GDSCache.LastStructuredResponse.ErrorReturned)
-                        return GDSCache.LastStructuredResponse.ErrorReturned;
+                        return false;
                     else
                         return RetrieveCurrentBookingFile();
                 }
                 else
-                    return GDSCache.LastStructuredResponse.ErrorReturned;
+                    return !GDSCache.LastStructuredResponse.ErrorReturned;
             }
             catch (System.Exception ex)
             {
@@ -102,7 +101,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 InitialiseGDSPNR();
             }
 
-            // Returns true on success, the opposite of IgnoreBookingFile.
+            // Returns true on success, as IgnoreBookingFile does.
             return !GDSCache.LastStructuredResponse.ErrorReturned;
         }
 
@@ -123,8 +122,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 InitialiseGDSPNR();
             }
 
-            // Returns true when an error was returned.
-            return GDSCache.LastStructuredResponse.ErrorReturned;
+            // Returns true on success.
+            return !GDSCache.LastStructuredResponse.ErrorReturned;
         }
 
         public bool DoesBookingFileExist()

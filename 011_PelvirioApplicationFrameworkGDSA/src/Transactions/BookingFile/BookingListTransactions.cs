@@ -66,7 +66,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             {
                 // Only status lines dated today are matched, so a job sent just before midnight
                 // may not be found.
-                string currentDateString = DateTime.Now.ToString("ddMMM").ToUpper();
+                string currentDateString = DateTime.Now.ToString("ddMMM", Shared.Helpers.DateTimeConverter.DTCI).ToUpper();
                 commandSent = commandSent.ToUpper();
                 //run through the response and find out of our response and check if it has been done yet
                 foreach (string mpString in GDSCache.LastCrypticResponse.ResponseLines.Values)

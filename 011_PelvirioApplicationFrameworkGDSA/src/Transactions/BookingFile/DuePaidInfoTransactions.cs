@@ -1,7 +1,6 @@
 namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile
 {
     using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile;
-    using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.BookingFile.Payment;
 
     /// <summary>
     /// This type has no members of its own.

@@ -29,7 +29,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 // Only the first pnrHeader is used; with none, First throws and the catch returns
                 // defaults.
                 generalInfo.RecordLocator = pnrHeaders.First().Descendants("controlNumber").Any() ? pnrHeaders.First().Descendants("controlNumber").First().Value : string.Empty;
-                generalInfo.LastUpdated = pnrHeaders.First().Descendants("date").Any() ? DateTimeConverter.ConvertHostFormat(pnrHeaders.First().Descendants("date").First().Value, pnrHeaders.First().Descendants("time")?.First()?.Value) : DateTime.MinValue;
+                generalInfo.LastUpdated = pnrHeaders.First().Descendants("date").Any() ? DateTimeConverter.ConvertHostFormat(pnrHeaders.First().Descendants("date").First().Value, pnrHeaders.First().Descendants("time").FirstOrDefault()?.Value ?? string.Empty) : DateTime.MinValue;
 
                 IEnumerable<XElement> accountNumbers = GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Descendants("accounting").Descendants("account").Descendants("number");
                 generalInfo.AccountNumber = accountNumbers.Any() ? accountNumbers.First().Value : string.Empty;

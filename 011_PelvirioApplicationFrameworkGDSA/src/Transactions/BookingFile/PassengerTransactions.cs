@@ -158,7 +158,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                         DateOfBirth = amadeusDOB,
                         FrequentFlyerDetails = frequentFlyers.Where(ff => ff.OrigPassengerAssociation.Contains(amadeusPassenger.AbsNameNum, false)).ToList(),
                         TravelDocuments = passportDetails,
-                        Nationality = passportDetails.FirstOrDefault(td => td.DocumentType.Code == "P" || td.DocumentType.Code == "V" 
+                        Nationality = passportDetails.FirstOrDefault(td => (td.DocumentType.Code == "P" || td.DocumentType.Code == "V") 
                                                                                     && td.NationalityCountry != null)?.NationalityCountry,
                         GenderFromPassport = passportDetails.FirstOrDefault(td => td.Gender != null)?.Gender,
                         Name = new PassengerName(){ FirstName = amadeusPassenger.FirstName, Surname = amadeusPassenger.Surname},

@@ -8,7 +8,6 @@ using AMBOSS=Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using AMBOSF=Pelvirio.ApplicationFramework.Models.GDS.BookingFile.FormOfPayment;
 using AMBOSO=Pelvirio.ApplicationFramework.Models.GDS.BookingFile;
 using Pelvirio.ApplicationFramework.GDS;
-using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Converters.BookingFile.Passenger;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Tickets;
@@ -16,9 +15,7 @@ using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Helpers;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
-using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Converters.BookingFile.FormOfPayment;
 using AMBOSM=Pelvirio.ApplicationFramework.Models.General;
-using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms.WebServicesAPI;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Tickets;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.FormOfPayment;
@@ -193,6 +190,15 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 return _fareEndorsements;
             }
             set => _fareEndorsements = value;
+        }
+
+        /// <summary>
+        /// Amadeus gives its stored fares through GetStoredFares; there is no simple fare list, so
+        /// this answers an empty one.
+        /// </summary>
+        public List<FareSimple> GetFaresSimple()
+        {
+            return new List<FareSimple>();
         }
 
         /// <summary>

@@ -127,24 +127,24 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                     // The same paths are read here as attributes ("dateTime", "endDateTime")
                     // rather than as child elements.
                     offerInfo.CreationDateTime = DateTimeConverter.ConvertHostFormat(offerInfoElement.Element("creation")?
-                                                .Attribute("dateTime")?.Value, writeTimeStamp: false);
+                                                .Attribute("dateTime")?.Value);
                     offerInfo.CreationOffice = offerInfoElement.Attribute("ownerOffice")?.Value;
                     offerInfo.OfferType = offerInfoElement.Element("creationChannel")?.Attribute("type")?.Value;
                     offerInfo.Status = offerInfoElement.Attribute("status")?.Value;
                     offerInfo.ValidityEnd = DateTimeConverter.ConvertHostFormat(offerInfoElement.Element("validity")?
-                                                .Attribute("endDateTime")?.Value, writeTimeStamp: false);
+                                                .Attribute("endDateTime")?.Value);
                 }
                 else
                 {
                     offerInfo.CreationDateTime = DateTimeConverter.ConvertHostFormat(offerInfoElement.Element("creation")?
-                                                .Element("dateTime")?.Value, writeTimeStamp: false);
+                                                .Element("dateTime")?.Value);
                     // In the structured format the office sits under creation; in the web-services
                     // format it is an attribute of the info element itself.
                     offerInfo.CreationOffice = offerInfoElement.Element("creation")?.Element("office")?.Value;
                     offerInfo.OfferType = offerInfoElement.Element("offerType")?.Value;
                     offerInfo.Status = offerInfoElement.Element("status")?.Value;
                     offerInfo.ValidityEnd = DateTimeConverter.ConvertHostFormat(offerInfoElement.Element("validity")?
-                                                .Element("endDateTime")?.Value, writeTimeStamp: false);
+                                                .Element("endDateTime")?.Value);
                 }
 
                 offerInfos.Add(offerInfo);

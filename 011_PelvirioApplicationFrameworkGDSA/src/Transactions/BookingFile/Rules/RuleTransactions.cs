@@ -1,4 +1,3 @@
-using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Passengers;
 using static Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Helpers.PaxSegReference;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Resources;
 using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Rules;

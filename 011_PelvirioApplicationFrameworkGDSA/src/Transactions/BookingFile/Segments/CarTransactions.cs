@@ -9,7 +9,6 @@ using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ContactData;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Models.General;
-using Pelvirio.ApplicationFramework.Models.General.Segments;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 
 namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Segments

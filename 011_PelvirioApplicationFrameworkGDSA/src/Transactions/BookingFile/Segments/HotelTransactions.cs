@@ -435,27 +435,23 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
    hotel.AdditionalInfo.Add(new Pelvirio.ApplicationFramework.Models.General.AdditionalInfo() { Id = "INFO", Data = GDSCache.LastCrypticResponse.RawResponse });
   }
 
+  /// <summary>
+  ///     GetHotels reads the cancellation text with the rest of the service information (RTSVCH, or the
+  ///     complete reservation details in web services mode); a hotel that has none yet is read here.
+  /// </summary>
   public void AddHotelCancellationInformation(Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel hotel)
   {
-   if (hotel.Source == "GDS")
+   if (hotel.Source == "GDS" && !hotel.ServiceCancellationInformation.Any())
    {
-    if (GDSConnector.WebServicesModeOn)
-    {
-
-    }
-    else
-    {
-    }
+    AddHotelServiceInformation(hotel);
    }
   }
 
   public void AddHotelRoomDescription(Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel hotel)
   {
-   if (hotel.Source == "GDS")
+   if (hotel.Source == "GDS" && !hotel.RoomDescription.Any())
    {
-    if (!GDSConnector.WebServicesModeOn)
-    {
-    }
+    AddHotelServiceInformation(hotel);
    }
   }
 

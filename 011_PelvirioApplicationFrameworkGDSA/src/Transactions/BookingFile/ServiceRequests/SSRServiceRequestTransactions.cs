@@ -90,7 +90,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
 					if (ssr.Code == "DOCS")
 					{
 						// Date of Birth
-						dateOfBirth = DateTimeConverter.ConvertHostFormat(origdata[4], string.Empty, includeYear: false, includeCentury: true); // DDMMMYY
+						dateOfBirth = DateTimeConverter.ConvertHostFormat(origdata[4], string.Empty, calculateIfDateInFuture: false, calculatingDOB: true); // DDMMMYY
 
 						issuedByCountry = new Country(origdata[1]); // ICTCNT
 						nationalityCountry = new Country(origdata[3]); // NCTCNT
@@ -100,7 +100,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
 					else if (docType.Code == "V")
 					{
 						// issue date, always visa 
-						issueDate = DateTimeConverter.ConvertHostFormat(origdata[4], string.Empty, includeYear: false, includeCentury: false); // DDMMMYY
+						issueDate = DateTimeConverter.ConvertHostFormat(origdata[4], string.Empty, calculateIfDateInFuture: false, calculatingDOB: false); // DDMMMYY
 
 						if (!string.IsNullOrEmpty(origdata[0]))
 						{
@@ -139,12 +139,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
 					// DOCS reads expiry from field 6; DOCO reads it from field 7 only when more
 					// than seven fields exist, otherwise it stays null.
 					DateTime? passExpiry = ssr.Code == "DOCS" && !string.IsNullOrEmpty(origdata[6])
-						? DateTimeConverter.ConvertHostFormat(origdata[6], string.Empty, includeYear: false, includeCentury: false)
+						? DateTimeConverter.ConvertHostFormat(origdata[6], string.Empty, calculateIfDateInFuture: false, calculatingDOB: false)
 						: (origdata.Count() > 7 && !string.IsNullOrEmpty(origdata[7])
-							? DateTimeConverter.ConvertHostFormat(origdata[7], string.Empty, includeYear: false, includeCentury: false)
+							? DateTimeConverter.ConvertHostFormat(origdata[7], string.Empty, calculateIfDateInFuture: false, calculatingDOB: false)
 							: (DateTime?)null);
 
-					Models.GDS.BookingFile.ServiceRequests.TravelDocument tmpTD = new Models.GDS.BookingFile.ServiceRequests.TravelDocument(((Pelvirio.ApplicationFramework.Models.GDS.BookingFile.BookingFileItem)ssr))
+					Models.GDS.BookingFile.ServiceRequests.TravelDocument tmpTD = new Models.GDS.BookingFile.ServiceRequests.TravelDocument(ssr)
 					{
 						DocumentType = docType,
 						DocumentNumber = docNumber,
