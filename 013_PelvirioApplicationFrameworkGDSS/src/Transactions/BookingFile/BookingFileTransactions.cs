@@ -2,9 +2,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
 {
     using Pelvirio.ApplicationFramework.GDS.Transactions.BookingFile.BookingFile;
     using System.Linq;
+    using System.Xml.Linq;
     using System;
     using Pelvirio.ApplicationFramework.Shared.Helpers;
-    using static Pelvirio.ApplicationFramework.Shared.Constants.ExceptionConstants;
 
     public class BookingFileTransactions : IBookingFileTransactions
     {
@@ -108,7 +108,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
             
             // The cache is reset after ignoring so later reads do not see the discarded booking.
             InitialiseGDSPNR();
-            return !GDSCache.LastStructuredResponse.ErrorReturned;
+            return retrieve || !GDSCache.LastStructuredResponse.ErrorReturned;
         }
 
         public bool DoesBookingFileExist()
