@@ -15,6 +15,8 @@ fi
 
 export MONO_IOMAP=all
 dotnet build Pelvirio.sln -nologo -v q
+# The Amadeus hub stand-in's localhost certificate, its CA put into Mono's store
+stubs/AmadeusHub/make-cert.sh
 if [ "${1:-test}" = "test" ]; then
   xvfb-run -a dotnet test Pelvirio.sln --no-build -nologo
 fi

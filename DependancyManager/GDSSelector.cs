@@ -2,6 +2,7 @@ using System;
 using System.Net.Sockets;
 using Pelvirio.ApplicationFramework.GDS;
 using Pelvirio.ApplicationFramework.GDS.Sabre;
+using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO;
 
 namespace Pelvirio.ApplicationFramework.DependancyManager
 {
@@ -19,6 +20,7 @@ namespace Pelvirio.ApplicationFramework.DependancyManager
             switch (gdsName)
             {
                 case "SABRE": return new GDSSabre().RegisterTransactions();
+                case "AMADEUS": return new GDSAmadeusJALRATO().RegisterTransactions();
                 default: throw new NotSupportedException("No connector for GDS " + gdsName);
             }
         }
@@ -29,6 +31,7 @@ namespace Pelvirio.ApplicationFramework.DependancyManager
         public static IGDS GetGDS()
         {
             if (Answers(GDS.Sabre.Comms.DesktopAPI.EndpointURL)) return GetGDS("SABRE");
+            if (Answers(GDS.AmadeusJALRATO.Comms.DesktopAPISignalR.HubURL)) return GetGDS("AMADEUS");
             throw new InvalidOperationException("No GDS desktop host answers on this machine");
         }
 

@@ -15,6 +15,10 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
 {
     public class DesktopAPISignalR
     {
+        /// <summary>
+        /// The desktop hub on the agent's machine.
+        /// </summary>
+        public const string HubURL = "https://localhost:40544/nafhub";
         private static HubConnection? _zenmetraHubConnection;
         private static string UserAlias { get; set; }  = string.Empty;
         private static string SpecificOID { get; set; }  = string.Empty;
@@ -42,7 +46,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
             try
             {
                 _zenmetraHubConnection = new HubConnectionBuilder()
-                .WithUrl("https://localhost:40544/nafhub")
+                .WithUrl(HubURL)
                 .Build();
 
 

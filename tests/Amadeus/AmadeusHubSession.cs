@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Pelvirio.ApplicationFramework.DependancyManager;
+using Pelvirio.ApplicationFramework.GDS;
+using Pelvirio.ApplicationFramework.Models.General;
+using Pelvirio.Tests.Support;
+
+namespace Pelvirio.Tests.Amadeus
+{
+    /// <summary>
+    /// The Amadeus stand-in (stubs/AmadeusHub) started on a copy of Amadeus/Data: on the desktop hub's own
+    /// address (https://localhost:40544, its certificate made by make-cert.sh), or on a free port as the web
+    /// services endpoint that 017's credentials are pointed at.
+    /// </summary>
+    public sealed class AmadeusHubSession : IDisposable
+    {
+        private readonly StandInServer _host;
+        private IGDS _gds;
+
+        public string DataFolder { get; }
+
+        public AmadeusHubSession(bool webServices = false)
+        {
+            CompanyWebApi.EnsureStarted();
+            DataFolder = Path.Combine(Path.GetTempPath(), "amadeus-" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Amadeus", "Data"), DataFolder);
+            string arguments = "--data \"" + DataFolder + "\"";
+            _host = webServices ? new StandInServer("AmadeusHub", arguments) : new StandInServer("AmadeusHub", arguments, "https", 40544);
+        }
+
+        /// <summary>The connector as 001 and 015 get it: the GDS whose desktop host answers.</summary>
+        public IGDS Connect() => _gds = GDSSelector.GetGDS();
+
+        /// <summary>The connector as 017 gets it for "Amadeus" with web services on.</summary>
+        public IGDS ConnectWebServices()
+        {
+            _gds = GDSSelector.GetGDS("AMADEUS");
+            _gds.TurnOnWebServicesMode(new APICredentials
+            {
+                APIMainID = "LONPV2100",
+                Username = "WSPELPEL",
+                Password = "WS-SECRET",
+                WebServicesURLOverride = _host.BaseAddress + "1ASIWPELPEL",
+                AmadeusTransVers = new Dictionary<string, string>
+                {
+                    { "Air_FlightInfo", "FLIREQ_97_3_1A" }, { "MiniRule_GetFromRec", "TMRXRQ_18_1_1A" },
+                    { "PNR_AddMultiElements", "PNRADD_21_1_1A" }, { "PNR_Retrieve", "PNRRET_21_1_1A" },
+                    { "Queue_CountTotal", "QCSDRQ_19_1_1A" }, { "QueueMode_ProcessQueue", "QUEREQ_09_1_IA" },
+                    { "Security_SignOut", "VLSSOQ_04_1_1A" }, { "Ticket_ProcessEDoc", "TATREQ_20_1_1A" },
+                    { "Ticket_DisplayTST", "TTSTRQ_15_1_1A" }, { "Command_Cryptic", "HSFREQ_07_3_1A" }
+                }
+            });
+            return _gds;
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (var dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                _gds?.CleanUpGDS();
+            }
+            finally
+            {
+                _host.Dispose();
+                Directory.Delete(DataFolder, true);
+            }
+        }
+    }
+}
