@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using Pelvirio.ApplicationFramework.GDS;
 using Pelvirio.ApplicationFramework.GDS.Sabre;
 using Pelvirio.ApplicationFramework.GDS.Galileo;
+using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO;
 
 namespace Pelvirio.ApplicationFramework.DependancyManager
 {
@@ -21,6 +22,7 @@ namespace Pelvirio.ApplicationFramework.DependancyManager
             {
                 case "SABRE": return new GDSSabre().RegisterTransactions();
                 case "GALILEO": return new GDSGalileo().RegisterTransactions();
+                case "AMADEUS": return new GDSAmadeusJALRATO().RegisterTransactions();
                 default: throw new NotSupportedException("No connector for GDS " + gdsName);
             }
         }
@@ -32,6 +34,7 @@ namespace Pelvirio.ApplicationFramework.DependancyManager
         {
             if (Answers(GDS.Sabre.Comms.DesktopAPI.EndpointURL)) return GetGDS("SABRE");
             if (Registered("HostAccess.StructuredQuery")) return GetGDS("GALILEO");
+            if (Answers(GDS.AmadeusJALRATO.Comms.DesktopAPISignalR.HubURL)) return GetGDS("AMADEUS");
             throw new InvalidOperationException("No GDS desktop host answers on this machine");
         }
 
