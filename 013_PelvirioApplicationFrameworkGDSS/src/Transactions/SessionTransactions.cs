@@ -1,5 +1,4 @@
 using System;
-using Pelvirio.ApplicationFramework.GDS.Exceptions;
 using Pelvirio.ApplicationFramework.GDS.Transactions;
 using Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile;
 using System.Collections.Generic;
@@ -38,6 +37,11 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
         /// Lazily derived from the security token on first read, unless a value was set earlier;
         /// the result is cached for the instance.
         /// </summary>
+        /// <summary>
+        /// A Galileo setting: kept, not used here.
+        /// </summary>
+        public bool UseGalileoUTADAA { get; set; }
+
         public bool UseTestSystem
         {
             get
@@ -147,11 +151,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
             string activeArea = string.Empty;
             foreach (Match matchItem in matches)
             {
-                // Group name "UserID" differs in case from "UserId" read in GetSessionInfo; group
-                // lookup is case-sensitive, so the pattern decides which one matches.
-                if (matchItem.Groups["UserID"].Success)
+                if (matchItem.Groups["UserId"].Success)
                 {
-                    currentUser = matchItem.Groups["UserID"].Value;
+                    currentUser = matchItem.Groups["UserId"].Value;
                 }
                 if (matchItem.Groups["ActiveArea"].Success)
                 {
