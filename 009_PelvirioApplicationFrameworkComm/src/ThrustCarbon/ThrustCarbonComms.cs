@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -8,12 +9,20 @@ using static Pelvirio.ApplicationFramework.Common.ThrustCarbon.ThrustCarbonEndpo
 namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
 {
 
-    internal class ThrustCarbonComms
+    public class ThrustCarbonComms
     {
+        public const string BaseAddressSetting = "ThrustCarbonBaseAddress";
+
+        /// <summary>
+        /// Base address of the Thrust Carbon API, to which the endpoint paths are appended: the
+        /// program's appSettings key "ThrustCarbonBaseAddress", else the service's own address.
+        /// </summary>
+        public static string BaseAddress { get; set; } = ConfigurationManager.AppSettings[BaseAddressSetting] ?? "https://app.thrustcarbon.com/api/2/";
+
         static readonly Dictionary<EndpointEnum, string> EndpointURIs = new Dictionary<EndpointEnum, string>{
-            {EndpointEnum.CalculateSegmentEmission, "https://app.thrustcarbon.com/api/2/emission"},
-            {EndpointEnum.CalculateBatchSegmentEmission, "https://app.thrustcarbon.com/api/2/emission/batch"},
-            {EndpointEnum.CalculateSuggestion, "https://app.thrustcarbon.com/api/2/engage/suggestions/journey"}
+            {EndpointEnum.CalculateSegmentEmission, "emission"},
+            {EndpointEnum.CalculateBatchSegmentEmission, "emission/batch"},
+            {EndpointEnum.CalculateSuggestion, "engage/suggestions/journey"}
         };
 
         internal static async Task<string> SendToThrustCarbon(string RequestToSend, EndpointEnum Endpoint, string bearerToken)
@@ -31,7 +40,7 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                 var req = new HttpRequestMessage
                 {
                     Method = HttpMethod.Post,
-                    RequestUri = new Uri(EndpointURIs[Endpoint]),
+                    RequestUri = new Uri(BaseAddress + EndpointURIs[Endpoint]),
                     Headers = {
                         { System.Net.HttpRequestHeader.Authorization.ToString(), $"Bearer {bearerToken}" },
                         { System.Net.HttpRequestHeader.ContentType.ToString(), "application/json" },
