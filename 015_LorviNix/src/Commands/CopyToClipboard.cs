@@ -57,12 +57,12 @@ namespace LorviNix.Commands
                 var dataTextBefore = sb.ToString();
                 _log.Information("HTML Clipboard - Build Outlook Metadata");
 
-                // Offsets are character positions in the string. The fragment runs from the first
-                // <body to the last </body>.
-                string StHt = dataTextBefore.IndexOf("<html").ToString().PadLeft(6, '0');
-                string EdHt = dataTextBefore.IndexOf("</html>").ToString().PadLeft(6, '0');
-                string StFr = dataTextBefore.IndexOf("<body").ToString().PadLeft(6, '0');
-                string EdFr = dataTextBefore.LastIndexOf("</body>").ToString().PadLeft(6, '0');
+                // The clipboard holds the text as UTF-8, so offsets count UTF-8 bytes. The HTML
+                // ends after </html>; the fragment runs from the first <body to the last </body>.
+                string StHt = ByteOffset(dataTextBefore, dataTextBefore.IndexOf("<html"));
+                string EdHt = ByteOffset(dataTextBefore, dataTextBefore.IndexOf("</html>") + "</html>".Length);
+                string StFr = ByteOffset(dataTextBefore, dataTextBefore.IndexOf("<body"));
+                string EdFr = ByteOffset(dataTextBefore, dataTextBefore.LastIndexOf("</body>"));
 
                 dataTextBefore = dataTextBefore.Replace("{StHt}", StHt);
                 dataTextBefore = dataTextBefore.Replace("{EdHt}", EdHt);
@@ -87,6 +87,11 @@ namespace LorviNix.Commands
             }
 
 
+        }
+
+        private static string ByteOffset(string text, int charIndex)
+        {
+            return Encoding.UTF8.GetByteCount(text.Substring(0, charIndex)).ToString().PadLeft(6, '0');
         }
 
         /// <summary>

@@ -7,14 +7,9 @@ using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Offers;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Remarks;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
-using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ServiceRequestReceived;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ServiceRequests;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Tickets;
-using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.TicketsInfo;
-using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Transactions;
-using Pelvirio.ApplicationFramework.Models.GDS.BOTools;
 using Pelvirio.ApplicationFramework.Models.Helpers;
-using Pelvirio.ApplicationFramework.Models.HotelTonightAPI;
 using Pelvirio.ApplicationFramework.Models.ThrustCarbon;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 using Pelvirio.ApplicationFramework.Shared.PDFTools.Templating;
@@ -42,8 +37,6 @@ using System.Windows.Input;
 using System.Xml.XPath;
 using Serilog;
 using LorviNix.View;
-using Pelvirio.ApplicationFramework.Shared.OutlookTools;
-using Pelvirio.ApplicationFramework.Common.Outlook;
 using LorviNix.ViewModels.CustomerSpecific;
 
 namespace LorviNix.Commands
@@ -341,6 +334,7 @@ namespace LorviNix.Commands
                     else if (PDFStream != null || !string.IsNullOrEmpty(WordAttachmentFilePath) || _model.OutputOptionsForTemplate.Any(ooft => (ooft.ShortTitle == "Email" || ooft.ShortTitle == "ICS") && ooft.IsSelected))
                     {
                         var mailer = new EmailFunctions(_model, PDFStream, WordAttachmentFilePath, ICSAttachments, DataDictionary);
+                        var mailSent = true;
                         // This is a non-short-circuit OR, so both operands are evaluated. Either
                         // the global Outlook setting or an explicit Outlook Email selection routes
                         // the message to Outlook.
@@ -362,6 +356,7 @@ namespace LorviNix.Commands
                                 if (displayOutlook)
                                 {
                                     DialogText = "Email created in Outlook";
+                                    mailSent = false;
                                 }
                                 else
                                 {
@@ -374,6 +369,7 @@ namespace LorviNix.Commands
                                 // confirmation reflects that nothing was sent yet.
                                 mailer.SendEmailUsingOutlookNew();
                                 DialogText = "Email opened in Outlook";
+                                mailSent = false;
                             }
                         }
                         else
@@ -387,9 +383,10 @@ namespace LorviNix.Commands
                             DialogText = "Emails sent successfully";
                         }
 
-                        // Booking remarks are written only after the send or open call returns
-                        // without throwing. A failed send leaves the booking unchanged.
-                        UpdatePNRWithRemark();
+                        // Booking remarks are written only after a send returns without throwing.
+                        // A failed send, or a mail only opened for the user, leaves the booking
+                        // unchanged.
+                        if (mailSent) { UpdatePNRWithRemark(); }
                     }
                 }
                 catch (Exception exe)
@@ -441,6 +438,47 @@ namespace LorviNix.Commands
             BuildDataDictionary(CurrentSegments);
             HTMLString = BuildHTMLString(CurrentSegments);
 
+        }
+
+        /// <summary>
+        /// Renders the template's sections with DataDictionary into one HTML document: header,
+        /// passengers, offers (above or below the segments), one section per segment by its type
+        /// (the segment under the key "Segment"), fares and tickets, itinerary remarks, ETA
+        /// remarks, the selected remark and the footer. The bare body tag is what
+        /// BuildEmailString cuts the e-mail body at.
+        /// </summary>
+        private string BuildHTMLString(List<Segment> segments)
+        {
+            _log.Information("Building HTML - Start");
+            var template = _model.SelectedTemplateDefinition;
+            var html = new StringBuilder();
+            html.Append("<html><head>").Append(template.HeadTagData).Append("<style>").Append(template.CSSSyle).Append("</style></head><body>");
+            html.Append(TemplateGenerator.Generate(DataDictionary, template.HeaderTemplate));
+            html.Append(TemplateGenerator.Generate(DataDictionary, template.PassengersTemplate));
+            if (_model.OffersPlacedAbovePNRSegments) { html.Append(TemplateGenerator.Generate(DataDictionary, template.OffersTemplate)); }
+
+            foreach (var seg in segments)
+            {
+                string sectionTemplate = seg is Flight ? template.FlightTemplate : seg is Hotel ? template.HotelTemplate : seg is Car ? template.CarTemplate
+                    : seg is Train ? template.TrainTemplate : seg is Ancillary ? template.AuxTemplate : string.Empty;
+                DataDictionary["Segment"] = seg;
+                html.Append(TemplateGenerator.Generate(DataDictionary, sectionTemplate));
+            }
+            DataDictionary.Remove("Segment");
+
+            if (!_model.OffersPlacedAbovePNRSegments) { html.Append(TemplateGenerator.Generate(DataDictionary, template.OffersTemplate)); }
+            html.Append(TemplateGenerator.Generate(DataDictionary, template.FaresAndTktTemplate));
+            html.Append(TemplateGenerator.Generate(DataDictionary, template.ItinRmkTemplate));
+            html.Append(TemplateGenerator.Generate(DataDictionary, template.ETARemarksTemplate));
+            if (template.DisplayOptions.RemarkSelectorVisible && _model.SelectedRemarkOption != null)
+            {
+                html.Append("<p>").Append(System.Web.HttpUtility.HtmlEncode(_model.SelectedRemarkOption.RemarkContents)).Append("</p>");
+            }
+            html.Append(TemplateGenerator.Generate(DataDictionary, template.FooterTemplate));
+            html.Append("</body></html>");
+
+            _log.Information("Building HTML - End");
+            return html.ToString();
         }
 
         private List<Segment> GetSegments()
@@ -703,6 +741,8 @@ namespace LorviNix.Commands
             // Customer-specific builders run after the core keys exist, so they can read those
             // keys or add their own.
             BuildDataDictionaryCustomerSpecific(segments);
+            // Customer builders may mark up the fares, so the total is taken again after them.
+            DataDictionary["TotalCost"] = GetTotalCost(_model.Fares);
 
             BuildRouting();
 

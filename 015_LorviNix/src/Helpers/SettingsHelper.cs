@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using System.Web;
 using System.Text;
 using System.IO;
+using System.Security;
 
 namespace LorviNix.Helpers
 {
@@ -157,7 +158,7 @@ namespace LorviNix.Helpers
             // choice.
             string emailFrom = model.FromEmail == model.SelectedTemplateDefinition.FromEmail_Template ? model.FromEmail_Saved : model.FromEmail;
 
-            sb.AppendFormat("<AgentName>{0}</AgentName>", model.TravelAgent);
+            sb.AppendFormat("<AgentName>{0}</AgentName>", SecurityElement.Escape(model.TravelAgent));
             sb.AppendFormat("<FromEmail>{0}</FromEmail>", HttpUtility.HtmlEncode(emailFrom));
             sb.AppendFormat("<BCCEmail>{0}</BCCEmail>", HttpUtility.HtmlEncode(model.BCCEmail));
             sb.AppendFormat("<HeaderDefault>{0}</HeaderDefault>", HttpUtility.HtmlEncode(model.EmailHeader));
@@ -175,7 +176,7 @@ namespace LorviNix.Helpers
 
                 foreach (TemplateDefinition template in model.TemplateDefinitions)
                 {
-                    sb.AppendFormat("<Template name=\"{0}\">", template.DisplayName);
+                    sb.AppendFormat("<Template name=\"{0}\">", SecurityElement.Escape(template.DisplayName));
                     foreach (OutputOption outputOption in template.PermittedOutputs)
                     {
                         // Each output becomes an element named by its SwitchCaseString, which is
@@ -190,11 +191,11 @@ namespace LorviNix.Helpers
                 sb.AppendFormat("<OffersPlacedAbovePNRSegments>{0}</OffersPlacedAbovePNRSegments>", model.OffersPlacedAbovePNRSegments);
             }
 
-            // TAG mode needs TAGDetails with a selected location, otherwise this line throws.
+            // TAG mode needs TAGDetails; without a selected location its default location is saved.
             if (model.TAGMode)
             {
-                sb.AppendFormat("<TAGLocation>{0}</TAGLocation>", model.TAGDetails.TAGOfficeLocationSelected.LocationName);
-                sb.AppendFormat("<TAGTemplate>{0}</TAGTemplate>", model.SelectedTemplateDefinition.DisplayName);
+                sb.AppendFormat("<TAGLocation>{0}</TAGLocation>", SecurityElement.Escape(model.TAGDetails.TAGLocation));
+                sb.AppendFormat("<TAGTemplate>{0}</TAGTemplate>", SecurityElement.Escape(model.SelectedTemplateDefinition.DisplayName));
             }
 
 

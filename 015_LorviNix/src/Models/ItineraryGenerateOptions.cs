@@ -19,17 +19,11 @@ using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Remarks;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ServiceRequests;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Tickets;
-using Pelvirio.ApplicationFramework.Models.GDS.QueueFolder;
-using Pelvirio.ApplicationFramework.Models.GDS.SabreAvailabilty;
 using Pelvirio.ApplicationFramework.Models.GDS.Session;
 using Pelvirio.ApplicationFramework.Models.General;
 using Pelvirio.ApplicationFramework.Models.General.EmailSending;
-using Pelvirio.ApplicationFramework.Models.General.LogHandler;
 using Pelvirio.ApplicationFramework.Shared.EmailTools;
-using Pelvirio.ApplicationFramework.Shared.Enums;
-using Pelvirio.ApplicationFramework.Shared.Extensions;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
-using Pelvirio.ApplicationFramework.Shared.Log;
 using Pelvirio.ApplicationFramework.Shared.PDFTools;
 using Pelvirio.ApplicationFramework.Shared.WebApiServices;
 using LorviNix.Constants;
@@ -96,37 +90,49 @@ namespace LorviNix.Models
 
         public string SpecificPassengers { get; set; }
         private StarString _specificPassengersSS;
+        private string _specificPassengersSSText;
+        /// <summary>
+        /// Follows SpecificPassengers: rebuilt when the text changes, null once it is cleared.
+        /// </summary>
         public StarString SpecificPassengersSS
         {
             get
             {
-                if (_specificPassengersSS == null && !string.IsNullOrEmpty(SpecificPassengers))
+                if (_specificPassengersSSText != SpecificPassengers)
                 {
-                    _specificPassengersSS = new StarString(gds.HostTransactions.GDSAndCharacter, SpecificPassengers);
+                    _specificPassengersSS = string.IsNullOrEmpty(SpecificPassengers) ? null : new StarString(gds.HostTransactions.GDSAndCharacter, SpecificPassengers);
+                    _specificPassengersSSText = SpecificPassengers;
                 }
                 return _specificPassengersSS;
             }
             set
             {
                 _specificPassengersSS = value;
+                _specificPassengersSSText = SpecificPassengers;
             }
         }
 
         public string SpecificSegments { get; set; }
         private StarString _specificSegmentsSS;
+        private string _specificSegmentsSSText;
+        /// <summary>
+        /// Follows SpecificSegments: rebuilt when the text changes, null once it is cleared.
+        /// </summary>
         public StarString SpecificSegmentsSS
         {
             get
             {
-                if (_specificSegmentsSS == null && !string.IsNullOrEmpty(SpecificSegments))
+                if (_specificSegmentsSSText != SpecificSegments)
                 {
-                    _specificSegmentsSS = new StarString(gds.HostTransactions.GDSAndCharacter, SpecificSegments);
+                    _specificSegmentsSS = string.IsNullOrEmpty(SpecificSegments) ? null : new StarString(gds.HostTransactions.GDSAndCharacter, SpecificSegments);
+                    _specificSegmentsSSText = SpecificSegments;
                 }
                 return _specificSegmentsSS;
             }
             set
             {
                 _specificSegmentsSS = value;
+                _specificSegmentsSSText = SpecificSegments;
             }
         }
 
@@ -195,15 +201,19 @@ namespace LorviNix.Models
         #region Methods
 
         /// <summary>
-        /// Sets up the customer-specific mode for the chosen template's SpecialModeID. The TAG,
-        /// SoldaRix and ValleNex branches do nothing when their details object already exists, so
-        /// reselecting the template keeps what was entered. Zalrevio is a separate if, so its
-        /// details are recreated on every call.
+        /// Sets up the customer-specific mode for the chosen template's SpecialModeID; the modes of
+        /// the other customers are switched off. The TAG, SoldaRix and ValleNex branches do nothing
+        /// more when their details object already exists, so reselecting the template keeps what
+        /// was entered. Zalrevio is a separate if, so its details are recreated on every call.
         /// </summary>
         public void CustomSelectedTemplateChanged()
         {
             _log.Information("Start Custom Selected Template Changed");
-            
+            TAGMode = SelectedTemplateDefinition.SpecialModeID == TAGSpecialModeID;
+            TPEMode = SelectedTemplateDefinition.SpecialModeID == TPEModeID;
+            ValleNexLetterMode = SelectedTemplateDefinition.SpecialModeID == BMLetterSpecialModeID;
+            ZalrevioLetterMode = SelectedTemplateDefinition.SpecialModeID == ZalrevioLetterModeID;
+
             if (SelectedTemplateDefinition.SpecialModeID == TAGSpecialModeID)
             {
                 _log.Information("Contoso Travel Specific - Creating Class");
@@ -376,9 +386,7 @@ namespace LorviNix.Models
 
                 _log.Information("Retrieving Flights from PNR");
                 Flights = gds.FlightTransactions.GetFlightsFromBookingFileDetailed();
-                // The backing StarStrings are cleared together with their source strings. If only
-                // the strings were cleared, the getters would keep returning the cached values
-                // from the previous booking.
+                // The passenger and segment filters of the previous booking are cleared.
                 this.SpecificPassengersSS = null;
                 this.SpecificSegmentsSS = null;
                 this.SpecificPassengers = null;

@@ -133,9 +133,10 @@ namespace LorviNix.Models
             // The value is 24-hour only when TimeFormat is exactly "24". Any other value,
             // including "24h", selects 12-hour. A missing attribute means 24-hour.
             this.TimeIn24HrFormat = templateElement.Attribute("TimeFormat") != null ? (templateElement.Attribute("TimeFormat").Value == "24" ? true : false) : true;
-            // These are .NET custom date format strings. "hh:mm tt" turns 14:05 into "02:05 PM".
+            // These are .NET custom date format strings. "hh:mm tt" turns 14:05 into "02:05 PM",
+            // "HH:mm" into "14:05".
             this.TimeFormat12Hr = templateElement.Attribute("TimeFormat12") != null ? templateElement.Attribute("TimeFormat12").Value : "hh:mm tt";
-            this.TimeFormat24Hr = templateElement.Attribute("TimeFormat24") != null ? templateElement.Attribute("TimeFormat24").Value : "HH:mm tt";
+            this.TimeFormat24Hr = templateElement.Attribute("TimeFormat24") != null ? templateElement.Attribute("TimeFormat24").Value : "HH:mm";
 
             // An empty string means there is no override for the sender address.
             this.FromEmail_Template = templateElement.Attribute("FromEmailOverride") != null ? templateElement.Attribute("FromEmailOverride").Value : string.Empty;
@@ -184,10 +185,9 @@ namespace LorviNix.Models
                 }
             }
 
-            // This is a case-sensitive comparison with "true". "True" or " true " leaves the
-            // save-location field hidden, even though HandleOutputOptions accepts those values and
-            // still offers Save Files.
-            this.DisplayOptions.FileSaveLocationVisible = (templateElement.Element("PermittedOutputs")?.Element("SaveFiles")?.Value == "true" ? true : false);
+            // Read as HandleOutputOptions reads it (any case, spaces trimmed), so the save-location
+            // field shows whenever Save Files is offered.
+            this.DisplayOptions.FileSaveLocationVisible = string.Equals(templateElement.Element("PermittedOutputs")?.Element("SaveFiles")?.Value.Trim(), "true", StringComparison.OrdinalIgnoreCase);
 
         }
 

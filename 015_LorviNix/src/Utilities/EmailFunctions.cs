@@ -68,13 +68,13 @@ namespace LorviNix.Utilities
             if (Model.SelectedTemplateDefinition.DisplayOptions.EmailCCVisible && !string.IsNullOrEmpty(Model.CCEmail))
             {
                 _log.Information("Email - CC Email: {Email}", Model.CCEmail);
-                CurrentEmailModel.CCEmailAddresses = Model.CCEmail.Replace(";", ",").Split(',').ToList();
+                CurrentEmailModel.CCEmailAddresses = Model.CCEmail.Replace(";", ",").Split(',').Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
             }
 
             if (Model.SelectedTemplateDefinition.DisplayOptions.EmailBCCVisible && !string.IsNullOrEmpty(Model.BCCEmail))
             {
                 _log.Information("Email - BCC Email: {Email}", Model.BCCEmail);
-                CurrentEmailModel.BCCEmailAddresses = Model.BCCEmail.Replace(";", ",").Split(',').ToList();
+                CurrentEmailModel.BCCEmailAddresses = Model.BCCEmail.Replace(";", ",").Split(',').Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
             }
             else if (!string.IsNullOrEmpty(Model.SMTPSettings?.BccEmailAddress))
             {
@@ -353,15 +353,15 @@ namespace LorviNix.Utilities
                 _log.Information("Outlook New - Add header so eml file will open as draft");
                 var lines = System.IO.File.ReadAllLines(fileName, System.Text.Encoding.UTF8).ToList();
                 // X-Unsent: 1 as the first header makes the client open the file as an unsent
-                // draft rather than a received message.
+                // draft rather than a received message; no byte order mark may stand before it.
                 lines.Insert(0, "X-Unsent: 1");
-                System.IO.File.WriteAllLines(fileName, lines, System.Text.Encoding.UTF8);
+                System.IO.File.WriteAllLines(fileName, lines, new System.Text.UTF8Encoding(false));
 
                 System.Diagnostics.ProcessStartInfo process = new System.Diagnostics.ProcessStartInfo
                 {
                     FileName = "olk.exe",
                     UseShellExecute = true,
-                    Arguments = fileName
+                    Arguments = "\"" + fileName + "\""
                 };
                 // UseShellExecute lets the shell locate olk.exe. The method returns as soon as it
                 // is launched, without waiting.

@@ -26,7 +26,7 @@ namespace LorviNix.Models.CustomerSpecific
 
                 // Dictionary.Add throws if the key already exists, which jumps to the catch and
                 // skips every later step.
-                DataDictionary.Add("TELVONEXDetails", _model.TELVONEXDetails);
+                DataDictionary.Add("TELVONEXDetails", _model.TPEDetails);
 
                 //Add Custom Corporate Markup
                 string CorpID = _model.InvRmks.FirstOrDefault(inv => inv.OrigData.StartsWith("CORPORATE ID:"))?.OrigData.Split(new String[] { "ID:" }, StringSplitOptions.None)?[1]?.Trim();

@@ -28,7 +28,7 @@ namespace LorviNix.Models.CustomerSpecific
 
         public void Execute(object parameter)
         {
-            _vModel.TELVONEXResendReason = _vModel.Model.TELVONEXDefaultResendReasonText;
+            _vModel.TELVONEXResendReason = _vModel.Model.TPEDefaultResendReasonText;
             _vModel.TELVONEXShowResendReasonField = true;
         }
     }

@@ -1,6 +1,7 @@
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -14,13 +15,19 @@ namespace LorviNix.Models.CustomerSpecific
         public string TAGLocation => TAGOfficeLocationSelected?.LocationName ?? "London";
         public TAGOfficeLocation TAGOfficeLocationSelected { get; set; }
         public bool TAGHideHotelRate { get; set; } = false;
+        // Remarks and host dates are written with English month names, whatever the machine's culture.
+        private static readonly CultureInfo EnglishCulture = new CultureInfo("en-US");
         public void BuildDataDictionaryCustomerSpecific(List<Segment> segments, Dictionary<string, object> DataDictionary, ItineraryGenerateOptions _model)
         {
             // Adding with Add means DataDictionary must not already hold "TAGDetails", or this
             // throws.
             DataDictionary.Add("TAGDetails", _model.TAGDetails);
 
-            _model.SMTPSettings.BccEmailAddress = _model.FromEmail;
+            // The agent's address is the BCC only where the configuration names none.
+            if (_model.SMTPSettings != null && string.IsNullOrEmpty(_model.SMTPSettings.BccEmailAddress))
+            {
+                _model.SMTPSettings.BccEmailAddress = _model.FromEmail;
+            }
 
             // Set Hotel Information to Hotel Object
             foreach (Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel hot in (List<Segment>)DataDictionary["Hotels"])
@@ -87,7 +94,7 @@ namespace LorviNix.Models.CustomerSpecific
                 // containing that text is taken, not only the "EGLOBAL PNR" ones.
                 if (eglobalEnum.Any())
                 {
-                    var egg = GeneralRemarks.FirstOrDefault(np => np.OrigData.Contains(flt.FlightNumber + flt.BookingClass + " " + flt.StartDateTime.ToString("ddMMM").ToUpper() + " " + flt.StartPointIATA.Code + " " + flt.EndPointIATA.Code));
+                    var egg = GeneralRemarks.FirstOrDefault(np => np.OrigData.Contains(flt.FlightNumber + flt.BookingClass + " " + flt.StartDateTime.ToString("ddMMM", EnglishCulture).ToUpper() + " " + flt.StartPointIATA.Code + " " + flt.EndPointIATA.Code));
                     if (egg != null)
                     {
                         //EGLOBAL PNR
@@ -328,7 +335,7 @@ namespace LorviNix.Models.CustomerSpecific
                                     // The pickup time is four digits plus A or P, for example
                                     // "0930A"; Substring(4) passes that A/P letter on separately.
                                     // Only the day and month of the existing start date are kept.
-                                    anc.StartDateTime = DateTimeConverter.ConvertHostFormat(anc.StartDateTime.ToString("ddMMM"), match.Groups["PUTime"].Value, match.Groups["PUTime"].Value.Substring(4), true);
+                                    anc.StartDateTime = DateTimeConverter.ConvertHostFormat(anc.StartDateTime.ToString("ddMMM", EnglishCulture), match.Groups["PUTime"].Value, match.Groups["PUTime"].Value.Substring(4), true);
                                 }
                                 if (match.Groups["DropOff"].Success)
                                 {
@@ -360,7 +367,7 @@ namespace LorviNix.Models.CustomerSpecific
                                 }
                                 if (match.Groups["PUTime"].Success)
                                 {
-                                    anc.StartDateTime = DateTimeConverter.ConvertHostFormat(anc.StartDateTime.ToString("ddMMM"), match.Groups["PUTime"].Value, match.Groups["PUTime"].Value.Substring(4), true);
+                                    anc.StartDateTime = DateTimeConverter.ConvertHostFormat(anc.StartDateTime.ToString("ddMMM", EnglishCulture), match.Groups["PUTime"].Value, match.Groups["PUTime"].Value.Substring(4), true);
                                 }
                                 if (match.Groups["DropOff"].Success)
                                 {
