@@ -1,0 +1,22 @@
+// Stand-in for WPF's PresentationFramework under Mono, not WPF: only the message box that the
+// program code run by the tests calls. No window is shown: the message is written to the error
+// output and answered OK.
+using System;
+
+namespace System.Windows
+{
+    public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
+
+    public enum MessageBoxImage { None = 0, Hand = 16, Stop = 16, Error = 16, Question = 32, Exclamation = 48, Warning = 48, Asterisk = 64, Information = 64 }
+
+    public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
+
+    public static class MessageBox
+    {
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            Console.Error.WriteLine("MessageBox " + caption + ": " + messageBoxText);
+            return MessageBoxResult.OK;
+        }
+    }
+}
