@@ -328,16 +328,17 @@ class SabreHost
     {
         if (session.Working == null)
             return "¥NO TRANS AAA";
-        string type = "REG", code = "A5";
+        string type = "REG", code = "A5", qualifier = null;
         if (text.StartsWith("¥S") && text.Contains(' ')) { type = "ITINSEGASSOC"; text = text.Substring(text.IndexOf(' ') + 1); }
         else if (text.StartsWith("¥")) { type = "ITINERARY"; text = text.Substring(1); }
         else if (text.StartsWith(".")) { type = "INVOICE"; text = text.Substring(1); }
         else if (text.StartsWith("H-")) { type = "HS"; code = "A5H"; text = text.Substring(2); }
-        else if (text.Length > 1 && text[1] == '¥') { type = "CODED"; }
+        else if (text.Length > 1 && text[1] == '¥') { type = "CODED"; qualifier = text.Substring(0, 1); text = text.Substring(2); }
         var remarks = Reservation(session).Element(Res + "Remarks");
         if (remarks == null) Reservation(session).Add(remarks = new XElement(Res + "Remarks"));
         int index = remarks.Elements(Res + "Remark").Count() + 1;
         remarks.Add(new XElement(Res + "Remark", new XAttribute("index", index), new XAttribute("type", type), new XAttribute("id", 100 + index),
+            qualifier == null ? null : new XAttribute("code", qualifier),
             new XElement(Res + "RemarkLines", new XElement(Res + "RemarkLine", new XElement(Res + "Text", text)))));
         session.Changes.Add((code, text));
         return "*";

@@ -22,9 +22,9 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile
         public string Remark { get; set; }
         public string SabreNameNumber { get; set; }
         public string PassengerProfileID { get; set; }
-        public List<TravelDocument> TravelDocuments { get; set; }
-        public List<FrequentFlyer> FrequentFlyerDetails { get; set; }
-        public List<BaggageAllowance> BaggageAllowance { get; set; }
+        public List<TravelDocument> TravelDocuments { get; set; } = new List<TravelDocument>();
+        public List<FrequentFlyer> FrequentFlyerDetails { get; set; } = new List<FrequentFlyer>();
+        public List<BaggageAllowance> BaggageAllowance { get; set; } = new List<BaggageAllowance>();
 
         #endregion
     }
