@@ -69,12 +69,14 @@ namespace Pelvirio.Tests.LorviNix
         }
 
         /// <summary>
-        /// The booking's general remarks, read again from the host (Send ends the booking).
+        /// The booking's general (or, with false, itinerary) remarks, read again from the host: Send
+        /// ends the booking.
         /// </summary>
-        public System.Collections.Generic.List<string> GeneralRemarks()
+        public System.Collections.Generic.List<string> Remarks(bool general = true)
         {
             Model.gds.BookingFileTransactions.RetrieveSpecificBookingFile("QWERTY", false, false, null);
-            return Model.gds.RemarkTransactions.GetGeneralRemarks().ConvertAll(r => r.OrigData);
+            return general ? Model.gds.RemarkTransactions.GetGeneralRemarks().ConvertAll(r => r.OrigData)
+                : Model.gds.RemarkTransactions.GetItineraryRemarks().ConvertAll(r => r.OrigData);
         }
 
         public SendCommand Send => (SendCommand)ViewModel.SendCommand;

@@ -26,7 +26,7 @@ namespace Pelvirio.Tests.LorviNix
             {
                 var model = app.Model;
                 Assert.Equal("QWERTY", model.SessionInfo.GenPNRInfo.RecordLocator);
-                Assert.Equal(new[] { "Itinerary", "Contoso Travel" }, model.TemplateDefinitions.Select(t => t.DisplayName));
+                Assert.Equal(new[] { "Itinerary", "Contoso Travel", "TELVONEX" }, model.TemplateDefinitions.Select(t => t.DisplayName));
                 Assert.Equal("Itinerary", app.ViewModel.SelectedTemplateDefinition.DisplayName);
                 Assert.Equal("Passports", app.ViewModel.SelectedRemarkOption.DisplayName);
                 Assert.Equal("john.smith//example.com", model.Emails.Single(e => e.IsSelected).Email);
@@ -39,7 +39,7 @@ namespace Pelvirio.Tests.LorviNix
 
                 Assert.Equal("Itinerary", app.ViewModel.SelectedTemplateDefinition.DisplayName);
                 Assert.Null(model.SpecificPassengers);
-                Assert.Equal(2, model.TemplateDefinitions.Count);
+                Assert.Equal(3, model.TemplateDefinitions.Count);
             }
         }
 
@@ -142,7 +142,7 @@ namespace Pelvirio.Tests.LorviNix
                 Assert.False(app.Send.GenerateOutput());
 
                 Assert.Equal("", app.Send.HTMLString);
-                Assert.DoesNotContain(app.GeneralRemarks(), r => r.Contains("SENT TO"));
+                Assert.DoesNotContain(app.Remarks(), r => r.Contains("SENT TO"));
             }
         }
 
@@ -175,7 +175,7 @@ namespace Pelvirio.Tests.LorviNix
                 Assert.Contains("QWERTY-SMITH-", mail.Data);
                 Assert.Contains("QWERTY-1 Flight 10Mar LHR.ics", mail.Data);
                 Assert.True(app.Send.PDFStream.Length > 0);
-                Assert.Contains(app.GeneralRemarks(), r => r.StartsWith("ITINERARY SENT TO TRAVELLER//EXAMPLE.COM ON "));
+                Assert.Contains(app.Remarks(), r => r.StartsWith("ITINERARY SENT TO TRAVELLER//EXAMPLE.COM ON "));
             }
         }
 
@@ -199,7 +199,33 @@ namespace Pelvirio.Tests.LorviNix
                 Assert.Contains("QWERTY-1 Flight 10Mar LHR.ics", names);
                 Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(app.Folder, names[0])));
                 Assert.Contains("BEGIN:VEVENT", File.ReadAllText(Path.Combine(app.Folder, "QWERTY-1 Flight 10Mar LHR.ics")));
-                Assert.Contains(app.GeneralRemarks(), r => r.StartsWith("ITINERARY SAVED TO FILES ON "));
+                Assert.Contains(app.Remarks(), r => r.StartsWith("ITINERARY SAVED TO FILES ON "));
+            }
+        }
+
+        [Fact]
+        public void TheTelvonexTemplateMarksUpTheTotalAndWritesTheResendReasons()
+        {
+            using (var app = new LorviNixSession(gds =>
+            {
+                gds.RemarkTransactions.SendInvoiceRemarkFreeText("CORPORATE ID: 4711");
+                gds.RemarkTransactions.SendInvoiceRemarkFreeText("MARKUP/CORPORATE ID 4711/100=200=300");
+            }))
+            {
+                app.ViewModel.SelectedTemplateDefinition = Template(app, "TELVONEX");
+                app.ViewModel.PopulateResendReasonsCommand.Execute(null);
+
+                Assert.True(app.Model.TPEMode);
+                Assert.True(app.ViewModel.TELVONEXShowResendReasonField);
+                app.ViewModel.PreviewHTML = "";
+                Assert.Contains("Total GBP 1,680.50", app.ViewModel.PreviewHTML);
+
+                app.Send.Init();
+                app.Behind("CreateDataDictionaryAndHTMLString");
+                app.Behind("UpdatePNRWithRemark");
+
+                Assert.Same(app.Model.TPEDetails, app.Send.DataDictionary["TELVONEXDetails"]);
+                Assert.Contains("FLIGHT TIMES CHANGED", app.Remarks(false));
             }
         }
 
