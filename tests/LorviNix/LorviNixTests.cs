@@ -180,6 +180,32 @@ namespace Pelvirio.Tests.LorviNix
         }
 
         [Fact]
+        public void BehindTheLicenceOutlookSendsTheItineraryWithItsAttachmentsAndTheConfiguredBcc()
+        {
+            using (var app = new LorviNixSession())
+            {
+                var model = app.Model;
+                model.Emails.Single().IsSelected = false;
+                model.EmailAddressToAdd = "traveller@example.com";
+                app.ViewModel.AddEmailCommand.Execute(null);
+                model.OutputOptionsForTemplate.Single(o => o.ShortTitle == "ICS").IsSelected = true;
+                Microsoft.Office.Interop.Outlook.Outbox.Folder = app.Folder;
+                app.Send.Init();
+
+                app.Behind("CreateDataDictionaryAndHTMLString");
+                app.Behind("BuildPDFStream");
+                app.Behind("BuildICSAttachments");
+                LorviNixSession.Utility("EmailFunctions", "SendEmailUsingOutlook", app.NewMailer(), false);
+
+                var item = File.ReadAllLines(Directory.GetFiles(Path.Combine(app.Folder, "Sent"), "MailItem.txt", SearchOption.AllDirectories).Single());
+                Assert.Equal(new[] { "To: traveller@example.com", "CC: ", "BCC: records@agency.example", "Subject: Itinerary QWERTY for Mr John Smith" }, item.Take(4));
+                Assert.StartsWith("Attachment: QWERTY-SMITH-", item[4]);
+                Assert.Equal("Attachment: QWERTY-1 Flight 10Mar LHR.ics", item[5]);
+                Assert.Contains(item, l => l.Contains("Please find your itinerary for QWERTY."));
+            }
+        }
+
+        [Fact]
         public void BehindTheLicenceSaveFilesWritesThePdfAndCalendarFilesAndRemarksTheBooking()
         {
             using (var app = new LorviNixSession())
