@@ -15,7 +15,7 @@ public static class Terminal
     {
         lock (host.Lock)
         {
-            entry = entry.Trim();
+            entry = entry.Trim().ToUpperInvariant();
             List<string> rows = context.SignedOn || entry == "SOF" ? Rows(host, context, entry) : new List<string> { "AGENT NOT SIGNED ON" };
             var screen = new StringBuilder();
             foreach (string row in rows) screen.Append(row.Length >= HostData.Width ? row : row.PadRight(HostData.Width));

@@ -11,16 +11,19 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Con
     {
         /// <summary>
         /// The e-mail fields of the booking (Email: item number, type and data). The host keeps "@"
-        /// as "//" and "_" as "--", as the remark senders write them, so both are turned back here.
+        /// as "//" and "_" as "--", as the remark senders write them, so both are turned back here. EmailAddress reads
+        /// CurrentData, which is the text as read.
         /// </summary>
         public List<Email> GetEmails()
         {
             var emails = new List<Email>();
             foreach (XElement email in GDSCache.GDSPNR.Descendants("Email"))
             {
+                string address = email.Element("Data").Value.Replace("//", "@").Replace("--", "_");
                 emails.Add(new Email
                 {
-                    OrigData = email.Element("Data").Value.Replace("//", "@").Replace("--", "_"),
+                    OrigData = address,
+                    CurrentData = address,
                     OrigNumber = Convert.ToInt32(email.Element("ItemNum").Value),
                     Type = "E",
                     OrigPassengerAssociation = new StarString(GDSCache.AssociationsAndCharacter),
