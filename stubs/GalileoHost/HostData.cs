@@ -1,7 +1,12 @@
-// Part of the Galileo host stand-in: what it holds. Bookings are retrieve replies written as files into the data
-// folder (any *.xml with a GenPNRInfo/RecLoc); Queues.json places them on queues; Schedules.json holds the flights
-// that the availability, timetable, shopping and flight-leg screens show; Tickets/<number>.xml and
-// Descriptions/<key>.xml hold e-ticket and car/hotel description replies.
+// Part of the Galileo host stand-in: what it holds, read from the --data folder at start.
+//   *.xml                 bookings: retrieve replies (PNRBFManagement_49 with PNRBFRetrieve, stored quotes...) found by
+//                         their GenPNRInfo/RecLoc; ends are written back into the file;
+//   Queues.json           {"<queue>": {"<category, 0 for none>": ["<record locator>", ...]}};
+//   Schedules.json        [{Carrier, Flight, Days "1234567", Classes "J9 Y9", Fare, Currency, FareBasis,
+//                           Legs: [{From, To, Dep, Arr, DayChange, DepTerminal, ArrTerminal, Equipment, Miles,
+//                                   Co2Economy, Co2Premium, Meals, Duration "h:mm"}]}] for the flight screens;
+//   Tickets/<13 digits>.xml             e-ticket retrieval replies;
+//   Descriptions/CAR-<vendor>-<location>.xml, HTL-<property>[-<keyword>].xml   description replies.
 using System.Text;
 using System.Text.Json;
 using System.Xml.Linq;
