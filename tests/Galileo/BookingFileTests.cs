@@ -64,6 +64,20 @@ namespace Pelvirio.Tests.Galileo
         }
 
         [Fact]
+        public void SessionlessCredentialsReadTheBookingAndTerminalScreens()
+        {
+            using (var host = new GalileoHostSession(sessioned: false))
+            {
+                var gds = host.Gds;
+                Assert.True(gds.BookingFileTransactions.RetrieveSpecificBookingFile("ABC123", false, false, string.Empty));
+
+                var flights = gds.FlightTransactions.GetFlightsFromBookingFileDetailed();
+                Assert.Equal(3451, flights[0].FlightLegs.Single().Mileage);
+                Assert.False(gds.HostTransactions.LastCrypticResponse.ErrorReturned);
+            }
+        }
+
+        [Fact]
         public void CarsAndHotelsWithTheirDescriptions()
         {
             using (var host = new GalileoHostSession())
