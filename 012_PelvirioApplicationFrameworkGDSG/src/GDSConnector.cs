@@ -99,8 +99,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo {
             // Find all smartpoint processes no matter what user is running them - usually there is only one as Smartpoint is a single user app
             // This is important b/c in a terminal networking environment another user may have smartpoint up, so we need to make sure that this
             // user has it up.  No point in looking for user if there is only one process.
-            IEnumerable<Process> smartpointProcesses = Process.GetProcesses().Where(runproc => runproc.ProcessName.Equals("travelport.smartpoint", StringComparison.OrdinalIgnoreCase) ||
-                                                                                                runproc.ProcessName.Equals("travelport.smartpoint.app", StringComparison.OrdinalIgnoreCase));
+            // Looked up by name: reading the name of a process from the whole list throws when that
+            // process exits meanwhile.
+            IEnumerable<Process> smartpointProcesses = Process.GetProcessesByName("travelport.smartpoint").Concat(Process.GetProcessesByName("travelport.smartpoint.app"));
 
             if (!smartpointProcesses.Any()) {
                 return false;

@@ -147,6 +147,12 @@ public static class Structured
         var result = new XElement("EndTransaction", new XElement("EndTransactResponse", new XElement("RecLoc", booking.RecLoc)));
         reply.Add(result);
         var places = queueMods?.Descendants("QueueCatInfo").ToList() ?? new List<XElement>();
+        if (!places.Any() && context.OnQueue != null)
+        {
+            // Ending a booking worked from a queue takes it off the queue and shows the next one.
+            if (!MoveOnQueue(host, context, true)) result.Add(Message("I", "QUEUE EMPTY"));
+            return true;
+        }
         if (places.Any())
         {
             if (context.OnQueue is var (q, _))

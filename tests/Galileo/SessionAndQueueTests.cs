@@ -90,6 +90,22 @@ namespace Pelvirio.Tests.Galileo
         }
 
         [Fact]
+        public void EndWhilstOnQueueMovesToTheNextBookingUntilTheQueueIsEmpty()
+        {
+            using (var host = new GalileoHostSession())
+            {
+                var queues = host.Gds.QueueTransactions;
+                Assert.True(queues.SignIntoQueue("70", "0", string.Empty, false));
+
+                Assert.False(queues.EndBookingWhilstOnQueue(true, " ", false));
+                Assert.True(queues.EndBookingWhilstOnQueue(true, "TKTINSPECT", false));
+                Assert.Equal("XYZ789", host.Gds.GeneralInfoTransactions.GetGeneralInfo().RecordLocator);
+                Assert.True(queues.EndBookingWhilstOnQueue(true, "TKTINSPECT", false));
+                Assert.Equal(0, queues.QueueCount("70").TotalNumberOnQueue);
+            }
+        }
+
+        [Fact]
         public void BookingListPlacesTheBranchBookingsOnTheQueue()
         {
             using (var host = new GalileoHostSession())
