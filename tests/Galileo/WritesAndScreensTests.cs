@@ -96,11 +96,11 @@ namespace Pelvirio.Tests.Galileo
             using (var host = new GalileoHostSession())
             {
                 var gds = host.Gds;
-                gds.HostTransactions.SendCrypticEntry("TTLHRJFK15JAN", true, false);
-                var timetable = gds.FlightTransactions.GetFlightsFromTimeTable(2).AvailOrTTFlights;
-                Assert.Equal(6, timetable.Count);
-                Assert.Equal("NNNNNNN".Length, ((string)timetable.Single(f => f.FlightNumber == "3").CustomProperties["FlightFrequency"]).Length);
-                Assert.Equal("YYYYYNN", timetable.Single(f => f.FlightNumber == "3").CustomProperties["FlightFrequency"]);
+                gds.HostTransactions.SendCrypticEntry("TTLHRMAN15JAN", true, false);
+                var timetable = gds.FlightTransactions.GetFlightsFromTimeTable(3).AvailOrTTFlights;
+                Assert.Equal(18, timetable.Count);
+                Assert.Equal("YYYYYNN", timetable.Single(f => f.FlightNumber == "1380").CustomProperties["FlightFrequency"]);
+                Assert.Equal(new DateTime(2027, 1, 15, 22, 0, 0), timetable.Single(f => f.FlightNumber == "1396").StartDateTime);
 
                 gds.HostTransactions.SendCrypticEntry("FS15JANLHRJFK", true, false);
                 var options = gds.FlightTransactions.GetFlightsFromShopping();
