@@ -2,6 +2,7 @@ using System;
 using System.Net.Sockets;
 using Pelvirio.ApplicationFramework.GDS;
 using Pelvirio.ApplicationFramework.GDS.Sabre;
+using Pelvirio.ApplicationFramework.GDS.Galileo;
 
 namespace Pelvirio.ApplicationFramework.DependancyManager
 {
@@ -19,6 +20,7 @@ namespace Pelvirio.ApplicationFramework.DependancyManager
             switch (gdsName)
             {
                 case "SABRE": return new GDSSabre().RegisterTransactions();
+                case "GALILEO": return new GDSGalileo().RegisterTransactions();
                 default: throw new NotSupportedException("No connector for GDS " + gdsName);
             }
         }
@@ -29,7 +31,20 @@ namespace Pelvirio.ApplicationFramework.DependancyManager
         public static IGDS GetGDS()
         {
             if (Answers(GDS.Sabre.Comms.DesktopAPI.EndpointURL)) return GetGDS("SABRE");
+            if (Registered("HostAccess.StructuredQuery")) return GetGDS("GALILEO");
             throw new InvalidOperationException("No GDS desktop host answers on this machine");
+        }
+
+        private static bool Registered(string progId)
+        {
+            try
+            {
+                return Type.GetTypeFromProgID(progId) != null;
+            }
+            catch (NotImplementedException)
+            {
+                return false; // a runtime without COM activation
+            }
         }
 
         private static bool Answers(string url)

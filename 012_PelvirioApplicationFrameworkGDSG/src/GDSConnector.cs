@@ -6,6 +6,7 @@ using System.Collections;
 using System.Linq;
 using System.Diagnostics;
 using System.IO;
+using System.Xml.Linq;
 
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 using Pelvirio.ApplicationFramework.Models.General;
@@ -98,8 +99,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo {
             // Find all smartpoint processes no matter what user is running them - usually there is only one as Smartpoint is a single user app
             // This is important b/c in a terminal networking environment another user may have smartpoint up, so we need to make sure that this
             // user has it up.  No point in looking for user if there is only one process.
-            IEnumerable<Process> smartpointProcesses = Process.GetProcesses().Where(runproc => runproc.ProcessName.Equals("travelport.smartpoint", StringComparison.OrdinalIgnoreCase) ||
-                                                                                                runproc.ProcessName.Equals("travelport.smartpoint.app", StringComparison.OrdinalIgnoreCase));
+            // Looked up by name: reading the name of a process from the whole list throws when that
+            // process exits meanwhile.
+            IEnumerable<Process> smartpointProcesses = Process.GetProcessesByName("travelport.smartpoint").Concat(Process.GetProcessesByName("travelport.smartpoint.app"));
 
             if (!smartpointProcesses.Any()) {
                 return false;
@@ -152,7 +154,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo {
         /// <param name="cryptic">The string representation of the cryptic command</param>
         /// <param name="transmit">Determines whether the command is transmitted for processing on the GDS</param>
         /// <param name="autoMoveDown">Determines the next sent command will moved down the Galileo screen</param>
-        public static void SendCrypticEntry(String cryptic, Boolean transmit, Boolean autoMoveDown) {
+        public static void SendCrypticEntry(String cryptic, Boolean transmit, Boolean autoMoveDown = false) {
             if (WebServicesModeOn) {
                 WebServicesAPI.SendCrypticEntry(cryptic, transmit, autoMoveDown);
             } else {
