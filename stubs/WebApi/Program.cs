@@ -2,7 +2,7 @@
 // service. It answers from the files under Data/ (read at start):
 //   EncodeDecode/*.json  {"<Table>": {"<key>": record-or-text}}, all files merged table by table;
 //   Regex/*.json         {"<Key>": "pattern"}, all files merged;
-//   Customisation/<customisationType>.<ext>, returned as text;
+//   Customisation/<productCode>.<customisationType>.<ext>, else <customisationType>.<ext>, returned as text;
 //   Accounts/*.json      {"<HostGDS>;<GDSID>": AccountInfo}, all files merged.
 // Licence/authorisation requests are always refused. Start: dotnet run --project stubs/WebApi -- --urls http://127.0.0.1:5080
 using System;
@@ -80,7 +80,7 @@ app.MapGet("/v1/Authorisation/IsPCCAuthorisedForVisaEase", Refuse);
 app.MapGet("/v1/Authorisation/GetAccountInfo", (HttpRequest r) =>
     Json(accounts.GetValueOrDefault(Q(r, "HostGDS") + ";" + Q(r, "GDSID")) ?? new JsonObject { ["HostGDS"] = Q(r, "HostGDS"), ["GDSID"] = Q(r, "GDSID") }));
 
-app.MapGet("/v1/Customisation/GetCustomisation", (HttpRequest r) => Customisation(Q(r, "CustomisationType")));
+app.MapGet("/v1/Customisation/GetCustomisation", (HttpRequest r) => Customisation(Q(r, "CustomisationType"), Q(r, "ProductCode")));
 app.MapGet("/v1/Customisation/GetCustomisationSpecificType", (HttpRequest r) => Customisation(Q(r, "customisationType")));
 app.MapGet("/v1/Configuration/GetRegularExpression", (HttpRequest r) =>
     regex.TryGetValue(Q(r, "key"), out var pattern) ? Json(pattern) : Results.NotFound("No regular expression named " + Q(r, "key")));
@@ -94,12 +94,12 @@ IResult Refuse(HttpRequest r) => Json(new JsonObject
     ["GDSIDUsedForAuthentication"] = Q(r, "GDSID")
 });
 
-IResult Customisation(string type)
+IResult Customisation(string type, string product = "")
 {
     string folder = Path.Combine(dataFolder, "Customisation");
-    string file = Directory.Exists(folder)
-        ? Directory.GetFiles(folder).FirstOrDefault(f => Same(Path.GetFileNameWithoutExtension(f), type))
-        : null;
+    string[] files = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
+    string file = files.FirstOrDefault(f => Same(Path.GetFileNameWithoutExtension(f), product + "." + type))
+        ?? files.FirstOrDefault(f => Same(Path.GetFileNameWithoutExtension(f), type));
     return file == null ? Results.NotFound("No customisation " + type) : Json(File.ReadAllText(file));
 }
 

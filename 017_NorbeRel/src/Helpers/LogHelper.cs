@@ -41,21 +41,21 @@ namespace NorbeRel.Helpers
         }
         internal static ObservableCollection<string> LogMessages { get; set; } = new ObservableCollection<string>();
         /// <summary>
-        /// Writes to the on-screen list, to the file log, and, when ErrorMsg is set, to the email
-        /// error list. The "ERROR" prefix shows only when both ErrorMsg and ex are set, but
-        /// ErrorMsg alone still counts the message as a reported error.
+        /// Writes to the on-screen list, to the file log, and, when isError is set, to the email
+        /// error list. The "ERROR" prefix shows only when both isError and ex are set, but
+        /// isError alone still counts the message as a reported error.
         /// </summary>
-        internal static void AddToLog(ILogger logger, string message, bool ErrorMsg, Exception? ex = null)
+        internal static void AddToLog(ILogger logger, string message, bool isError = false, Exception ex = null)
         {
             DateTime timeNow = DateTime.Now;
-            var logmessage = timeNow.ToString("G") + " - " + (((ex == null) || !ErrorMsg) ? "Info : " : "** ERROR : ") + message;
+            var logmessage = timeNow.ToString("G") + " - " + (((ex == null) || !isError) ? "Info : " : "** ERROR : ") + message;
             // The collection is bound to the UI, so it is updated on the dispatcher thread. This
             // allows calls from the background process.
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 LogMessages.Add(logmessage);
             });
-            if (ErrorMsg)
+            if (isError)
             {
                 EmailDataModel.ErrorsReported.Add(message);
             }

@@ -13,7 +13,6 @@ using System.Timers;
 using NorbeRel.ViewModel;
 using Serilog;
 using Pelvirio.ApplicationFramework.Common.GDS.BookingFile.Tickets;
-using Pelvirio.ApplicationFramework.Models.GDS.EmailDetails;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
 using Pelvirio.ApplicationFramework.Models.GDS.Queues;
 using Pelvirio.ApplicationFramework.Models.GDS.Session;
@@ -120,7 +119,7 @@ namespace NorbeRel.Helpers
                         }
                     }
                     // Check authorisation
-                    LogHelper.AddToLog(_log, "Checking Authorisation for " + sessionInfo.PelvirioSOAID, false);
+                    LogHelper.AddToLog(_log, "Checking Authorisation for " + branch.OfficeOrPCC, false);
                     var authorisationResponse = ProductAuthorisation.IsPCCAuthorisedWithDetails("ticketnumberinspector", branch.OfficeOrPCC, sessionInfo.HostGDS);
                     if (authorisationResponse?.IsAuthorised ?? false)
                     {
@@ -170,7 +169,7 @@ namespace NorbeRel.Helpers
             finally
             {
                 // Cleanup errors are swallowed so CleanUpGDS always runs and the GDS instance is
-                // reset for the next run.
+                // reset for the next run. A failed e-mail still leaves the queue and signs off.
                 try
                 {
                     if (vModel.SendEmail)
@@ -178,6 +177,12 @@ namespace NorbeRel.Helpers
                         string htmlEmailTemplate = ProductCustomisation.GetCustomisation(sessionInfo?.PelvirioSOAID, sessionInfo?.HostGDS, string.Empty, string.Empty, "ticketnumberinspector", "HTML");
                         EmailGeneratorHelper.SendResultsEmail(VModel._mainModel.EmailDetails, EmailData, htmlEmailTemplate);
                     }
+                }
+                catch (Exception) { }
+                // This run's errors are reported (or not) by now, with or without an e-mail.
+                EmailDataModel.ErrorsReported.Clear();
+                try
+                {
                     GDSHelper.MyGDS.QueueTransactions.IgnoreBookingFileAndExitQueue();
                     if (!vModel.UseWebServices && VModel.GDS == "Galileo")
                     {
@@ -280,6 +285,7 @@ namespace NorbeRel.Helpers
                                     LogHelper.AddToLog(_log, "Missing Tickets in Office: " + currentbranch.OfficeOrPCC + " for PNR: " + recloc + " - Pax:" + paxAndSegs.PaxNo + " Segs:" + paxAndSegs.CommaAirSegsList, false);
                                 }
                                 EmailData.Issues.Add(missingTicketDetails);
+                                EmailData.NumWithIssues++;
                             }
                             else
                             {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Deployment.Application;
 using System.IO;
+using System.Runtime.CompilerServices;
 using NorbeRel.Properties;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -27,9 +28,29 @@ namespace NorbeRel.Model
         /// Fixed when the class is first used. A ClickOnce install puts the file in its data
         /// directory, any other install uses the fixed path, and the two file names differ.
         /// </summary>
-        public static readonly string configFilePath =
-            ApplicationDeployment.IsNetworkDeployed ?
-            String.Concat(ApplicationDeployment.CurrentDeployment.DataDirectory, "\\TicketingInspectorConfig.json") : @"C:\Pelvirio\NorbeRel\TicketInspectorConfig.json";
+        public static readonly string configFilePath = ClickOnceConfigFilePath() ?? @"C:\Pelvirio\NorbeRel\TicketInspectorConfig.json";
+
+        /// <summary>
+        /// Null when not a ClickOnce install, or where System.Deployment has no ApplicationDeployment
+        /// (Mono): that TypeLoadException is raised when the lookup below is compiled, so it is caught here.
+        /// </summary>
+        private static string ClickOnceConfigFilePath()
+        {
+            try
+            {
+                return ClickOnceDataConfigFilePath();
+            }
+            catch (TypeLoadException)
+            {
+                return null;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string ClickOnceDataConfigFilePath()
+        {
+            return ApplicationDeployment.IsNetworkDeployed ? String.Concat(ApplicationDeployment.CurrentDeployment.DataDirectory, "\\TicketingInspectorConfig.json") : null;
+        }
         
         
         /// <summary>
@@ -108,6 +129,7 @@ namespace NorbeRel.Model
                 // Writes the whole model, passwords included, as indented plain text and replaces
                 // the file each time. The return value signals failure instead of an exception.
                 var jsonModel = JsonSerializer.Serialize(this, new JsonSerializerOptions() { WriteIndented = true });
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(configFilePath)));
                 File.WriteAllText(configFilePath, jsonModel);
                 LogHelper.AddToLog(_log ,"Settings Saved");
                 //settings saved as part of main model

@@ -33,7 +33,7 @@ namespace NorbeRel.Model
 
             // Seeds one entry per day name and skips any name already present, so each listed name
             // ends up with exactly one setting.
-            foreach (string day in (new string[] { "Monday", "Tueday", "Wedday", "Thuday", "Friday", "Satday" , "Sunday"})){
+            foreach (string day in (new string[] { "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" , "Sunday"})){
                 if (!ScheduleSettings.Any(s => s.Day == day))
                 {
                     ScheduleSettings.Add(new ScheduleSetting { Day = day });

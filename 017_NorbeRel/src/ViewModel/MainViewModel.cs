@@ -25,6 +25,7 @@ namespace NorbeRel.ViewModel
         private readonly static Serilog.ILogger _log = LogHelper.TicketInspectorLogger.ForContext<MainViewModel>();
         private bool _isCurrentRunning;
         private bool _outOfDateVersion;
+        private Task _scheduleLoop;
 
         internal MainModel _mainModel { get; set; }
 
@@ -66,7 +67,7 @@ namespace NorbeRel.ViewModel
 
             // Not awaited, so the loop runs for the rest of the app's life. It returns at once if
             // the schedule is off, and setting TimerActiveOnModel to true starts it again.
-            ProcessOnTaskDelay(); //startup app for timed runs
+            _scheduleLoop = ProcessOnTaskDelay(); //startup app for timed runs
 
             // While a schedule is active, closing the window must not end the app. CanExit stays
             // false until the user switches the timer off or confirms CloseAppCmd.
@@ -467,15 +468,14 @@ namespace NorbeRel.ViewModel
 
             set
             {
-                // Setting true while a loop is already running starts a second loop. The
-                // IsCurrentlyRunning check only stops them from overlapping a run that has already
-                // begun.
+                // A loop switched off less than a minute ago is still waiting and carries on, so a
+                // new one is started only once the last has ended.
                 _mainModel.Schedule.ScheduleEnabled = value;
                 if (value)
                 {
                     LogHelper.AddToLog(_log, "Timer Activated");
                     CanExit = false;
-                    ProcessOnTaskDelay();
+                    if (_scheduleLoop == null || _scheduleLoop.IsCompleted) _scheduleLoop = ProcessOnTaskDelay();
                 }
                 else 
                 { 
@@ -834,9 +834,10 @@ namespace NorbeRel.ViewModel
             {
                 var schedule = this._mainModel.Schedule;
                 if (schedule == null) return null;
-                // Matches Day against English DayOfWeek names such as "Monday". Because
-                // FirstOrDefault is used, only the first entry for a day counts.
-                return schedule.ScheduleSettings.FirstOrDefault(ss => ss.Day == DateTime.Now.DayOfWeek.ToString());
+                // Matches Day against English DayOfWeek names such as "Monday" by their first three
+                // letters, as configs saved before hold "Tueday", "Wedday", "Thuday", "Satday".
+                // Because FirstOrDefault is used, only the first entry for a day counts.
+                return schedule.ScheduleSettings.FirstOrDefault(ss => ss.Day?.StartsWith(DateTime.Now.DayOfWeek.ToString().Substring(0, 3)) == true);
             }
         }
 

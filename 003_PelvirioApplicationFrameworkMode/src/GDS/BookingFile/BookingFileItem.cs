@@ -22,7 +22,12 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile
         /// </summary>
         public string CurrentData { get => _currentData ?? OrigData; set => _currentData = value; }
         public int CurrentNumber { get; set; }
-        public StarString CurrentPassengerAssociation { get; set; }
+        private StarString _currentPassengerAssociation;
+        /// <summary>
+        /// The passengers as now associated: the original association until something changes it
+        /// (the connectors hand a ticket's coupons this after matching the ticket to its passenger).
+        /// </summary>
+        public StarString CurrentPassengerAssociation { get => _currentPassengerAssociation ?? OrigPassengerAssociation; set => _currentPassengerAssociation = value; }
         public StarString CurrentSegmentAssociation { get; set; }
 
         #endregion
