@@ -25,16 +25,27 @@ namespace Pelvirio.Tests.NorbeRel
     {
         private static readonly string QueueData = Path.Combine("..", "..", "NorbeRel", "Data", "Queue");
 
-        // An empty config file reads as no config (File.Delete misses the path that Mono maps for the others).
         public TicketInspectorTests()
         {
-            File.WriteAllText(MainModel.configFilePath, "");
+            NoConfig();
             LogHelper.LogMessages.Clear();
         }
 
-        public void Dispose()
+        public void Dispose() => NoConfig();
+
+        /// <summary>
+        /// An empty config file reads as none (File.Delete misses the path that Mono maps for the
+        /// others); before the first save its folder is not there either.
+        /// </summary>
+        private static void NoConfig()
         {
-            File.WriteAllText(MainModel.configFilePath, "");
+            try
+            {
+                File.WriteAllText(MainModel.configFilePath, "");
+            }
+            catch (DirectoryNotFoundException)
+            {
+            }
         }
 
         /// <summary>
@@ -76,7 +87,7 @@ namespace Pelvirio.Tests.NorbeRel
             Assert.Equal(2525, first.EmailPort.Value);
             Assert.Equal("mailer", first.EmailUName);
             Assert.True(first.AmadeusEmulateCmd);
-            // The migrated settings were saved, the config's folder made on the way.
+            // The migrated settings were saved, the config's folder made first where missing.
             Assert.Contains("\"AGENT1\"", File.ReadAllText(MainModel.configFilePath));
 
             first.EmailServer = "smtp.agency.example";
@@ -192,6 +203,12 @@ namespace Pelvirio.Tests.NorbeRel
                 Assert.Contains("0 checked, 0 with passengers not fully ticketed", body);
                 Assert.Contains("<li>Unable to Authorise Branch C3D4 : Not authorised", body);
                 Assert.Empty(EmailDataModel.ErrorsReported);
+
+                // Without the e-mail the run's errors are dropped too, not kept for a later report.
+                vm.SendEmail = false;
+                new TicketInspectorProcess().CheckPNRsForTicketing(vm, true);
+                Assert.Empty(EmailDataModel.ErrorsReported);
+                Assert.Single(sink.Messages);
             }
         }
 
