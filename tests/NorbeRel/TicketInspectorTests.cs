@@ -9,7 +9,9 @@ using NorbeRel.Helpers;
 using NorbeRel.Model;
 using NorbeRel.Properties;
 using NorbeRel.ViewModel;
+using Pelvirio.ApplicationFramework.Models.General;
 using Pelvirio.ApplicationFramework.Shared.WebApiServices;
+using Pelvirio.Tests.Galileo;
 using Pelvirio.Tests.Sabre;
 using Pelvirio.Tests.Support;
 using Xunit;
@@ -166,18 +168,24 @@ namespace Pelvirio.Tests.NorbeRel
         [Fact]
         public void ProcessNowConnectsEmulatesIsRefusedByTheLicencePerOfficeAndMailsTheReport()
         {
-            using (var host = new SabreHostSession(QueueData))
+            CompanyWebApi.EnsureStarted();
+            string data = Path.Combine(StandInServer.RepoRoot, "tests", "Galileo", "Data");
+            using (var host = new StandInServer("GalileoHost", $"--data \"{data}\" --user {GalileoHostSession.User} --password {GalileoHostSession.Password}"))
             using (var sink = new SmtpSink())
             {
                 var vm = StartWithConfig(model =>
                 {
-                    // The agent's own terminal: two offices, emulating into the second.
-                    model.GDSDetails.GDS = "Sabre";
-                    model.ProcessingDetails.OfficeQueueDetails = new List<OfficeQueueDetail>
+                    // Galileo web services: the signed-on office, one to emulate into and one unknown to the host.
+                    model.GDSDetails.GDS = "Galileo";
+                    model.GDSDetails.UseWebServices = true;
+                    model.GDSDetails.GDSUserName = "ZAB";
+                    model.GDSDetails.GDSPassword = "SECRET";
+                    model.GDSDetails.WebServiceAPICredentials = new APICredentials
                     {
-                        new OfficeQueueDetail { OfficeOrPCC = "A1B2", Queue = "50" },
-                        new OfficeQueueDetail { OfficeOrPCC = "C3D4", Queue = "50" }
+                        Username = GalileoHostSession.User, Password = GalileoHostSession.Password, APIMainID = "P7012345", Sessioned = true,
+                        WebServicesURLOverride = host.BaseAddress + "XmlSelect"
                     };
+                    model.ProcessingDetails.OfficeQueueDetails = new[] { "XQ1", "7YB2", "9ZZ9" }.Select(o => new OfficeQueueDetail { OfficeOrPCC = o, Queue = "70" }).ToList();
                     model.ProcessingDetails.ShouldEmulate = true;
                     model.EmailDetails = new EmailDetails
                     {
@@ -189,19 +197,22 @@ namespace Pelvirio.Tests.NorbeRel
                 new TicketInspectorProcess().CheckPNRsForTicketing(vm, true);
 
                 var log = LogHelper.LogMessages.ToList();
-                Assert.Contains(log, m => m.EndsWith("Emulating into C3D4"));
-                Assert.DoesNotContain(log, m => m.EndsWith("Emulating into A1B2"));
-                Assert.Contains(log, m => m.EndsWith("Checking Authorisation for C3D4"));
-                Assert.Contains(log, m => m.Contains("Unable to Authorise Branch A1B2 : Not authorised"));
-                Assert.Contains(log, m => m.Contains("Unable to Authorise Branch C3D4 : Not authorised"));
-                Assert.DoesNotContain(log, m => m.Contains("Processing Queue"));
+                Assert.Contains(log, m => m.EndsWith("Initialising GDS for Web Service Mode"));
+                Assert.DoesNotContain(log, m => m.EndsWith("Emulating into XQ1"));
+                Assert.Contains(log, m => m.EndsWith("Emulating into 7YB2"));
+                Assert.Contains(log, m => m.EndsWith("Checking Authorisation for 7YB2"));
+                Assert.Contains(log, m => m.Contains("Unable to Authorise Branch XQ1 : Not authorised"));
+                Assert.Contains(log, m => m.Contains("Unable to Authorise Branch 7YB2 : Not authorised"));
+                Assert.Contains(log, m => m.Contains("UNABLE EMULATE INTO 9ZZ9"));
+                Assert.DoesNotContain(log, m => m.Contains("Checking Authorisation for 9ZZ9") || m.Contains("Processing Queue") || m.Contains("General Error"));
 
                 var mail = sink.Messages.Single();
                 Assert.Equal(new[] { "ops@agency.example" }, mail.Recipients);
                 string body = Body(mail);
                 Assert.Contains("Ticket Inspector report", body);
                 Assert.Contains("0 checked, 0 with passengers not fully ticketed", body);
-                Assert.Contains("<li>Unable to Authorise Branch C3D4 : Not authorised", body);
+                Assert.Contains("<li>Unable to Authorise Branch 7YB2 : Not authorised", body);
+                Assert.Contains("<li>UNABLE EMULATE INTO 9ZZ9", body);
                 Assert.Empty(EmailDataModel.ErrorsReported);
 
                 // Without the e-mail the run's errors are dropped too, not kept for a later report.
