@@ -244,7 +244,7 @@ namespace AmadeusHub
                 case "QN": return Remove();
                 case "QF": return _queueKey == null ? "ENTRY ONLY VALID FROM QUEUE" : Finish();
                 case "LPS/PS":
-                    return string.Join("\n", _jobs.Select((job, i) => $"{i + 1} {job} {DateTime.Now.ToString("ddMMM", CultureInfo.InvariantCulture).ToUpper()} COMPLETE"));
+                    return "JOB COMMAND DATE STATUS\n" + string.Join("\n", _jobs.Select((job, i) => $"{i + 1} {job} {DateTime.Now.ToString("ddMMM", CultureInfo.InvariantCulture).ToUpper()} COMPLETE"));
             }
             if (entry.StartsWith("LPO/"))
             {

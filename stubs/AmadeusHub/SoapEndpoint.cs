@@ -1,6 +1,6 @@
 // Stand-in for the Amadeus Web Services SOAP endpoint (not the real service): the body's message is turned
 // into the JSON form HostState answers, and the answer is sent back as XML in a SOAP envelope with a session
-// header. Sign-in is not checked.
+// header; cryptic screens start "/$" as the service gives them. Sign-in is not checked.
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
 
@@ -23,7 +23,7 @@ namespace AmadeusHub
             XElement reply;
             string name = message.Name.LocalName;
             if (name == "Command_Cryptic")
-                reply = new XElement("Command_CrypticReply", new XElement("longTextString", new XElement("textStringDetails", host.Cryptic(Text(message, "textStringDetails")))));
+                reply = new XElement("Command_CrypticReply", new XElement("longTextString", new XElement("textStringDetails", "/$" + host.Cryptic(Text(message, "textStringDetails")))));
             else if (name == "Security_SignOut")
                 reply = new XElement("Security_SignOutReply", new XElement("processStatus", new XElement("statusCode", "P")));
             else

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Pelvirio.ApplicationFramework.DependancyManager;
 using Xunit;
@@ -28,6 +29,162 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal("JANE", info.GenPNRInfo.ReceivedFrom);
                 Assert.True(info.GenPNRInfo.TicketNumbersExist);
                 Assert.Equal(new DateTime(2026, 12, 10, 9, 30, 0), info.GenPNRInfo.LastUpdated);
+            }
+        }
+
+        [Fact]
+        public void TheBookingReadsAsTheItineraryProgramsReadIt()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                Assert.True(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
+
+                var passengers = gds.PassengerTransactions.GetPassengersBasic();
+                Assert.Equal(new[] { "JOHN MR SMITH", "MARY MRS SMITH" }, passengers.Select(p => p.Name.FirstName + " " + p.Name.Surname));
+
+                var phone = gds.PhoneTransactions.GetPhones().Single();
+                Assert.Equal("LON", phone.CityCode);
+                Assert.Equal("02079460000", phone.PhoneNumber);
+                Assert.Equal("B", phone.Type);
+
+                // The e-mail is associated with passenger tattoo 2, shown as line 1.
+                var email = gds.EmailTransactions.GetEmails().Single();
+                Assert.Equal("JOHN.SMITH@EXAMPLE.COM", email.OrigData);
+                Assert.Equal("1", email.OrigPassengerAssociation.StarredString);
+
+                var flights = gds.FlightTransactions.GetFlightsFromBookingFileDetailed();
+                Assert.Equal(new[] { "LHR-JFK", "JFK-LHR" }, flights.Select(f => f.StartPoint + "-" + f.EndPoint));
+                var outbound = flights.First().FlightLegs.Single();
+                Assert.Equal(3451, outbound.Mileage);
+                Assert.Equal("5", outbound.StartPointTerminal);
+                Assert.Equal("American Airlines", outbound.CodeShareOperator.Name);
+                Assert.Equal(new TimeSpan(7, 55, 0), outbound.LegJourneyTime);
+                Assert.Null(flights.Last().FlightLegs.Single().CodeShareOperator);
+
+                Assert.Equal(new[] { "CLIENT PREFERS AISLE SEATS", "COST CENTRE 1200" }, gds.RemarkTransactions.GetGeneralRemarks().Select(r => r.OrigData));
+                Assert.Equal("PLEASE ARRIVE 3 HOURS BEFORE DEPARTURE", gds.RemarkTransactions.GetItineraryRemarks().Single().OrigData);
+
+                // Each FA element gives a ticket for its passenger, on both segments.
+                var tickets = gds.TicketTransactions.GetTicketNumbers();
+                Assert.Equal(new[] { "1234567890", "1234567891" }, tickets.Select(t => t.TicketTenDigitNumber));
+                Assert.Equal(new[] { "1", "2" }, tickets.Select(t => t.OrigPassengerAssociation.StarredString));
+                Assert.All(tickets, t => Assert.Equal("3-4", t.OrigSegmentAssociation.GDSString));
+            }
+        }
+
+        [Fact]
+        public void RemarksAreWrittenAndTheBookingEndedWithReceivedFrom()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                Assert.True(gds.RemarkTransactions.SendGeneralRemark(string.Empty, "Z", "ITINERARY SENT TO CLIENT"));
+                Assert.True(gds.RemarkTransactions.SendItineraryRemark("HAVE A GOOD TRIP", "RII"));
+                Assert.True(gds.BookingFileTransactions.EndCurrentBookingFile(true, "PELVIRIOITIN", false));
+
+                // The end saved the booking: retrieved again, it holds the remarks and the received-from.
+                Assert.True(gds.BookingFileTransactions.RetrieveSpecificBookingFile("ABC123", true, false, null));
+                Assert.Contains("ITINERARY SENT TO CLIENT", gds.RemarkTransactions.GetGeneralRemarks().Select(r => r.OrigData));
+                Assert.Contains("HAVE A GOOD TRIP", gds.RemarkTransactions.GetItineraryRemarks().Select(r => r.OrigData));
+                Assert.Contains("PELVIRIOITIN", File.ReadAllText(Path.Combine(hub.DataFolder, "bookings", "ABC123", "PNR_Retrieve.json")));
+            }
+        }
+
+        [Fact]
+        public void HistoryIsReadPageByPageUntilNoItemsAreLeft()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var history = hub.Connect().BookingFileHistoryTransactions.GetBookingFileHistory();
+
+                Assert.Equal(7, history.Count);
+                Assert.Equal("1SMITH/JOHN MR", history.First().Text);
+                Assert.Equal(new[] { 0, 1 }, history.Select(h => h.GroupID).Distinct());
+            }
+        }
+
+        [Fact]
+        public void LastResponseIsTheAgentsLastEntryAndScreen()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                gds.HostTransactions.SendCrypticEntryToScreen("RTSVI/S3", true);
+
+                Assert.Equal("RTSVI/S3", gds.HostTransactions.RetrieveLastCommand());
+                Assert.Contains("3451 MILES", gds.HostTransactions.RetrieveLastScreenResponse());
+            }
+        }
+
+        [Fact]
+        public void AvailabilityIsDecodedFromTheScreenOnDisplay()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                gds.HostTransactions.SendCrypticEntryToScreen("AN15JANLHRJFK", true);
+
+                var availability = gds.FlightTransactions.GetFlightsFromAvailability(2);
+
+                Assert.Equal("JFK", availability.ReqEndPointIATA.Code);
+                Assert.Equal(new[] { "BA117", "BA6143", "VS3" }, availability.AvailOrTTFlights.Select(f => f.Vendor.Code + f.FlightNumber));
+                Assert.Equal("AA", availability.AvailOrTTFlights[1].CodeShareOperator.Code);
+                Assert.Equal(new DateTime(2027, 1, 15, 8, 20, 0), availability.AvailOrTTFlights[0].StartDateTime);
+            }
+        }
+
+        [Fact]
+        public void OfficeEmulationSwitchesTheHubToAnOfficeItKnows()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                Assert.False(gds.SessionTransactions.EmulateGDSID(null, null, "PARPV2100", "CMD"));
+                Assert.True(gds.SessionTransactions.EmulateGDSID(null, null, "MANPV2100", "CMD"));
+
+                Assert.Equal("MANPV2100", gds.SessionTransactions.GetGDSSessionInfo().AgencyPCC);
+            }
+        }
+
+        [Fact]
+        public void WithTheHubDownTheConnectorReportsHubCommunicationFailed()
+        {
+            var gds = GDSSelector.GetGDS("AMADEUS");
+
+            Assert.False(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
+            Assert.True(gds.HostTransactions.LastStructuredResponse.ErrorReturned);
+            Assert.StartsWith("Pelvirio Hub communication failed", gds.HostTransactions.LastStructuredResponse.RawResponse.Root.Element("Message").Value);
+        }
+
+        [Fact]
+        public void QueueWorkOf017RunsInWebServicesMode()
+        {
+            using (var hub = new AmadeusHubSession(webServices: true))
+            {
+                var gds = hub.ConnectWebServices();
+
+                var info = gds.SessionTransactions.GetGDSSessionInfo();
+                Assert.Equal("ABC123", info.GenPNRInfo.RecordLocator);
+                // Office switching is a desktop service: in web services mode emulation is refused.
+                Assert.False(gds.SessionTransactions.EmulateGDSID(null, null, "MANPV2100", "CMD"));
+                Assert.True(gds.BookingListTransactions.PerformBookingList(DateTime.Today, DateTime.Today.AddDays(1), "50", string.Empty, string.Empty));
+
+                var category = gds.QueueTransactions.QueueCount("50").Categories.Single(c => c.CategoryId == "0");
+                Assert.Equal(2, category.NumInCategory);
+                Assert.True(gds.QueueTransactions.SignIntoQueue("50", "0", string.Empty, false));
+
+                Assert.True(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
+                Assert.Equal("QUE111", gds.GeneralInfoTransactions.GetGeneralInfo().RecordLocator);
+                Assert.Equal("2234567890", gds.TicketTransactions.GetTicketNumbers().Single().TicketTenDigitNumber);
+                Assert.True(gds.QueueTransactions.RemoveFromQueue());
+
+                Assert.Equal("QUE222", gds.GeneralInfoTransactions.GetGeneralInfo().RecordLocator);
+                // Ignoring the last booking leaves the queue with no next one to present.
+                Assert.False(gds.QueueTransactions.IgnoreOntoQueue());
+                Assert.True(gds.QueueTransactions.IgnoreBookingFileAndExitQueue());
+
+                Assert.Equal(1, gds.QueueTransactions.QueueCount("50").Categories.Single(c => c.CategoryId == "0").NumInCategory);
             }
         }
     }
