@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Gives the Amadeus hub stand-in an HTTPS certificate for localhost signed by a local CA, and puts
 # that CA into Mono's certificate store (cert-sync), so that the connector's SignalR client under
-# Mono accepts https://localhost:40544/nafhub. Run once per machine (as root for the machine store).
+# Mono accepts https://localhost:40544/nafhub. Run once per user (the user store, which others leave alone).
 set -euo pipefail
 dir="$(cd "$(dirname "$0")" && pwd)/cert"
 mkdir -p "$dir" && cd "$dir"
@@ -11,4 +11,4 @@ if [ ! -f localhost.crt ]; then
   printf "subjectAltName=DNS:localhost,IP:127.0.0.1\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\n" > ext.cnf
   openssl x509 -req -in localhost.csr -CA ca.crt -CAkey ca.key -CAcreateserial -out localhost.crt -days 3650 -extfile ext.cnf 2>/dev/null
 fi
-if [ "$(id -u)" = 0 ]; then cert-sync --quiet ca.crt; else cert-sync --quiet --user ca.crt; fi
+cert-sync --quiet --user ca.crt
