@@ -62,6 +62,23 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal(new TimeSpan(7, 55, 0), outbound.LegJourneyTime);
                 Assert.Null(flights.Last().FlightLegs.Single().CodeShareOperator);
 
+                // One stored fare for both passengers over both flights.
+                var fare = gds.FareTransactions.GetStoredFares(flights).Single();
+                Assert.Equal(new DateTime(2026, 12, 13), fare.LastDateToTicket);
+                Assert.Equal("BA", fare.PlatingCarrier.Code);
+                var price = fare.PricePoints.Single();
+                Assert.Equal("1-2", price.OrigPassengerAssociation.GDSString);
+                Assert.Equal(512.40m, price.Price.TotalPerPersonFare.Amount);
+                Assert.Equal(new[] { "GB", "YQ" }, price.Price.Taxes.Select(t => t.Code));
+                Assert.Equal(new[] { "1 PC", "1 PC" }, price.FareBasisCodes.Select(f => f.BaggageAllowance));
+                Assert.Equal("117", price.FareBasisCodes.First().Flight.FlightNumber);
+                Assert.Equal("CASH", fare.FormOfPayment.CrypticCode);
+
+                // The offers come in the order they were made.
+                var offers = gds.OfferTransactions.GetOffers();
+                Assert.Equal(new[] { "1", "2" }, offers.Select(o => o.OfferNumber));
+                Assert.Equal(new TimeSpan(8, 0, 0), offers.First().Flights.Single().TotalJourneyFlightTime);
+
                 Assert.Equal(new[] { "CLIENT PREFERS AISLE SEATS", "COST CENTRE 1200" }, gds.RemarkTransactions.GetGeneralRemarks().Select(r => r.OrigData));
                 Assert.Equal("PLEASE ARRIVE 3 HOURS BEFORE DEPARTURE", gds.RemarkTransactions.GetItineraryRemarks().Single().OrigData);
 
