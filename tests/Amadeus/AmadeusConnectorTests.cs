@@ -74,6 +74,17 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal("117", price.FareBasisCodes.First().Flight.FlightNumber);
                 Assert.Equal("CASH", fare.FormOfPayment.CrypticCode);
 
+                // Mini-rules of the stored fare: changes before departure for a fee, no refund.
+                var rules = gds.RuleTransactions.GetRulesSimpleFromPNR("OF", "");
+                var rule = rules.Single();
+                Assert.Equal("1-2", rule.CurrentPassengerAssociation.GDSString);
+                Assert.True(rule.ChangesCategory.Single().BeforeDeparture.ReissueAllowed);
+                Assert.False(rule.ChangesCategory.Single().AfterDeparture.ReissueAllowed);
+                Assert.Equal(150m, rule.ChangesCategory.Single().BeforeDeparture.ReissuePricing.PenaltyMaxTicket.Amount);
+                Assert.False(rule.RefundsCategory.Single().BeforeDeparture.RefundAllowed);
+                Assert.Equal("Minimum stay", rule.MinStayCategory.Single().BasicDates.Single().Description);
+                Assert.Equal(2, rule.RulesByFareComponent.Count);
+
                 // The offers come in the order they were made.
                 var offers = gds.OfferTransactions.GetOffers();
                 Assert.Equal(new[] { "1", "2" }, offers.Select(o => o.OfferNumber));
