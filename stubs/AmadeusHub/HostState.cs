@@ -256,8 +256,9 @@ namespace AmadeusHub
                 _jobs.RemoveAt(job - 1);
                 return "LIST JOB " + job + " DELETED";
             }
-            if (Regex.IsMatch(entry, "^RT[A-Z0-9]{6}$"))
-                return Load(entry.Substring(2)) ? Header() : "SECURED PNR OR NO MATCH FOR RECORD LOCATOR";
+            // RT with a held booking's locator retrieves it; other RT entries (RTSVI3...) are screens.
+            if (Regex.IsMatch(entry, "^RT[A-Z0-9]{6}$") && File.Exists(BookingFile(entry.Substring(2), "PNR_Retrieve")))
+                return Load(entry.Substring(2)) ? Header() : "";
             Match element = Regex.Match(entry, @"^(?<Type>RM|RIR|RII|RIF|RC|RX|RF|FP)\s?(?<Text>.+)$");
             if (element.Success) return Write(element.Groups["Type"].Value, element.Groups["Text"].Value);
             string screen = new[] { Path.Combine(_dir, "bookings", _current, "screens"), Path.Combine(_dir, "screens") }

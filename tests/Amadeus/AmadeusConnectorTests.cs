@@ -74,6 +74,14 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal("117", price.FareBasisCodes.First().Flight.FlightNumber);
                 Assert.Equal("CASH", fare.FormOfPayment.CrypticCode);
 
+                var car = gds.CarTransactions.GetCars().Single();
+                Assert.Equal("ZE", car.Vendor.Code);
+                Assert.Equal(new DateTime(2027, 1, 15, 12, 30, 0), car.StartDateTime);
+                Assert.Equal(45m, car.Rate.Amount);
+                Assert.Equal("BEST", car.RateCode);
+                Assert.Contains("JFK INTERNATIONAL AIRPORT", car.PickUpLocationDetails.LocationAddress.AddressData);
+                Assert.Contains("COV CDW INCLUDED", car.AdditionalInfo.Single().Data);
+
                 // Mini-rules of the stored fare: changes before departure for a fee, no refund.
                 var rules = gds.RuleTransactions.GetRulesSimpleFromPNR("OF", "");
                 var rule = rules.Single();
