@@ -82,6 +82,22 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Contains("JFK INTERNATIONAL AIRPORT", car.PickUpLocationDetails.LocationAddress.AddressData);
                 Assert.Contains("COV CDW INCLUDED", car.AdditionalInfo.Single().Data);
 
+                var hotel = gds.HotelTransactions.GetHotels().Single();
+                Assert.Equal("HOLIDAY INN TIMES SQUARE", hotel.Name);
+                Assert.Equal(new DateTime(2027, 1, 15, 15, 0, 0), hotel.StartDateTime);
+                Assert.Equal(new[] { "123 WEST 44TH STREET", "NEW YORK NY 10036" }, hotel.Address.AddressData);
+                Assert.Equal(new[] { 189m, 209m }, hotel.RateBreakdown.Select(r => r.RateAmount.Amount));
+                Assert.True(hotel.RateMealIncludedBreakfast);
+                Assert.Equal("CANCEL BY 4PM DAY OF ARRIVAL", hotel.ServiceCancellationInformation.First());
+                // 001 and 015 ask for the cancellation text and room description of a hotel that lacks them.
+                hotel.ServiceCancellationInformation.Clear();
+                hotel.RoomDescription.Clear();
+                gds.HotelTransactions.AddHotelCancellationInformation(hotel);
+                gds.HotelTransactions.AddHotelRoomDescription(hotel);
+                Assert.Equal(2, hotel.ServiceCancellationInformation.Count);
+                Assert.Equal("KING ROOM CITY VIEW", hotel.RoomDescription.Single());
+                Assert.Equal(2, hotel.RateBreakdown.Count);
+
                 // Mini-rules of the stored fare: changes before departure for a fee, no refund.
                 var rules = gds.RuleTransactions.GetRulesSimpleFromPNR("OF", "");
                 var rule = rules.Single();

@@ -295,55 +295,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       }
      }
     }
-    Match CXLSection = Regex.Match(GDSCache.LastCrypticResponse.RawResponse, SharedHelpers.ZENMETRAConfigHelper.RegExFromSOA("Amadeus_HotelRTSVCH_CXLSection"), RegexOptions.Singleline);
-    if (CXLSection.Success)
-    {
-     // Empty lines are dropped here, but the DES section below keeps them.
-     foreach (string CXLLine in CXLSection.Value.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries))
-     {
-      // Paging markers, prompts, the page banner and dashed rule lines are screen furniture, not
-      // cancellation text.
-      if (!CXLLine.StartsWith("MORE"))
-      {
-       if (!CXLLine.StartsWith(")>"))
-       {
-	if (!CXLLine.StartsWith("+HOTEL COMPLETE RESERVATION DETAILS"))
-	{
-	 if (!CXLLine.StartsWith("-----"))
-	 {
-	  hotel.ServiceCancellationInformation.Add(CXLLine);
-	 }
-	}
-       }
-      }
-     }
-    }
+    AddCancellationSection(hotel);
     // Both the structured TTL/DES options in GetHotels and this response can fill RoomDescription;
     // the cryptic section is read only when the list is still empty.
     if (hotel.RoomDescription.Any() == false) //only get that info if WS didnt get it first, because it is more accurate in grabbing that info
     {
-     Match DESSection = Regex.Match(GDSCache.LastCrypticResponse.RawResponse, SharedHelpers.ZENMETRAConfigHelper.RegExFromSOA("Amadeus_HotelRTSVCH_DESSection"), RegexOptions.Singleline);
-     if (DESSection.Success)
-     {
-      // Lines are split on CRLF with empty entries kept, so blank lines in the description are
-      // kept as blank entries.
-      foreach (string DESLine in DESSection.Value.Split(new[] { "\r\n" }, StringSplitOptions.None)) //we dont want to remove blank lines as that is how the description is laid out
-      {
-       if (!DESLine.StartsWith("MORE"))
-       {
-	if (!DESLine.StartsWith(")>"))
-	{
-	 if (!DESLine.StartsWith("+HOTEL COMPLETE RESERVATION DETAILS"))
-	 {
-	  if (!DESLine.StartsWith("-----"))
-	  {
-	   hotel.RoomDescription.Add(DESLine);
-	  }
-	 }
-	}
-       }
-      }
-     }
+     AddRoomDescriptionSection(hotel);
     }
    }
   }
@@ -436,23 +393,85 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
   }
 
   /// <summary>
-  ///     GetHotels reads the cancellation text with the rest of the service information (RTSVCH, or the
-  ///     complete reservation details in web services mode); a hotel that has none yet is read here.
+  ///     GetHotels reads the cancellation text and room description with the rest of the service information;
+  ///     a hotel that has none yet is read here from its RTSVCH display. In web services mode GetHotels has
+  ///     already read the complete reservation details, so there is nothing more to fetch.
   /// </summary>
   public void AddHotelCancellationInformation(Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel hotel)
   {
-   if (hotel.Source == "GDS" && !hotel.ServiceCancellationInformation.Any())
+   if (hotel.Source == "GDS" && !GDSConnector.WebServicesModeOn && !hotel.ServiceCancellationInformation.Any())
    {
-    AddHotelServiceInformation(hotel);
+    GDSConnector.SendCrypticEntry(string.Format("RTSVCH{0}", hotel.OrigNumber), ignoreMore: true, makeVisible: true);
+    AddCancellationSection(hotel);
    }
   }
 
   public void AddHotelRoomDescription(Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel hotel)
   {
-   if (hotel.Source == "GDS" && !hotel.RoomDescription.Any())
+   if (hotel.Source == "GDS" && !GDSConnector.WebServicesModeOn && !hotel.RoomDescription.Any())
    {
-    AddHotelServiceInformation(hotel);
+    GDSConnector.SendCrypticEntry(string.Format("RTSVCH{0}", hotel.OrigNumber), ignoreMore: true, makeVisible: true);
+    AddRoomDescriptionSection(hotel);
    }
+  }
+
+  /// <summary>
+  ///     The cancellation lines of the RTSVCH display last sent.
+  /// </summary>
+  private void AddCancellationSection(Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel hotel)
+  {
+    Match CXLSection = Regex.Match(GDSCache.LastCrypticResponse.RawResponse, SharedHelpers.ZENMETRAConfigHelper.RegExFromSOA("Amadeus_HotelRTSVCH_CXLSection"), RegexOptions.Singleline);
+    if (CXLSection.Success)
+    {
+     // Empty lines are dropped here, but the DES section below keeps them.
+     foreach (string CXLLine in CXLSection.Value.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries))
+     {
+      // Paging markers, prompts, the page banner and dashed rule lines are screen furniture, not
+      // cancellation text.
+      if (!CXLLine.StartsWith("MORE"))
+      {
+       if (!CXLLine.StartsWith(")>"))
+       {
+	if (!CXLLine.StartsWith("+HOTEL COMPLETE RESERVATION DETAILS"))
+	{
+	 if (!CXLLine.StartsWith("-----"))
+	 {
+	  hotel.ServiceCancellationInformation.Add(CXLLine);
+	 }
+	}
+       }
+      }
+     }
+    }
+  }
+
+  /// <summary>
+  ///     The room description lines of the RTSVCH display last sent.
+  /// </summary>
+  private void AddRoomDescriptionSection(Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel hotel)
+  {
+     Match DESSection = Regex.Match(GDSCache.LastCrypticResponse.RawResponse, SharedHelpers.ZENMETRAConfigHelper.RegExFromSOA("Amadeus_HotelRTSVCH_DESSection"), RegexOptions.Singleline);
+     if (DESSection.Success)
+     {
+      // Lines are split on CRLF with empty entries kept, so blank lines in the description are
+      // kept as blank entries.
+      foreach (string DESLine in DESSection.Value.Split(new[] { "\r\n" }, StringSplitOptions.None)) //we dont want to remove blank lines as that is how the description is laid out
+      {
+       if (!DESLine.StartsWith("MORE"))
+       {
+	if (!DESLine.StartsWith(")>"))
+	{
+	 if (!DESLine.StartsWith("+HOTEL COMPLETE RESERVATION DETAILS"))
+	 {
+	  if (!DESLine.StartsWith("-----"))
+	  {
+	   hotel.RoomDescription.Add(DESLine);
+	  }
+	 }
+	}
+       }
+      }
+     }
   }
 
   public List<Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel> GetPassiveHotels()
