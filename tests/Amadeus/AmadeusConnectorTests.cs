@@ -187,6 +187,26 @@ namespace Pelvirio.Tests.Amadeus
         }
 
         [Fact]
+        public void ShoppingIsDecodedFromTheWholeDisplayThatTheHubPages()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                gds.HostTransactions.SendCrypticEntryToScreen("FXDLHRJFK/D15JAN", true);
+
+                // Seven options fill two pages of the display; the capture reads both.
+                var options = gds.FlightTransactions.GetFlightsFromShopping();
+
+                Assert.Equal(7, options.Count);
+                Assert.True(options.First().CurrentPNR);
+                Assert.Equal(412m, options.First().FarePrice.Amount);
+                Assert.Equal("BA117", options.First().FareFlights.Single().Vendor.Code + options.First().FareFlights.Single().FlightNumber);
+                Assert.Equal("NET", options.Last().FareType);
+                Assert.Equal(new TimeSpan(7, 55, 0), options.Last().FareFlights.Single().TotalJourneyTime);
+            }
+        }
+
+        [Fact]
         public void OfficeEmulationSwitchesTheHubToAnOfficeItKnows()
         {
             using (var hub = new AmadeusHubSession())
