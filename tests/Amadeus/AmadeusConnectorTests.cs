@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Pelvirio.ApplicationFramework.DependancyManager;
@@ -166,6 +167,50 @@ namespace Pelvirio.Tests.Amadeus
 
                 Assert.Equal("RTSVI/S3", gds.HostTransactions.RetrieveLastCommand());
                 Assert.Contains("3451 MILES", gds.HostTransactions.RetrieveLastScreenResponse());
+            }
+        }
+
+        [Fact]
+        public void TheWholeScreenIsCapturedAcrossItsPages()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                gds.HostTransactions.SendCrypticEntryToScreen("FXDLHRJFK/D15JAN", true);
+
+                var lines = gds.HostTransactions.CaptureScreenResponseFull();
+
+                Assert.Equal(22, lines.Count);
+                Assert.Equal("FXD LHRJFK/D15JAN", lines.First());
+                Assert.DoesNotContain(")>", lines);
+            }
+        }
+
+        [Fact]
+        public void EntriesSentTogetherKeepTheirOwnRepliesAndTimeoutsAreNotResentForever()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+
+                var replies = gds.HostTransactions.SendCrypticEntries(new List<string> { "RTSVI/S3", "RTSVI/S4" });
+                Assert.Contains("LHRJFK", replies[0].RawResponse);
+                Assert.Contains("JFKLHR", replies[1].RawResponse);
+
+                // The host keeps timing out: after a few resends the timeout is the answer.
+                Assert.Equal("UNABLE TO PROCESS - TIMEOUT", gds.HostTransactions.SendCrypticEntry("DAC LON", true, false).RawResponse);
+            }
+        }
+
+        [Fact]
+        public void AStructuredReplyThatIsNotOneJsonObjectIsAnError()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var response = hub.Connect().HostTransactions.SendStructuredEntry("{\"Fare_CheckRules\":{}}");
+
+                Assert.True(response.ErrorReturned);
+                Assert.Null(response.RawResponse.Root);
             }
         }
 
