@@ -293,7 +293,12 @@ namespace Pelvirio.Tests.Amadeus
 
                 Assert.True(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
                 Assert.Equal("QUE111", gds.GeneralInfoTransactions.GetGeneralInfo().RecordLocator);
-                Assert.Equal("2234567890", gds.TicketTransactions.GetTicketNumbers().Single().TicketTenDigitNumber);
+                // 017's check for missing tickets: the ticket's coupon covers the booked flight.
+                var ticket = gds.TicketTransactions.GetTickets().Single();
+                Assert.Equal("2234567890", ticket.TicketNumber.TicketTenDigitNumber);
+                Assert.Equal(412.40m, ticket.Price.TotalPerPersonFare.Amount);
+                Assert.True(ticket.Coupons.Single().CouponIsForACurrentFlight);
+                Assert.Equal(new[] { 1 }, gds.PassengerTransactions.GetPassengerNumbers().Select(p => p.AbsNameNumber));
                 Assert.True(gds.QueueTransactions.RemoveFromQueue());
 
                 Assert.Equal("QUE222", gds.GeneralInfoTransactions.GetGeneralInfo().RecordLocator);
