@@ -41,8 +41,13 @@ namespace Pelvirio.Tests.Amadeus
                 var gds = hub.Connect();
                 Assert.True(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
 
-                var passengers = gds.PassengerTransactions.GetPassengersBasic();
+                // The passport SSR of passenger 1 gives the date of birth and the nationality.
+                var passengers = gds.PassengerTransactions.GetPassengers();
                 Assert.Equal(new[] { "JOHN MR SMITH", "MARY MRS SMITH" }, passengers.Select(p => p.Name.FirstName + " " + p.Name.Surname));
+                Assert.Equal("123456789", passengers[0].TravelDocuments.Single().DocumentNumber);
+                Assert.Equal(new DateTime(1980, 7, 12), passengers[0].DateOfBirth);
+                Assert.Equal("GB", passengers[0].Nationality.TwoLetterCode);
+                Assert.Empty(passengers[1].TravelDocuments);
 
                 var phone = gds.PhoneTransactions.GetPhones().Single();
                 Assert.Equal("LON", phone.CityCode);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Sockets;
 using Pelvirio.ApplicationFramework.DependancyManager;
 using Pelvirio.ApplicationFramework.GDS;
 using Pelvirio.ApplicationFramework.Models.General;
@@ -27,6 +28,11 @@ namespace Pelvirio.Tests.Amadeus
             Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Amadeus", "Data"), DataFolder);
             string arguments = "--data \"" + DataFolder + "\"";
             _host = webServices ? new StandInServer("AmadeusHub", arguments) : new StandInServer("AmadeusHub", arguments, "https", 40544);
+            // The first look-up of "localhost" in a fresh test process can outlast GDSSelector's one-second probe.
+            using (var probe = new TcpClient())
+            {
+                probe.Connect("localhost", _host.Port);
+            }
         }
 
         /// <summary>The connector as 001 and 015 get it: the GDS whose desktop host answers.</summary>
