@@ -306,7 +306,11 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal(new[] { 1 }, gds.PassengerTransactions.GetPassengerNumbers().Select(p => p.AbsNameNumber));
                 Assert.True(gds.QueueTransactions.RemoveFromQueue());
 
-                Assert.Equal("QUE222", gds.GeneralInfoTransactions.GetGeneralInfo().RecordLocator);
+                // QUE222's header has a date and no time: its general info is still read in full.
+                var general = gds.GeneralInfoTransactions.GetGeneralInfo();
+                Assert.Equal("QUE222", general.RecordLocator);
+                Assert.Equal("JANE", general.ReceivedFrom);
+                Assert.Equal("LONPV2100", general.PNROfficeID);
                 // Ignoring the last booking leaves the queue with no next one to present.
                 Assert.False(gds.QueueTransactions.IgnoreOntoQueue());
                 Assert.True(gds.QueueTransactions.IgnoreBookingFileAndExitQueue());
