@@ -159,6 +159,25 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal(7, history.Count);
                 Assert.Equal("1SMITH/JOHN MR", history.First().Text);
                 Assert.Equal(new[] { 0, 1 }, history.Select(h => h.GroupID).Distinct());
+                // Each item carries the received-from and time of the commit that closed its block.
+                Assert.Equal("JANE/1234AA", history.First().RefField);
+                Assert.Equal(new TimeSpan(10, 15, 0), history.Last().DateTimeStamp.TimeOfDay);
+            }
+        }
+
+        [Fact]
+        public void WithoutStructuredHistoryTheHistoryScreenIsRead()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                Assert.True(gds.BookingFileTransactions.RetrieveSpecificBookingFile("QUE111", true, false, null));
+
+                var history = gds.BookingFileHistoryTransactions.GetBookingFileHistory();
+
+                Assert.Equal(new[] { "NM", "SS", "FA" }, history.Select(h => h.MainCode));
+                Assert.Equal("PAX 125-2234567890/ETBA/GBP412.40/10DEC26/LONPV2100/91212345", history.Last().Text);
+                Assert.Equal("JANE/1234AA", history.Last().RefField);
             }
         }
 
