@@ -88,6 +88,17 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Contains("JFK INTERNATIONAL AIRPORT", car.PickUpLocationDetails.LocationAddress.AddressData);
                 Assert.Contains("COV CDW INCLUDED", car.AdditionalInfo.Single().Data);
 
+                // Passive segments carry their details in their free text.
+                var passiveCar = gds.CarTransactions.GetPassiveCars().Single();
+                Assert.Equal("XYZ123", passiveCar.ConfirmationNumber);
+                Assert.Equal(45m, passiveCar.RateQuoted.Amount);
+                Assert.Equal("BEST", passiveCar.RateCode);
+                var passiveHotel = gds.HotelTransactions.GetPassiveHotels().Single();
+                Assert.Equal("THE LENOX", passiveHotel.Name);
+                Assert.Equal(new[] { "61 EXETER STREET", "BOSTON" }, passiveHotel.Address.AddressData);
+                Assert.Equal("LX12345", passiveHotel.ConfirmationNumber);
+                Assert.Equal(650m, passiveHotel.RateQuoted.Amount);
+
                 var hotel = gds.HotelTransactions.GetHotels().Single();
                 Assert.Equal("HOLIDAY INN TIMES SQUARE", hotel.Name);
                 Assert.Equal(new DateTime(2027, 1, 15, 15, 0, 0), hotel.StartDateTime);
