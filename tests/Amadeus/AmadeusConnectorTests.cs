@@ -68,6 +68,25 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal(new TimeSpan(7, 55, 0), outbound.LegJourneyTime);
                 Assert.Null(flights.Last().FlightLegs.Single().CodeShareOperator);
 
+                Assert.Equal(new[] { "CLIENT PREFERS AISLE SEATS", "COST CENTRE 1200" }, gds.RemarkTransactions.GetGeneralRemarks().Select(r => r.OrigData));
+                Assert.Equal("PLEASE ARRIVE 3 HOURS BEFORE DEPARTURE", gds.RemarkTransactions.GetItineraryRemarks().Single().OrigData);
+
+                // Each FA element gives a ticket for its passenger, on both segments.
+                var tickets = gds.TicketTransactions.GetTicketNumbers();
+                Assert.Equal(new[] { "1234567890", "1234567891" }, tickets.Select(t => t.TicketTenDigitNumber));
+                Assert.Equal(new[] { "1", "2" }, tickets.Select(t => t.OrigPassengerAssociation.StarredString));
+                Assert.All(tickets, t => Assert.Equal("3-4", t.OrigSegmentAssociation.GDSString));
+            }
+        }
+
+        [Fact]
+        public void TheStoredFareItsRulesAndTheOffersOfTheBooking()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                var flights = gds.FlightTransactions.GetFlightsFromBookingFileDetailed();
+
                 // One stored fare for both passengers over both flights.
                 var fare = gds.FareTransactions.GetStoredFares(flights).Single();
                 Assert.Equal(new DateTime(2026, 12, 13), fare.LastDateToTicket);
@@ -79,6 +98,31 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal(new[] { "1 PC", "1 PC" }, price.FareBasisCodes.Select(f => f.BaggageAllowance));
                 Assert.Equal("117", price.FareBasisCodes.First().Flight.FlightNumber);
                 Assert.Equal("CASH", fare.FormOfPayment.CrypticCode);
+
+                // Mini-rules of the stored fare: changes before departure for a fee, no refund.
+                var rules = gds.RuleTransactions.GetRulesSimpleFromPNR("OF", "");
+                var rule = rules.Single();
+                Assert.Equal("1-2", rule.CurrentPassengerAssociation.GDSString);
+                Assert.True(rule.ChangesCategory.Single().BeforeDeparture.ReissueAllowed);
+                Assert.False(rule.ChangesCategory.Single().AfterDeparture.ReissueAllowed);
+                Assert.Equal(150m, rule.ChangesCategory.Single().BeforeDeparture.ReissuePricing.PenaltyMaxTicket.Amount);
+                Assert.False(rule.RefundsCategory.Single().BeforeDeparture.RefundAllowed);
+                Assert.Equal("Minimum stay", rule.MinStayCategory.Single().BasicDates.Single().Description);
+                Assert.Equal(2, rule.RulesByFareComponent.Count);
+
+                // The offers come in the order they were made.
+                var offers = gds.OfferTransactions.GetOffers();
+                Assert.Equal(new[] { "1", "2" }, offers.Select(o => o.OfferNumber));
+                Assert.Equal(new TimeSpan(8, 0, 0), offers.First().Flights.Single().TotalJourneyFlightTime);
+            }
+        }
+
+        [Fact]
+        public void CarsAndHotelsOfTheBookingWithTheirServiceDetails()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
 
                 var car = gds.CarTransactions.GetCars().Single();
                 Assert.Equal("ZE", car.Vendor.Code);
@@ -114,31 +158,6 @@ namespace Pelvirio.Tests.Amadeus
                 Assert.Equal(2, hotel.ServiceCancellationInformation.Count);
                 Assert.Equal("KING ROOM CITY VIEW", hotel.RoomDescription.Single());
                 Assert.Equal(2, hotel.RateBreakdown.Count);
-
-                // Mini-rules of the stored fare: changes before departure for a fee, no refund.
-                var rules = gds.RuleTransactions.GetRulesSimpleFromPNR("OF", "");
-                var rule = rules.Single();
-                Assert.Equal("1-2", rule.CurrentPassengerAssociation.GDSString);
-                Assert.True(rule.ChangesCategory.Single().BeforeDeparture.ReissueAllowed);
-                Assert.False(rule.ChangesCategory.Single().AfterDeparture.ReissueAllowed);
-                Assert.Equal(150m, rule.ChangesCategory.Single().BeforeDeparture.ReissuePricing.PenaltyMaxTicket.Amount);
-                Assert.False(rule.RefundsCategory.Single().BeforeDeparture.RefundAllowed);
-                Assert.Equal("Minimum stay", rule.MinStayCategory.Single().BasicDates.Single().Description);
-                Assert.Equal(2, rule.RulesByFareComponent.Count);
-
-                // The offers come in the order they were made.
-                var offers = gds.OfferTransactions.GetOffers();
-                Assert.Equal(new[] { "1", "2" }, offers.Select(o => o.OfferNumber));
-                Assert.Equal(new TimeSpan(8, 0, 0), offers.First().Flights.Single().TotalJourneyFlightTime);
-
-                Assert.Equal(new[] { "CLIENT PREFERS AISLE SEATS", "COST CENTRE 1200" }, gds.RemarkTransactions.GetGeneralRemarks().Select(r => r.OrigData));
-                Assert.Equal("PLEASE ARRIVE 3 HOURS BEFORE DEPARTURE", gds.RemarkTransactions.GetItineraryRemarks().Single().OrigData);
-
-                // Each FA element gives a ticket for its passenger, on both segments.
-                var tickets = gds.TicketTransactions.GetTicketNumbers();
-                Assert.Equal(new[] { "1234567890", "1234567891" }, tickets.Select(t => t.TicketTenDigitNumber));
-                Assert.Equal(new[] { "1", "2" }, tickets.Select(t => t.OrigPassengerAssociation.StarredString));
-                Assert.All(tickets, t => Assert.Equal("3-4", t.OrigSegmentAssociation.GDSString));
             }
         }
 
