@@ -4,6 +4,7 @@ using System.IO;
 using System.Net.Sockets;
 using Pelvirio.ApplicationFramework.DependancyManager;
 using Pelvirio.ApplicationFramework.GDS;
+using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms;
 using Pelvirio.ApplicationFramework.Models.General;
 using Pelvirio.Tests.Support;
 
@@ -38,16 +39,21 @@ namespace Pelvirio.Tests.Amadeus
         /// <summary>The connector as 001 and 015 get it: the GDS whose desktop host answers.</summary>
         public IGDS Connect() => _gds = GDSSelector.GetGDS();
 
-        /// <summary>The connector as 017 gets it for "Amadeus" with web services on.</summary>
+        /// <summary>
+        /// The connector as 017 gets it for "Amadeus" with web services on, 017's credentials and message
+        /// versions; the web services address is pointed at the stand-in.
+        /// </summary>
         public IGDS ConnectWebServices()
         {
+            WebServicesAPI.WebServicesURL = _host.BaseAddress + "1ASIWPELPEL";
             _gds = GDSSelector.GetGDS("AMADEUS");
             _gds.TurnOnWebServicesMode(new APICredentials
             {
                 APIMainID = "LONPV2100",
                 Username = "WSPELPEL",
                 Password = "WS-SECRET",
-                WebServicesURLOverride = _host.BaseAddress + "1ASIWPELPEL",
+                AmadeusWSAP = "1ASIWPELPEL",
+                WebServicesURLOverride = "https://nodeD3.production.webservices.amadeus.com/1ASIWPELPEL",
                 AmadeusTransVers = new Dictionary<string, string>
                 {
                     { "Air_FlightInfo", "FLIREQ_97_3_1A" }, { "MiniRule_GetFromRec", "TMRXRQ_18_1_1A" },
@@ -75,6 +81,7 @@ namespace Pelvirio.Tests.Amadeus
             }
             finally
             {
+                WebServicesAPI.WebServicesURL = null;
                 _host.Dispose();
                 Directory.Delete(DataFolder, true);
             }

@@ -35,10 +35,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
         public static APICredentials Credentials { get; set; }
 
         /// <summary>
-        /// The credentials' address, unless the AmadeusWebServicesURL setting points runs and tests
-        /// at another host.
+        /// Where messages go instead of the credentials' address (017 sets the production one): the
+        /// AmadeusWebServicesURL setting, or a test's own.
         /// </summary>
-        private static string EndpointURL => ConfigurationManager.AppSettings["AmadeusWebServicesURL"] ?? Credentials.WebServicesURLOverride;
+        public static string WebServicesURL { get; set; } = ConfigurationManager.AppSettings["AmadeusWebServicesURL"];
+
+        private static string EndpointURL => WebServicesURL ?? Credentials.WebServicesURLOverride;
 
         public static void SendStructuredEntry(string query)
         {
