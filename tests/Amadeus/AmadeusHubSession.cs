@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
 using Pelvirio.ApplicationFramework.DependancyManager;
@@ -21,6 +22,18 @@ namespace Pelvirio.Tests.Amadeus
         private IGDS _gds;
 
         public string DataFolder { get; }
+
+        /// <summary>
+        /// Once a test run, make-cert.sh makes sure the hub's CA is in Mono's store (other programs
+        /// syncing the store may have dropped it since build.sh ran).
+        /// </summary>
+        static AmadeusHubSession()
+        {
+            using (var sync = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(StandInServer.RepoRoot, "stubs", "AmadeusHub", "make-cert.sh") + "\"") { UseShellExecute = false }))
+            {
+                sync.WaitForExit();
+            }
+        }
 
         public AmadeusHubSession(bool webServices = false)
         {
