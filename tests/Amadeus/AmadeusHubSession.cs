@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
 using Pelvirio.ApplicationFramework.DependancyManager;
 using Pelvirio.ApplicationFramework.GDS;
+using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms;
 using Pelvirio.ApplicationFramework.Models.General;
 using Pelvirio.Tests.Support;
 
@@ -20,6 +23,18 @@ namespace Pelvirio.Tests.Amadeus
 
         public string DataFolder { get; }
 
+        /// <summary>
+        /// Once a test run, make-cert.sh makes sure the hub's CA is in Mono's store (other programs
+        /// syncing the store may have dropped it since build.sh ran).
+        /// </summary>
+        static AmadeusHubSession()
+        {
+            using (var sync = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(StandInServer.RepoRoot, "stubs", "AmadeusHub", "make-cert.sh") + "\"") { UseShellExecute = false }))
+            {
+                sync.WaitForExit();
+            }
+        }
+
         public AmadeusHubSession(bool webServices = false)
         {
             CompanyWebApi.EnsureStarted();
@@ -27,21 +42,31 @@ namespace Pelvirio.Tests.Amadeus
             Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Amadeus", "Data"), DataFolder);
             string arguments = "--data \"" + DataFolder + "\"";
             _host = webServices ? new StandInServer("AmadeusHub", arguments) : new StandInServer("AmadeusHub", arguments, "https", 40544);
+            // The first look-up of "localhost" in a fresh test process can outlast GDSSelector's one-second probe.
+            using (var probe = new TcpClient())
+            {
+                probe.Connect("localhost", _host.Port);
+            }
         }
 
         /// <summary>The connector as 001 and 015 get it: the GDS whose desktop host answers.</summary>
         public IGDS Connect() => _gds = GDSSelector.GetGDS();
 
-        /// <summary>The connector as 017 gets it for "Amadeus" with web services on.</summary>
+        /// <summary>
+        /// The connector as 017 gets it for "Amadeus" with web services on, 017's credentials and message
+        /// versions; the web services address is pointed at the stand-in.
+        /// </summary>
         public IGDS ConnectWebServices()
         {
+            WebServicesAPI.WebServicesURL = _host.BaseAddress + "1ASIWPELPEL";
             _gds = GDSSelector.GetGDS("AMADEUS");
             _gds.TurnOnWebServicesMode(new APICredentials
             {
                 APIMainID = "LONPV2100",
                 Username = "WSPELPEL",
                 Password = "WS-SECRET",
-                WebServicesURLOverride = _host.BaseAddress + "1ASIWPELPEL",
+                AmadeusWSAP = "1ASIWPELPEL",
+                WebServicesURLOverride = "https://nodeD3.production.webservices.amadeus.com/1ASIWPELPEL",
                 AmadeusTransVers = new Dictionary<string, string>
                 {
                     { "Air_FlightInfo", "FLIREQ_97_3_1A" }, { "MiniRule_GetFromRec", "TMRXRQ_18_1_1A" },
@@ -69,6 +94,7 @@ namespace Pelvirio.Tests.Amadeus
             }
             finally
             {
+                WebServicesAPI.WebServicesURL = null;
                 _host.Dispose();
                 Directory.Delete(DataFolder, true);
             }
