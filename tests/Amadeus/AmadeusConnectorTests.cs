@@ -321,11 +321,14 @@ namespace Pelvirio.Tests.Amadeus
         [Fact]
         public void WithTheHubDownTheConnectorReportsHubCommunicationFailed()
         {
-            var gds = GDSSelector.GetGDS("AMADEUS");
+            using (AmadeusHubSession.HubPort())
+            {
+                var gds = GDSSelector.GetGDS("AMADEUS");
 
-            Assert.False(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
-            Assert.True(gds.HostTransactions.LastStructuredResponse.ErrorReturned);
-            Assert.StartsWith("Pelvirio Hub communication failed", gds.HostTransactions.LastStructuredResponse.RawResponse.Root.Element("Message").Value);
+                Assert.False(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
+                Assert.True(gds.HostTransactions.LastStructuredResponse.ErrorReturned);
+                Assert.StartsWith("Pelvirio Hub communication failed", gds.HostTransactions.LastStructuredResponse.RawResponse.Root.Element("Message").Value);
+            }
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
+using System.Threading;
 using Pelvirio.ApplicationFramework.DependancyManager;
 using Pelvirio.ApplicationFramework.GDS;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms;
@@ -19,6 +20,7 @@ namespace Pelvirio.Tests.Amadeus
     public sealed class AmadeusHubSession : IDisposable
     {
         private readonly StandInServer _host;
+        private readonly FileStream _hubPort;
         private IGDS _gds;
 
         public string DataFolder { get; }
@@ -41,11 +43,13 @@ namespace Pelvirio.Tests.Amadeus
             DataFolder = Path.Combine(Path.GetTempPath(), "amadeus-" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Amadeus", "Data"), DataFolder);
             string arguments = "--data \"" + DataFolder + "\"";
+            _hubPort = webServices ? null : HubPort();
             _host = webServices ? new StandInServer("AmadeusHub", arguments) : new StandInServer("AmadeusHub", arguments, "https", 40544);
-            // The first look-up of "localhost" in a fresh test process can outlast GDSSelector's one-second probe.
+            // The first asynchronous connect to "localhost" in a test process can outlast GDSSelector's
+            // one-second probe, so it is made here first, as the probe makes it.
             using (var probe = new TcpClient())
             {
-                probe.Connect("localhost", _host.Port);
+                probe.ConnectAsync("localhost", _host.Port).Wait();
             }
         }
 
@@ -79,6 +83,28 @@ namespace Pelvirio.Tests.Amadeus
             return _gds;
         }
 
+        /// <summary>
+        /// The hub's address is fixed, so test runs on one machine take turns with it: the lock is held
+        /// until disposed.
+        /// </summary>
+        public static FileStream HubPort()
+        {
+            var file = new FileStream(Path.Combine(Path.GetTempPath(), "pelvirio-amadeus-hub-40544.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            var deadline = DateTime.UtcNow.AddMinutes(5);
+            while (true)
+            {
+                try
+                {
+                    file.Lock(0, 1);
+                    return file;
+                }
+                catch (IOException) when (DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+        }
+
         private static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
@@ -96,6 +122,7 @@ namespace Pelvirio.Tests.Amadeus
             {
                 WebServicesAPI.WebServicesURL = null;
                 _host.Dispose();
+                _hubPort?.Dispose();
                 Directory.Delete(DataFolder, true);
             }
         }
