@@ -10,6 +10,7 @@ command -v mono >/dev/null 2>&1 || need+=(mono-complete)
 command -v xvfb-run >/dev/null 2>&1 || need+=(xvfb)
 command -v wkhtmltopdf >/dev/null 2>&1 || need+=(wkhtmltopdf)
 command -v pdftotext >/dev/null 2>&1 || need+=(poppler-utils)
+command -v openssl >/dev/null 2>&1 || need+=(openssl)
 if [ ${#need[@]} -gt 0 ]; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}"
