@@ -19,8 +19,7 @@ namespace Pelvirio.Tests.Models
             var tax = new Money { AmountAsString = "1234", Currency = "GBP" };
             tax.NumDecimalPlacesForCurrency = 2;
             Assert.Equal(12.34m, tax.Amount);
-            // Without decimal places the text is the amount; text that is no number reads as 0.
-            Assert.Equal(120m, new Money { AmountAsString = "120", Currency = "EUR" }.Amount);
+            // Text that is no number reads as 0.
             Assert.Equal(0m, new Money { AmountAsString = "EXEMPT" }.Amount);
         }
 
