@@ -25,18 +25,6 @@ namespace Pelvirio.Tests.Amadeus
 
         public string DataFolder { get; }
 
-        /// <summary>
-        /// Once a test run, make-cert.sh makes sure the hub's CA is in Mono's store (other programs
-        /// syncing the store may have dropped it since build.sh ran).
-        /// </summary>
-        static AmadeusHubSession()
-        {
-            using (var sync = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(StandInServer.RepoRoot, "stubs", "AmadeusHub", "make-cert.sh") + "\"") { UseShellExecute = false }))
-            {
-                sync.WaitForExit();
-            }
-        }
-
         public AmadeusHubSession(bool webServices = false)
         {
             CompanyWebApi.EnsureStarted();
@@ -85,7 +73,8 @@ namespace Pelvirio.Tests.Amadeus
 
         /// <summary>
         /// The hub's address is fixed, so test runs on one machine take turns with it: the lock is held
-        /// until disposed.
+        /// until disposed. Holding it, make-cert.sh puts this checkout's CA into Mono's store (cert-sync
+        /// drops the CAs of other checkouts, which sync theirs when their turn comes).
         /// </summary>
         public static FileStream HubPort()
         {
@@ -96,6 +85,10 @@ namespace Pelvirio.Tests.Amadeus
                 try
                 {
                     file.Lock(0, 1);
+                    using (var sync = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(StandInServer.RepoRoot, "stubs", "AmadeusHub", "make-cert.sh") + "\"") { UseShellExecute = false }))
+                    {
+                        sync.WaitForExit();
+                    }
                     return file;
                 }
                 catch (IOException) when (DateTime.UtcNow < deadline)

@@ -34,14 +34,14 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions
         }
 
         /// <summary>
-        /// Lazily derived from the security token on first read, unless a value was set earlier;
-        /// the result is cached for the instance.
-        /// </summary>
-        /// <summary>
         /// A Galileo setting: kept, not used here.
         /// </summary>
         public bool UseGalileoUTADAA { get; set; }
 
+        /// <summary>
+        /// Lazily derived from the security token on first read, unless a value was set earlier;
+        /// the result is cached for the instance.
+        /// </summary>
         public bool UseTestSystem
         {
             get
