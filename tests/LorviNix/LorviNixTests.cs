@@ -99,16 +99,18 @@ namespace Pelvirio.Tests.LorviNix
                 Assert.Contains("Flight BA11 LHR to SIN, 10 Mar 2027 at 21:30</p>", html);
                 Assert.Contains("Hotel HARBOUR VIEW HOTEL, 12 Mar to 15 Mar 2027, SGD 180", html);
                 Assert.Contains("Train to KUL, 14 Mar 2027 at 08:10</p>", html);
-                Assert.Contains("Total GBP 1,380.50", html);
+                Assert.Contains("Total GBP 2,191.85", html);
                 Assert.Contains("THANK YOU FOR BOOKING WITH US", html);
 
                 app.Model.SpecificPassengers = "2";
                 app.ViewModel.PreviewHTML = "";
                 Assert.Contains("<ul><li>Miss Anna Smith</li></ul>", app.ViewModel.PreviewHTML);
+                Assert.Contains("Total GBP 811.35", app.ViewModel.PreviewHTML);
 
                 app.Model.SpecificPassengers = "";
                 app.ViewModel.PreviewHTML = "";
                 Assert.Contains("<li>Mr John Smith</li><li>Miss Anna Smith</li>", app.ViewModel.PreviewHTML);
+                Assert.Contains("Total GBP 2,191.85", app.ViewModel.PreviewHTML);
             }
         }
 
@@ -244,7 +246,7 @@ namespace Pelvirio.Tests.LorviNix
                 Assert.True(app.Model.TPEMode);
                 Assert.True(app.ViewModel.TELVONEXShowResendReasonField);
                 app.ViewModel.PreviewHTML = "";
-                Assert.Contains("Total GBP 1,680.50", app.ViewModel.PreviewHTML);
+                Assert.Contains("Total GBP 2,791.85", app.ViewModel.PreviewHTML);
 
                 app.Send.Init();
                 app.Behind("CreateDataDictionaryAndHTMLString");

@@ -77,8 +77,8 @@ namespace Pelvirio.Tests.Sabre
                 Assert.Equal("HARBOUR VIEW HOTEL", hotel.Name);
                 Assert.Equal("WATERFRONT HOTEL NEAR THE FINANCIAL DISTRICT", hotel.PropertyDescription);
 
-                var fare = gds.FareTransactions.GetStoredFares().Single();
-                Assert.Equal(1380.50m, fare.PricePoints.Single().Price.TotalPerPersonFare.Amount);
+                var fares = gds.FareTransactions.GetStoredFares();
+                Assert.Equal(new[] { 1380.50m, 811.35m }, fares.Select(f => f.PricePoints.Single().Price.TotalPerPersonFare.Amount));
 
                 var ticket = gds.TicketTransactions.GetTickets().Single();
                 Assert.Equal("1257946123456", ticket.TicketNumber.FullTicketNumber);

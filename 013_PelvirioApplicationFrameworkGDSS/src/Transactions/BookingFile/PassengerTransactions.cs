@@ -37,6 +37,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                     OrigPassengerAssociation = new StarString(associationsAndCharacter: GDSCache.AssociationsAndCharacter, paxNum: absName, markFirst: false),
                     SurnameGroupNumber = Convert.ToInt32(value: numbers[0]),
                     FirstNameNumber = Convert.ToInt32(value: numbers[1]),
+                    SabreNameNumber = Convert.ToInt32(value: numbers[0]) + "." + Convert.ToInt32(value: numbers[1]),
                     AbsNameNumber = absName,
                 });
             }
@@ -63,6 +64,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                     OrigPassengerAssociation = new StarString(associationsAndCharacter: GDSCache.AssociationsAndCharacter, paxNum: absName, markFirst: false),
                     SurnameGroupNumber = Convert.ToInt32(value: numbers[0]),
                     FirstNameNumber = Convert.ToInt32(value: numbers[1]),
+                    SabreNameNumber = Convert.ToInt32(value: numbers[0]) + "." + Convert.ToInt32(value: numbers[1]),
                     AbsNameNumber = absName,
                     // Basic variables added for meals:
                     Name = new PassengerName
@@ -151,6 +153,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                     OrigPassengerAssociation = new StarString(associationsAndCharacter: GDSCache.AssociationsAndCharacter, paxNum: absNameValue, markFirst: false),
                     SurnameGroupNumber = Convert.ToInt32(value: numbers[0]),
                     FirstNameNumber = Convert.ToInt32(value: numbers[1]),
+                    SabreNameNumber = Convert.ToInt32(value: numbers[0]) + "." + Convert.ToInt32(value: numbers[1]),
                     AbsNameNumber = absNameValue,
                     DateOfBirth = dateOfBirth.GetValueOrDefault(),
                     FrequentFlyerDetails = frequentFlyerDetails.Where(predicate: ff => ff.OrigPassengerAssociation.Contains(value: absNameValue, markFirst: false)).ToList(),
