@@ -73,16 +73,16 @@ namespace Pelvirio.Tests.DecoderSuite
                     HTMLTemplate = Template(session, "dsshoppingdecoder1", "HTML"),
                     TextTemplate = Template(session, "dsshoppingdecoder1", "TEXT")
                 };
-                Assert.Contains("GBP 1150.00", decoded.ScreenText);
+                Assert.Contains("GBP 1,150.00", decoded.ScreenText);
 
                 // As Apply does for shopping: mark every option up, then clear and render again.
                 options.ForEach(o => { o.FareMarkupValue = 10m; o.FareMarkUpIsPercentage = true; });
-                Assert.Contains("GBP 1150.00", decoded.ScreenText);
+                Assert.Contains("GBP 1,150.00", decoded.ScreenText);
                 decoded.Clear();
 
-                Assert.Contains("GBP 1265.00", decoded.ScreenText);
-                Assert.DoesNotContain("GBP 1150.00", decoded.ScreenText);
-                Assert.Contains("GBP 1265.00", decoded.ScreenHtml24);
+                Assert.Matches(@"GBP 1,265\.00\s", decoded.ScreenText);
+                Assert.DoesNotContain("GBP 1,150.00", decoded.ScreenText);
+                Assert.Contains("GBP 1,265.00<", decoded.ScreenHtml24);
             }
         }
 
