@@ -103,6 +103,19 @@ namespace DecoderSuite.Modules.Availability
                     if (!leg.Any(f => f.CodeShareOperator != null))
                         noCSList.AddRange(leg);
                 availResp.AvailOrTTFlights = noCSList;
+
+                if (!availResp.AvailOrTTFlights.Any())
+                {
+                    _log.Information("Availability Capture Failure");
+                    return new DecoderViewModel
+                    {
+                        ScreenHtml = "<html/>",
+                        ScreenHtml24 = "<html/>",
+                        ScreenText = "",
+                        WaterMark = false,
+                        AuthResponse = "Unable to capture any " + ScreenName + " information, please check the GDS and try again"
+                    };
+                }
             }
 
             _log.Information("Retrieve Session Info");
