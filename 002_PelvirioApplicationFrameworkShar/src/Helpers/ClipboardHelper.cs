@@ -106,7 +106,14 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
 
         private static void T_ClearClipboard()
         {
-            Clipboard.Clear();
+            try
+            {
+                Clipboard.Clear();
+            }
+            catch (Exception)
+            {
+                // The clipboard may be held by another process; leave it as it is.
+            }
             dataCopied = string.Empty;
             dataToPaste = string.Empty;
         }
@@ -119,6 +126,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             const int max_atempts = 5;
             var counter = 0;
             List<string> allInnerExceptionMessages = new List<string>();
+            dataCopied = string.Empty;
 
             // The loop also ends as soon as dataCopied holds text; an empty clipboard that throws
             // nothing ends it after one pass with an empty string.
@@ -127,6 +135,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
                 try
                 {
                     dataCopied = Clipboard.ContainsText() ? Clipboard.GetText() : string.Empty;
+                    break;
                 }
                 catch (Exception ex)
                 {
@@ -149,6 +158,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             const int max_atempts = 5;
             var counter = 0;
             List<string> allInnerExceptionMessages = new List<string>();
+            dataCopied = string.Empty;
             while (counter < max_atempts && string.IsNullOrEmpty(dataCopied))
             {
                 try
@@ -156,6 +166,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
                     // The guard checks for any text, not HTML, so text without an HTML format can
                     // yield an empty string.
                     dataCopied = Clipboard.ContainsText() ? Clipboard.GetText(TextDataFormat.Html) : string.Empty;
+                    break;
                 }
                 catch (Exception ex)
                 {
@@ -174,14 +185,28 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
         private static void T_PlaceTextOnClipboard()
         {
             // Clearing first drops every other format already on the clipboard.
-            Clipboard.Clear();
-            Clipboard.SetText(dataToPaste, TextDataFormat.Text);
+            try
+            {
+                Clipboard.Clear();
+                Clipboard.SetText(dataToPaste, TextDataFormat.Text);
+            }
+            catch (Exception)
+            {
+                // The clipboard may be held by another process; leave it as it is.
+            }
         }
 
         private static void T_PlaceHTMLOnClipboard()
         {
-            Clipboard.Clear();
-            Clipboard.SetText(dataToPaste, TextDataFormat.Html);
+            try
+            {
+                Clipboard.Clear();
+                Clipboard.SetText(dataToPaste, TextDataFormat.Html);
+            }
+            catch (Exception)
+            {
+                // The clipboard may be held by another process; leave it as it is.
+            }
         }
 
         #endregion
