@@ -165,6 +165,8 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
 
                 // The dictionary key becomes the attachment name shown to recipients.
                 foreach (var attachment in EmailAttachments) messageInfo.Attachments.Add(new Attachment(attachment.Value, attachment.Key));
+                // The message now owns these streams and disposes them, so later sends start with no attachments.
+                EmailAttachments = new Dictionary<string, Stream>();
 
                 client.Send(messageInfo);
             }
