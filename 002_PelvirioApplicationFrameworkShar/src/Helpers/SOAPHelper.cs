@@ -288,6 +288,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             httpRequest.ContentType = contentType;
             httpRequest.ContentLength = Encoding.UTF8.GetByteCount(postData);
             httpRequest.Credentials = new NetworkCredential(username, password);
+            SecurityProtocolType previousProtocol = ServicePointManager.SecurityProtocol;
             if (downgradeSSL)
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
@@ -357,6 +358,10 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             finally
             {
                 httpRequest = null;
+                if (downgradeSSL)
+                {
+                    ServicePointManager.SecurityProtocol = previousProtocol;
+                }
             }
         }
 
