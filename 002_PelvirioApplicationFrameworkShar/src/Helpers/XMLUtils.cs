@@ -18,9 +18,15 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             //any Unicode character, excluding the surrogate blocks, FFFE, and FFFF.
             StringBuilder sb = new StringBuilder();
 
-            foreach (char c in xmlString)
+            for (int i = 0; i < xmlString.Length; i++)
             {
-                if (c == 0x9 || c == 0xA || c == 0xD || (c >= 0x20 && c <= 0xD7FF) || (c >= 0xE000 && c <= 0xFFFD) || (c >= 0x10000 && c <= 0x10FFFF))
+                char c = xmlString[i];
+                if (char.IsSurrogatePair(xmlString, i))
+                {
+                    sb.Append(c).Append(xmlString[i + 1]);
+                    i++;
+                }
+                else if (c == 0x9 || c == 0xA || c == 0xD || (c >= 0x20 && c <= 0xD7FF) || (c >= 0xE000 && c <= 0xFFFD) || (c >= 0x10000 && c <= 0x10FFFF))
                 {
                     sb.Append(c);
                 }
