@@ -396,7 +396,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (CountryInfoCache == null)
             {
-                CountryInfoCache = new Dictionary<string, CountryInfoRespDto>();
+                CountryInfoCache = new Dictionary<string, CountryInfoRespDto>(StringComparer.OrdinalIgnoreCase);
             }
             if (CountryInfoCache.ContainsKey(countryTwoOrThreeLetterCode))
             {
