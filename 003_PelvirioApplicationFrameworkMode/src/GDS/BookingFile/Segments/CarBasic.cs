@@ -53,7 +53,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
 
         /// <summary>
         /// 0 means "compute": rental hours divided by 24 and rounded up, so 25 hours give 2 days.
-        /// The result is cached, so later date changes are ignored; setting 0 clears the cache.
+        /// The result is not cached, so it follows later date changes; setting 0 restores computing.
         /// </summary>
         public int NumberOfDays
         {
@@ -62,8 +62,8 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 if (_numberOfDays == 0)
                 {
                     // An unset EndDateTime before the start gives a negative count, which is not
-                    // cached when it rounds to 0.
-                    _numberOfDays = Convert.ToInt32(Math.Ceiling((EndDateTime - StartDateTime).TotalHours / 24));
+                    // cached.
+                    return Convert.ToInt32(Math.Ceiling((EndDateTime - StartDateTime).TotalHours / 24));
                 }
                 return _numberOfDays;
             }
