@@ -140,7 +140,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
 
                         // Create a Money object and store the total
 
-                        return new Money { Amount = amountRateBreakdown + amountTotalSurcharges + amountTotalTaxes, Currency = this.RateQuoted.Currency };
+                        return new Money { Amount = amountRateBreakdown + amountTotalSurcharges + amountTotalTaxes, Currency = this.RateQuoted != null ? this.RateQuoted.Currency : this.RateBreakdown.First().RateAmount.Currency };
                     }
                     else if (this.RateQuoted != null)
                     {
@@ -420,7 +420,10 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
 
                     // Add the RateMealPlan to the list, as our Mappers don't know about what's been set in the getter here.
 
-                    this.RateMealPlans.Add(this._ota_MealPlanDecoded);
+                    if (!string.IsNullOrEmpty(this._ota_MealPlanDecoded))
+                    {
+                        this.RateMealPlans.Add(this._ota_MealPlanDecoded);
+                    }
                 }
 
                 return this._ota_MealPlanDecoded;
