@@ -15,9 +15,34 @@ namespace Pelvirio.ApplicationFramework.Models.General
 
         private Money _farePriceWithMarkupOnBaseFare;
 
-        public Money FarePrice { get; set; }
+        private Money _farePrice;
 
-        public Money FareTotalTax { get; set; }
+        private Money _fareTotalTax;
+
+        public Money FarePrice
+        {
+            get => this._farePrice;
+            set
+            {
+                if (this._farePrice == value)
+                    return;
+                this._farePriceWithMarkup = (Money)null;
+                this._farePriceWithMarkupOnBaseFare = (Money)null;
+                this._farePrice = value;
+            }
+        }
+
+        public Money FareTotalTax
+        {
+            get => this._fareTotalTax;
+            set
+            {
+                if (this._fareTotalTax == value)
+                    return;
+                this._farePriceWithMarkupOnBaseFare = (Money)null;
+                this._fareTotalTax = value;
+            }
+        }
 
         public List<Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Flight> FareFlights { get; set; }
 
@@ -69,7 +94,7 @@ namespace Pelvirio.ApplicationFramework.Models.General
                 if (this.FareMarkupValue == 0M)
                     return this.FarePrice;
                 // With FarePrice 200, a 10 percent markup gives 220 and a flat 10 gives 210. The
-                // result is cached until the markup changes.
+                // result is cached until the markup or the price changes.
                 if (this._farePriceWithMarkup == null)
                     this._farePriceWithMarkup = this.FareMarkUpIsPercentage ? new Money()
                     {
