@@ -166,6 +166,10 @@ namespace Pelvirio.ApplicationFramework.Models.General
                                 }
                                 gdsString.AppendFormat("{0}{1}", AndCharacter, thisInt);
                             }
+                            else if (rangesExist && i == splitString.Length - 1)
+                            {
+                                gdsString.AppendFormat("-{0}", prevInt);
+                            }
                         }
                         prevInt = thisInt;
                     }
