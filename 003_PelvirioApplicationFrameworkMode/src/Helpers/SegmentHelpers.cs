@@ -41,7 +41,10 @@ namespace Pelvirio.ApplicationFramework.Models.Helpers
                 }
                 else
                 {
-                    tripPoints.Add(firstSeg.StartPointIATA);
+                    if (firstSeg.StartPointIATA != null)
+                    {
+                        tripPoints.Add(firstSeg.StartPointIATA);
+                    }
                 }
 
                 // A point is added only when its city differs from the last point, so A-B then B-C
@@ -55,7 +58,7 @@ namespace Pelvirio.ApplicationFramework.Models.Helpers
                     {
                         var trainSeg = (Train)seg;
 
-                        if (trainSeg.StartPoint == "U/K" && tripPoints.Last().CityCode != trainSeg.StartPointDecoded)
+                        if (trainSeg.StartPoint == "U/K" && tripPoints.LastOrDefault()?.CityCode != trainSeg.StartPointDecoded)
                         {
                             var startPoint = string.IsNullOrEmpty(trainSeg.StartPointStationName) ? trainSeg.StartPointInfo : trainSeg.StartPointStationName;
 
@@ -65,7 +68,7 @@ namespace Pelvirio.ApplicationFramework.Models.Helpers
 
                         // Only a U/K train adds its end point here. Other segments reach the else
                         // branch, where only flights add an end point.
-                        if (trainSeg.EndPoint == "U/K" && tripPoints.Last().CityCode != trainSeg.EndPointDecoded)
+                        if (trainSeg.EndPoint == "U/K" && tripPoints.LastOrDefault()?.CityCode != trainSeg.EndPointDecoded)
                         {
                             var endPoint = string.IsNullOrEmpty(trainSeg.EndPointStationName) ? trainSeg.EndPointInfo : trainSeg.EndPointStationName;
 
@@ -78,7 +81,7 @@ namespace Pelvirio.ApplicationFramework.Models.Helpers
                     }
                     else
                     {
-                        if (seg.StartPointIATA != null && string.IsNullOrEmpty(seg.StartPointIATA.Code) == false && tripPoints.Last().CityCode != seg.StartPointIATA.CityCode)
+                        if (seg.StartPointIATA != null && string.IsNullOrEmpty(seg.StartPointIATA.Code) == false && tripPoints.LastOrDefault()?.CityCode != seg.StartPointIATA.CityCode)
                         {
                             tripPoints.Add(seg.StartPointIATA);
                         }
@@ -87,7 +90,7 @@ namespace Pelvirio.ApplicationFramework.Models.Helpers
                         {
                             var fltSeg = (seg as FlightBasic);
 
-                            if (fltSeg.EndPointIATA != null && string.IsNullOrEmpty(fltSeg.EndPointIATA.Code) == false && tripPoints.Last().CityCode != fltSeg.EndPointIATA.CityCode)
+                            if (fltSeg.EndPointIATA != null && string.IsNullOrEmpty(fltSeg.EndPointIATA.Code) == false && tripPoints.LastOrDefault()?.CityCode != fltSeg.EndPointIATA.CityCode)
                             {
                                 tripPoints.Add(fltSeg.EndPointIATA);
                             }
