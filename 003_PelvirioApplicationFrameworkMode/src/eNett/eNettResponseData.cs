@@ -3,8 +3,8 @@ using System;
 namespace Pelvirio.ApplicationFramework.Models.eNett
 {
     /// <summary>
-    /// Card details returned for a request. CurrencyCode is static, so a single value is shared by
-    /// every instance rather than held per response.
+    /// Card details returned for a request. CurrencyCode is an instance property, so each response
+    /// holds its own value.
     /// </summary>
     public class eNettResponseData
     {
@@ -82,7 +82,7 @@ namespace Pelvirio.ApplicationFramework.Models.eNett
         /// <summary>
         /// The currency in which the request was made
         /// </summary>
-        public static string CurrencyCode { get; set; }
+        public string CurrencyCode { get; set; }
 
         /// <summary>
         /// The currency in which the funding was deposited
