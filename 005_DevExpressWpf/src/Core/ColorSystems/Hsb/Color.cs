@@ -198,6 +198,8 @@ namespace DevExpress.Wpf.Core.ColorSystems.Hsb {
         /// </summary>
         public static bool operator ==(Color color1, Color color2)
         {
+			if (ReferenceEquals(color1, color2)) return true;
+			if (ReferenceEquals(color1, null) || ReferenceEquals(color2, null)) return false;
 			float h1 = (color1.ScH == 1) ? 0 : color1.ScH;
 			float h2 = (color2.ScH == 1) ? 0 : color2.ScH;
 			return color1.ScA == color2.ScA
@@ -213,7 +215,11 @@ namespace DevExpress.Wpf.Core.ColorSystems.Hsb {
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            float h = (ScH == 1) ? 0 : ScH;
+            unchecked
+            {
+                return ((ScA.GetHashCode() * 397 ^ h.GetHashCode()) * 397 ^ ScS.GetHashCode()) * 397 ^ ScB.GetHashCode();
+            }
         }
 
         public override bool Equals(object o)
