@@ -161,11 +161,13 @@ namespace DevExpress.Wpf.Core.FrameworkElements {
 				return;
 			// Removing a handler that was never added does nothing, so this is done whether or not
 			// AllowMove was set.
-			layer.MouseMove -= new MouseEventHandler(layer_MouseMove);
-			if(showBorder) {
-				layer.Remove(border);
+			if(layer != null) {
+				layer.MouseMove -= new MouseEventHandler(layer_MouseMove);
+				if(showBorder) {
+					layer.Remove(border);
+				}
+				layer.Remove(this);
 			}
-			layer.Remove(this);
 			// Cleared so the next show looks up the layer again.
 			layer = null;
 			shown = down = false;
