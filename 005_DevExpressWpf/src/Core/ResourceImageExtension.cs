@@ -39,7 +39,7 @@ namespace DevExpress.Wpf.Core {
 			using (ResourceSet resources = resourceManager.GetResourceSet(CultureInfo.CurrentCulture, true, true)) {
 				// The resource name lookup ignores case.
 				using (UnmanagedMemoryStream stream = (UnmanagedMemoryStream)resources.GetObject(resourceName, true)) {
-					BitmapDecoder bitmapDecoder = BitmapDecoder.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.Default);
+					BitmapDecoder bitmapDecoder = BitmapDecoder.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 					// Only the first frame is returned, even for multi-frame images.
 					imageSource = bitmapDecoder.Frames.First();
 				}
