@@ -106,6 +106,7 @@ namespace DevExpress.Wpf.Core.Themes {
 		public static bool AppendBaseDictionaryToResourceDictionary(XmlDocument xmlDocument, ResourceDictionary rd) {
 			if(rd == null) return false;
 			Hashtable h = ExtractBaseDictionary(xmlDocument);
+			if(h == null) return false;
 			Hashtable validatedHash = new Hashtable();
 			IDictionaryEnumerator en = h.GetEnumerator();
 			while(en.MoveNext()) {
