@@ -19,11 +19,12 @@ namespace DevExpress.Wpf.Utils {
                 if(location.IsFile) {
                     // A file URI is opened from its original string and parsed as XAML. The result
                     // is not cast, so it can be any XAML root object.
-                    FileStream resourceStream = new FileStream(location.OriginalString,
+                    using(FileStream resourceStream = new FileStream(location.OriginalString,
                                                                FileMode.Open,
-                                                               FileAccess.Read);
-                    if(resourceStream == null) return null;
-                    return XamlReader.Load(resourceStream);
+                                                               FileAccess.Read)) {
+                        if(resourceStream == null) return null;
+                        return XamlReader.Load(resourceStream);
+                    }
                 } else if(location.Scheme == PackUriHelper.UriSchemePack) {
                     if(PackUriHelper.GetPackageUri(location).GetComponents(UriComponents.AbsoluteUri, UriFormat.UriEscaped) == "application:///") {
                         location = new Uri(location.LocalPath, UriKind.Relative);
