@@ -177,9 +177,11 @@ namespace DevExpress.Wpf.Utils.Themes
 		{
 			try
 			{
-				XmlTextReader reader = new XmlTextReader(fileName);
-				reader.DtdProcessing = DtdProcessing.Prohibit;
-				return (ResourceDictionary)XamlReader.Load(reader);
+				using (XmlTextReader reader = new XmlTextReader(fileName))
+				{
+					reader.DtdProcessing = DtdProcessing.Prohibit;
+					return (ResourceDictionary)XamlReader.Load(reader);
+				}
 			}
 			catch
 			{
