@@ -25,7 +25,7 @@ namespace Pelvirio.ApplicationFramework.Shared.EmailTools
 		{
 			try
 			{
-				string entraAuthority = $"https://login.microsoftonline.com/organizations/";
+				string entraAuthority = $"https://login.microsoftonline.com/{tenantId}/";
 				// The certificate file is loaded by relative path, so it is resolved against the
 				// process working directory and fails if it is not there.
 				X509Certificate2 SecurityCert = new X509Certificate2("PelvirioEntraAppCert.pfx", "CERTIFICATE_PASSWORD");
