@@ -12,16 +12,22 @@ using System.Threading.Tasks;
 namespace Pelvirio.ApplicationFramework.Shared.EmailTools
 {
 	/// <summary>
-	/// Builds MIME messages and sends them over basic or OAuth SMTP, collecting log lines in one
-	/// shared static response.
+	/// Builds MIME messages and sends them over basic or OAuth SMTP, collecting log lines in a
+	/// response held separately for each asynchronous call flow.
 	/// </summary>
 	public class EmailHelper
 	{
+		static readonly AsyncLocal<EmailSendResponse> emailResponse = new AsyncLocal<EmailSendResponse>();
+
 		/// <summary>
-		/// This is static state shared by all calls, so concurrent sends overwrite each other's log
-		/// and result.
+		/// The response for the current asynchronous call flow, so concurrent sends keep their own
+		/// log and result.
 		/// </summary>
-		static EmailSendResponse EmailResponse { get; set; } = new EmailSendResponse();
+		static EmailSendResponse EmailResponse
+		{
+			get { return emailResponse.Value ?? (emailResponse.Value = new EmailSendResponse()); }
+			set { emailResponse.Value = value; }
+		}
 
 		public static MimeMessage CreateEmailMessage(EmailCreation EmailModel)
 		{
@@ -78,8 +84,7 @@ namespace Pelvirio.ApplicationFramework.Shared.EmailTools
 
 		public static async Task<EmailSendResponse> SendEmail(EmailCreation EmailModel)
 		{
-			// The shared response is replaced on each send, so a caller holding an earlier
-			// response keeps that one but later logs go to the new one.
+			// Each send starts a new response for its own call flow.
 			EmailResponse = new EmailSendResponse();
 
 			try
