@@ -56,8 +56,8 @@ namespace JaldaNor
             var request = new RestRequest(Method.GET);
             request.AddHeader("X-Api-Key", "<RENNETIA_API_KEY>");
             IRestResponse response = client.Execute(request);
-            // The whole response object, content included, is written to the log.
-            _log.Information("RENNETIA API Resp: {@RENNETIAResp}", response);
+            // Only the response status is written to the log.
+            _log.Information("RENNETIA API Resp: Status {RENNETIAStatus}", response.StatusCode);
 
             return response;
 
