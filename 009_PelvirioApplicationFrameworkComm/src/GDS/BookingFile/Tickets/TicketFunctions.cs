@@ -40,7 +40,7 @@ namespace Pelvirio.ApplicationFramework.Common.GDS.BookingFile.Tickets
 
             // Tickets pass with one valid or blank-code coupon, but only Valid coupons remove
             // entries below.
-            var tktCoupons = tickets.Where(t => t.Coupons != null && t.Coupons.Any(c => c.Status.StatusGroup == "Valid" || string.IsNullOrEmpty(c.Status.Code.Trim()))).Select(t => t.Coupons).ToList();
+            var tktCoupons = tickets.Where(t => t.Coupons != null && t.Coupons.Any(c => c.Status.StatusGroup == "Valid" || string.IsNullOrWhiteSpace(c.Status.Code))).Select(t => t.Coupons).ToList();
             // Only live, future flights need tickets; EI flights with status NO are excluded.
             var segments = myGDS.FlightTransactions.GetFlightsFromBookingFile().Where(flt => flt.Status.StatusGroup == "Live" && !flt.IsPast && !(flt.Vendor.Code == "EI" && flt.Status.Code == "NO")).ToList();
 
