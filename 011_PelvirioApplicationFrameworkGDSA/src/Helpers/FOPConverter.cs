@@ -51,10 +51,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Helpers
                     fop.CCVendor = ccMatch.Groups["Vendor"].Success ? ccMatch.Groups["Vendor"].Value : string.Empty;
                     fop.Number = ccMatch.Groups["CardNumber"].Success ? ccMatch.Groups["CardNumber"].Value : string.Empty;
                     fop.Expiry = ccMatch.Groups["ExpDate"].Success ? ccMatch.Groups["ExpDate"].Value : string.Empty;
-                    // Value is replaced even when the Currency group is absent, resetting it to an
-                    // empty Money. When Currency is present, decimal.Parse uses the current
-                    // culture and throws if the Value group is empty or badly formatted.
-                    fop.Value = ccMatch.Groups["Currency"].Success ? new Money { Currency = ccMatch.Groups["Currency"].Value, Amount = decimal.Parse(ccMatch.Groups["Value"].Value) } : new Money();
+                    // Value is replaced only when the Currency group is present; otherwise the
+                    // amount taken from the plain text is kept.
+                    fop.Value = ccMatch.Groups["Currency"].Success ? new Money { Currency = ccMatch.Groups["Currency"].Value, AmountAsString = ccMatch.Groups["Value"].Value } : fop.Value;
                     fop.AuthNum = ccMatch.Groups["AuthCode"].Success ? ccMatch.Groups["AuthCode"].Value : string.Empty;
                 }
 
