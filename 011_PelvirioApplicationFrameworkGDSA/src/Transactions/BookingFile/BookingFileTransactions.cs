@@ -66,9 +66,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             catch (System.Exception ex)
             {
                 GDSCache.LastStructuredResponse.ErrorReturned = true;
-                // The message is put in without escaping, so a message containing "<" or "&" makes
-                // Parse throw from inside the catch.
-                GDSCache.LastStructuredResponse.RawResponse = XDocument.Parse($"<Error><Message>{ex.Message}</Message><StackTrace>{ex.StackTrace}</StackTrace></Error>");
+                // The message is stored as element content, so markup characters in it are escaped.
+                GDSCache.LastStructuredResponse.RawResponse = new XDocument(new XElement("Error", new XElement("Message", ex.Message), new XElement("StackTrace", ex.StackTrace)));
                 return false;
             }
         }
