@@ -323,16 +323,18 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             // Each pass sends one line of at most 63 characters of text, cut at the last space at
             // or before index 63, and drops that space from what remains. For example, 100
             // characters with a space at index 60 send 60 characters, then continue with the 39
-            // after the space. A long run of text with no space makes LastIndexOf return -1, so
-            // Substring throws.
+            // after the space. When no such space is found, the line is cut at 63 characters and
+            // nothing is dropped.
             while (text.Length > 63)
             {
                 int lastspace = text.LastIndexOf(" ", 63);
+                int skip = 1;
+                if (lastspace < 0) { lastspace = 63; skip = 0; }
                 GDSConnector.SendCrypticEntry(string.IsNullOrEmpty(segNum) ? ItinEntry + " " + text.Substring(0, lastspace) : ItinEntry + " " + text.Substring(0, lastspace) + "/S" + segNum);
                 // A failed line does not stop the loop. The rest is still sent and only the
                 // overall result turns false.
                 if (GDSCache.LastCrypticResponse.ErrorReturned) { returnValue = false; }
-                text = text.Remove(0, lastspace + 1);
+                text = text.Remove(0, lastspace + skip);
             }
 
             // The last part, 63 characters or fewer, goes with the same entry and the same segment
