@@ -78,8 +78,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 string subType = travelProduct.Element("productDetails") != null ? travelProduct.Element("productDetails").Element("identification")?.Value : String.Empty;
                 AssociationsConverter associationsConverter = new AssociationsConverter(elCurrSSR);
 
-                // The free-text fallback for the subtype does not null-check itineraryFreetext, so
-                // a SUR entry with neither productDetails nor free text throws.
+                // The free-text fallback for the subtype is skipped when itineraryFreetext is absent,
+                // so a SUR entry with neither productDetails nor free text gets an empty subtype.
                 Ancillary newAnc = new Ancillary()
                 {
                     OrigID = "SUR",
@@ -93,7 +93,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                     Vendor = new Vendor { Code = travelProduct.Element("companyDetail").Element("identification").Value },
                     AncilType = AncillaryTypes.SSR,
                     Quantity = Convert.ToInt32(relatedProduct.Element("quantity").Value),
-                    SubType = string.IsNullOrEmpty(subType) ? Regex.Match(itineraryFreetext.Element("longFreetext").Value, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_AncilMemoSubType")).Value : subType
+                    SubType = string.IsNullOrEmpty(subType) ? (itineraryFreetext != null ? Regex.Match(itineraryFreetext.Element("longFreetext").Value, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_AncilMemoSubType")).Value : string.Empty) : subType
                 };
                 newAnc.IsPast = DateTime.Now > newAnc.StartDateTime;
                 returnValue.Add(newAnc);
