@@ -121,7 +121,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                                 // an object, either from the CPY text above or from construction
                                 // of Car.
                                 newCar.PickUpLocationDetails.LocationPhone =
-                                    pickUpPhone.First().Element("emailAddress").Value;
+                                    ReadTelephoneNumber(pickUpPhone.First());
                             }
 
                             var pickUpFax = rpCarPickUpLocation.Elements("phone")
@@ -129,7 +129,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             if (pickUpFax.Any())
                             {
                                 newCar.PickUpLocationDetails.LocationFax =
-                                    pickUpFax.First().Element("emailAddress").Value;
+                                    ReadTelephoneNumber(pickUpFax.First());
                             }
                         }
                     }
@@ -155,7 +155,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             if (dropOffPhone.Any())
                             {
                                 newCar.DropOffLocationDetails.LocationPhone =
-                                    dropOffPhone.First().Element("emailAddress").Value;
+                                    ReadTelephoneNumber(dropOffPhone.First());
                             }
 
                             var dropOffFax = rpCarDropOffLocation.Elements("phone")
@@ -163,7 +163,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             if (dropOffFax.Any())
                             {
                                 newCar.DropOffLocationDetails.LocationFax =
-                                    dropOffFax.First().Element("emailAddress").Value;
+                                    ReadTelephoneNumber(dropOffFax.First());
                             }
                         }
                     }
@@ -1124,6 +1124,14 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             }
 
             return string.Empty;
+        }
+
+        private static string ReadTelephoneNumber(XElement phone)
+        {
+            return phone.Elements().FirstOrDefault(el =>
+                       el.Name == "telephoneNumber" || el.Name == "telephoneNumberDetails")
+                       ?.Element("telephoneNumber")?.Value
+                   ?? phone.Element("emailAddress")?.Value;
         }
 
         private string ExtractLocationCodeFromCarRateInfo(XElement xml)
