@@ -31,8 +31,10 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                     ii.Element("travelProduct").Element("productDetails").Element("identification").Value != "ARNK"))
                 {
                     var flightProduct = item.Element("travelProduct").Element("product");
-                    var flightDate = DateTimeConverter.ConvertHostFormat(flightProduct.Element("arrDate").Value,
-                        flightProduct.Element("arrTime").Value, true);
+                    var flightDate = flightProduct?.Element("arrDate") == null
+                        ? (DateTime?)null
+                        : DateTimeConverter.ConvertHostFormat(flightProduct.Element("arrDate").Value,
+                            flightProduct.Element("arrTime")?.Value ?? "0000", true);
 
                     allFlights.Add(new Flight
                     {
@@ -125,8 +127,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
 
                     GetFlightLegs(detailedFlight);
                     // GetFlightLegs always leaves at least one leg, either a copy of the segment
-                    // or the parsed legs, so First() relies on that; if the start or end point
-                    // matched no leg in the response, the loop may add none and this throws.
+                    // or the parsed legs, so First() relies on that.
                     var firstFlightLeg = detailedFlight.FlightLegs.First();
                     detailedFlight.CodeShareOperator = firstFlightLeg.CodeShareOperator;
 
@@ -556,6 +557,25 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             // The range runs from the first leg boarding at the segment's start point to the last
             // leg landing at its end point, so a multi-stop response covering more of the route is
             // trimmed to the booked portion.
+            if (startLeg == null || endLeg == null)
+                currentFlight.FlightLegs.Add(new FlightLeg
+                {
+                    BookingClass = currentFlight.BookingClass,
+                    EndDateTime = currentFlight.EndDateTime,
+                    EndDayChange = currentFlight.EndDayChange,
+                    EndPoint = currentFlight.EndPoint,
+                    EndPointTerminal = currentFlight.EndPointTerminal,
+                    EquipmentCode = currentFlight.EquipmentCode,
+                    FlightNumber = currentFlight.FlightNumber,
+                    FlightMeals = new List<FlightMeal>(),
+                    Mileage = 0,
+                    Status = currentFlight.Status,
+                    StartDateTime = currentFlight.StartDateTime,
+                    StartPoint = currentFlight.StartPoint,
+                    StartPointTerminal = currentFlight.StartPointTerminal,
+                    Vendor = currentFlight.Vendor
+                });
+            else
             for (var i = transactionLegs.IndexOf(startLeg); i <= transactionLegs.IndexOf(endLeg); i++)
             {
                 var currentObj = transactionLegs.ElementAt(i);
