@@ -323,8 +323,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
    XElement cDateTime = cxp.Element("cancellationDateTime").Element("dateTime");
    DateTime cancellationDate = new DateTime(Convert.ToInt32(cDateTime.Element("year").Value), Convert.ToInt32(cDateTime.Element("month").Value), Convert.ToInt32(cDateTime.Element("day").Value), Convert.ToInt32(cDateTime.Element("hour").Value), Convert.ToInt32(cDateTime.Element("minutes").Value), 0);
    XElement monetaryDetails = cxp.Element("cancellationFee")?.Element("monetaryDetails");
-   // monetaryDetails is null when there is no cancellationFee element, and reading it then throws.
-   hotel.ServiceCancellationInformation.Add("Cancel on " + cancellationDate.ToShortDateString() + " by " + cancellationDate.TimeOfDay.ToString() + " local hotel time, otherwise " + monetaryDetails.Element("currency").Value + monetaryDetails.Element("amount").Value + " fee applies");
+   // monetaryDetails is null when there is no cancellationFee element, and the line then gives only the deadline.
+   hotel.ServiceCancellationInformation.Add("Cancel on " + cancellationDate.ToShortDateString() + " by " + cancellationDate.TimeOfDay.ToString() + " local hotel time" + (monetaryDetails == null ? string.Empty : ", otherwise " + monetaryDetails.Element("currency").Value + monetaryDetails.Element("amount").Value + " fee applies"));
   });
    // Free-text cancellation notes are added after the dated policies, so dated lines come first in
    // the list.
