@@ -81,8 +81,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                                 EndPointDecoded = match.Groups["EndName"].Value,
                                 TrainNumber = match.Groups["TrainNum"].Value,
                             };
+                            if (Train.EndDateTime < Train.StartDateTime)
+                            {
+                                Train.EndDateTime = Train.EndDateTime + TimeSpan.FromDays(1);
+                            }
                             // Compared against local time with no time zone adjustment, so a trip
-                            // counts as past once its arrival on the departure date is earlier
+                            // counts as past once its arrival is earlier
                             // than the machine's clock.
                             Train.IsPast = DateTime.Now > Train.EndDateTime;
                             lstTrains.Add(Train);
