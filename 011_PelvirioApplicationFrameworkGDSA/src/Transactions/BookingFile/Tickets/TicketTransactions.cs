@@ -37,7 +37,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     private static XDocument _currentETicketResponse;
 
     /// <summary>
-    /// Loaded on first use only. Coupons are matched against these flights to decide
+    /// Loaded on first use after being cleared. Coupons are matched against these flights to decide
     /// CouponIsForACurrentFlight and to choose segment associations.
     /// </summary>
     private static List<Flight> Flights
@@ -170,6 +170,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       TicketNumber tktNumber = this.GetTicketNumbers().FirstOrDefault<TicketNumber>((Func<TicketNumber, bool>) (tkt => tkt.FullTicketNumber == fullTicketNumber));
       if (tktNumber == null)
         return new Ticket();
+      TicketTransactions._flights = (List<Flight>) null;
       return TicketTransactions.GetTicketSpecificNumber(tktNumber);
     }
 
