@@ -184,7 +184,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions
             if (crypticResponse.RawResponse.Contains("REQUESTED DISPLAY NOT SCROLLABLE"))
             {
                 // Splitting with RemoveEmptyEntries drops blank lines from the screen.
-                return screenResponse.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.TrimEnd('\n')).ToList();
+                return (screenResponse ?? string.Empty).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.TrimEnd('\n')).ToList();
             }
             else
             {
