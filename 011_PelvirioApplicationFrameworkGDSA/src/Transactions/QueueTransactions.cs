@@ -178,6 +178,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions
             if (isInBrowsingMode)
                 throw new WrongImplementation("Cannot EndBookingFileAndExitQueue when in browsing mode");
 
+            if (!String.IsNullOrEmpty(recievedFrom))
+                GDSConnector.SendCrypticEntry(String.Format("RF{0}", recievedFrom));
             GDSConnector.SendCrypticEntry("QF");
             return GDSCache.LastCrypticResponse.RawResponse.Contains(@"END OF TRANSACTION COMPLETE");
         }
@@ -358,7 +360,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions
             // are only applied where that list has an entry at the index.
             for (int i = 0; i < queueNumbers.Count(); i++)
             {
-                var qb = new QueueBounceData { OfficeID = officeID.Count == 1 ? officeID.First() : officeID[i], QueueNumber = queueNumbers[i], SpecificReceivedFrom = specificRecievedFrom };
+                var qb = new QueueBounceData { OfficeID = officeID.Count == 0 ? null : officeID.Count == 1 ? officeID.First() : officeID[i], QueueNumber = queueNumbers[i], SpecificReceivedFrom = specificRecievedFrom };
                 if (categories.Count() > 0 && categories.Count() > i)
                     qb.Category = categories[i];
                 if (dateRanges.Count() > 0 && dateRanges.Count() > i)
@@ -423,15 +425,14 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions
 
             if (GDSCache.LastStructuredResponse.RawResponse.Descendants("errorDetailsgroup").Any())
             {
-                // Error 930 makes the sign-in retry recursively until it succeeds. Any other error
+                // Error 930 makes the sign-in resend the request once. Any other error
                 // returns false.
                 if (GDSCache.LastStructuredResponse.RawResponse.Descendants("errorDetailsgroup").First().Element("errorInfo").Element("errorDetails").Element("errorCode").Value == "930")
                 {
-                    bool success = false;
-                    do
-                    {
-                        success = SignIntoQueue_WS(queueNumber, queueCategoryId, queueDateRangeId, browsingMode);
-                    } while (!success);
+                    GDSConnector.SendStructuredEntry(String.Format(XMLQueriesStandard.QueueSignIn, queueNumber, queueCategoryId, queueDateNode));
+                    if (GDSCache.LastStructuredResponse.RawResponse.Descendants("errorDetailsgroup").Any())
+                        return false;
+                    PutNextPNRInCache();
                 }
                 else
                     return false;
