@@ -71,6 +71,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo {
                         // Quotes with an ErrText are skipped. Each FareNumInfo starts a group that
                         // runs over its following siblings up to the next FareNumInfo.
                         foreach (XElement storedQuote in GDSPNR.Descendants("DocProdDisplayStoredQuote").Where(f => !f.Descendants("ErrText").Any()).Descendants("FareNumInfo")) {
+                            XElement fareGroup = new XElement(storedQuote);
                             foreach (XElement fareElement in storedQuote.ElementsAfterSelf().TakeWhile(e => e.Name != "FareNumInfo")) {
                                 if (fareElement.Name == "GenQuoteDetails"
                                     || fareElement.Name == "AssocPsgrs"
@@ -84,16 +85,16 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo {
                                     // In LINQ to XML, adding an element that already has a parent
                                     // adds a copy. The sibling walk therefore carries on over the
                                     // originals.
-                                    storedQuote.Add(fareElement);
+                                    fareGroup.Add(fareElement);
                                     continue;
                                 }
 
                                 // Any other element nests under the latest GenQuoteDetails copied
                                 // into this quote, so one must come earlier in the group.
-                                storedQuote.Descendants("GenQuoteDetails").Last().Add(fareElement);
+                                fareGroup.Descendants("GenQuoteDetails").Last().Add(fareElement);
                             }
 
-                            tempFareStore.Element("StoredFares").Add(storedQuote);
+                            tempFareStore.Element("StoredFares").Add(fareGroup);
                         }
 
                         _GDSFares = tempFareStore;
