@@ -58,9 +58,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Helpers
                     List<string> paxByName = new List<string>();
                     foreach (var abs in descAbsNames)
                     {
-                        if (string.IsNullOrEmpty(abs.Value))
+                        if (string.IsNullOrEmpty(abs.Value) || abs.Value == "0")
                         {
-                            // An empty AbsNameNum needs sibling LNameNum and PsgrNum elements. If
+                            // An empty or "0" AbsNameNum needs sibling LNameNum and PsgrNum elements. If
                             // either is absent, .Value throws a NullReferenceException.
                             Models.GDS.BookingFile.Passenger foundPax = PassengerFinder.FindMatchingPassenger(abs.Parent.Element("LNameNum").Value, abs.Parent.Element("PsgrNum").Value);
                             if (foundPax is not  null)
@@ -68,8 +68,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Helpers
                         }
                         else
                         {
-                            // Values of "0" are not empty, so they are kept as they are here. Only
-                            // empty values are resolved.
+                            // Other values are kept as they are here. Only empty and "0" values
+                            // are resolved.
                             paxByName.Add(abs.Value);
                         }
                     }
