@@ -515,10 +515,12 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile
                     else if (historyItem.Groups["SegmentText"].Success)
                     {
                         // needs to test for 2 lines (normally a cancellation) but not before the first code block or the rest of the data
-                        historyList.Last().Text += $"{Environment.NewLine}{historyItem.Groups["SegNum"].Value} {historyItem.Groups["SegmentText"].Value.Trim()}";
+                        if (newLineGroup.Any())
+                            newLineGroup.Last().Text += $"{Environment.NewLine}{historyItem.Groups["SegNum"].Value} {historyItem.Groups["SegmentText"].Value.Trim()}";
                         if (historyItems[i + 1].Groups["NewLine"].Success)
                         {
-                            historyList.Last().Text += $"{historyItems[i + 1].Groups["NewLine"].Value.Trim()}";
+                            if (newLineGroup.Any())
+                                newLineGroup.Last().Text += $"{historyItems[i + 1].Groups["NewLine"].Value.Trim()}";
                             i++;
                         }
                     }
