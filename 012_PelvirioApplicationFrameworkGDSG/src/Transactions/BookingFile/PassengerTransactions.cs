@@ -136,8 +136,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile
                     DateOfBirth = sDate,
                     FrequentFlyerDetails = frequentFlyerDetails.Where(ff => ff.OrigPassengerAssociation.Contains(absNameValue)).ToList(),
                     TravelDocuments = travelDocuments.Where(td => td.OrigPassengerAssociation != null && td.OrigPassengerAssociation.Contains(absNameValue)).ToList(),
-                    Nationality = travelDocuments.FirstOrDefault(td => td.DocumentType.Code == "P" || (td.DocumentType.Code == "V" && td.NationalityCountry != null))?.NationalityCountry,
-                    GenderFromPassport = travelDocuments.FirstOrDefault(td => td.Gender != null)?.Gender,
+                    Nationality = travelDocuments.FirstOrDefault(td => td.OrigPassengerAssociation != null && td.OrigPassengerAssociation.Contains(absNameValue) && (td.DocumentType.Code == "P" || (td.DocumentType.Code == "V" && td.NationalityCountry != null)))?.NationalityCountry,
+                    GenderFromPassport = travelDocuments.FirstOrDefault(td => td.OrigPassengerAssociation != null && td.OrigPassengerAssociation.Contains(absNameValue) && td.Gender != null)?.Gender,
                     Name = new PassengerName()
                     {
                         FirstName = nmr.Element("FName").Value,
