@@ -33,7 +33,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Rem
                     // The combined qualifier is split so that its first character is the main
                     // qualifier and the rest is the sub-qualifier, e.g. "CX" gives "C" and "X". A
                     // single character gives an empty sub-qualifier.
-                    if (rmk.Element("GenlRmkQual").Value is string genlRmkQualifier)
+                    if (rmk.Element("GenlRmkQual")?.Value is string genlRmkQualifier)
                     {
                         if (!string.IsNullOrEmpty(genlRmkQualifier))
                         {
