@@ -78,10 +78,10 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
 				}
 
 				// The optional fields for a car segment sit in the sibling element right after its
-				// CarSeg, so only the next node is checked; a non-element next node would fail
-				// this cast.
-				XElement optionalFieldsElement = (XElement)bookedCar.NextNode;
-				if (optionalFieldsElement.Name == "CarSegOptFlds")
+				// CarSeg, so only the next node is checked; a missing or non-element next node is
+				// skipped.
+				XElement optionalFieldsElement = bookedCar.NextNode as XElement;
+				if (optionalFieldsElement != null && optionalFieldsElement.Name == "CarSegOptFlds")
 				{
 					IEnumerable<XElement> optionalFields =
 						from se in optionalFieldsElement.Element("FldAry").Elements("Fld")
