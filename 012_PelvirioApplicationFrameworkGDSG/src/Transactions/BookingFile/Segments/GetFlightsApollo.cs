@@ -35,8 +35,10 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                     ifld => ifld.ElementsAfterSelf("InFltLegData")
                     .Take(Convert.ToInt32(ifld.Element("NumLegs").Value)));
                 XDocument SuppInfoResp = GetFlightsCommon.GetFlightInfoRequest(currentFlight);
-                // If the supplementary reply has no items, no legs are added at all. This is
-                // unlike the branch below, which falls back to the whole flight as one leg.
+                // If the supplementary reply has no items, the whole flight is added as one leg,
+                // as in the branch below.
+                int legsBefore = currentFlight.FlightLegs.Count;
+                bool legUnmatched = false;
                 if (SuppInfoResp.Descendants("FltInfo").Descendants("ItemAry").Descendants("Item").Any())
                 {
                     foreach (IEnumerable<XElement> fl in flightLegs)
@@ -88,18 +90,26 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                                 }
                                 else //AAA-BBB only
                                 {
-                                    // This fallback runs once per unmatched leg. A multi-leg
-                                    // flight can therefore end up with several copies of the
-                                    // whole-flight leg, mixed in with the matched legs.
-                                    AddCurrentFlightAsLeg(currentFlight);
+                                    // An unmatched leg makes the flight fall back to a single
+                                    // whole-flight leg, added once after the loop.
+                                    legUnmatched = true;
                                 }
                             }
                             else //AAA-BBB only
                             {
-                                AddCurrentFlightAsLeg(currentFlight);
+                                legUnmatched = true;
                             }
                         }
                     }
+                    if (legUnmatched)
+                    {
+                        currentFlight.FlightLegs.RemoveRange(legsBefore, currentFlight.FlightLegs.Count - legsBefore);
+                        AddCurrentFlightAsLeg(currentFlight);
+                    }
+                }
+                else //AAA-BBB only
+                {
+                    AddCurrentFlightAsLeg(currentFlight);
                 }
             }
             else //AAA-BBB only
