@@ -51,7 +51,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                 // without one simply skips this block.
                 var xNextNode = (XElement)item.NextNode;
 
-                if (xNextNode.Name == "HtlSegOptFlds")
+                if (xNextNode?.Name == "HtlSegOptFlds")
                 {
                     var fields = xNextNode.Element("FldAry").Elements("Fld").Where(se => se.Element("Contents") != null);
 
@@ -70,7 +70,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                     {
                         var nextField = (XElement)ratefield.NextNode;
 
-                        if (nextField.Element("ID").Value == "RN")
+                        if (nextField?.Element("ID").Value == "RN")
                         {
                             var newHotelBreakdown = new HotelRateBreakdown
                             {
@@ -84,7 +84,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
 
                             var thirdField = (XElement)nextField.NextNode;
 
-                            if (thirdField.Element("ID").Value == "NT")
+                            if (thirdField?.Element("ID").Value == "NT")
                             {
                                 // A non-numeric NT leaves ExpireDate unset rather than failing.
                                 // For example, EF giving the 10th and NT of 3 gives an ExpireDate
