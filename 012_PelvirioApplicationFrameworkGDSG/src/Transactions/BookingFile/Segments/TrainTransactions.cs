@@ -32,8 +32,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                     t.OrigSegmentAssociation = new StarString(GDSCache.AssociationsAndCharacter, x.Element("SegNum").Value);
                     t.IsPassive = true;
                     t.Source = m.Groups["Vendor"].Value;
-                    // Both times use the segment's single StartDt, so an overnight trip ends
-                    // before it starts and is flagged past a day early.
+                    // Both times use the segment's single StartDt; an end time earlier than the
+                    // start time is moved to the following day.
                     t.StartDateTime = DateTimeConverter.ConvertLongHostFormat(x.Element("StartDt").Value, m.Groups["DepTime"].Value);
                     t.StartPoint = m.Groups["DepPoint"].Value;
                     t.StartPointDecoded = m.Groups["DepName"].Value;
@@ -44,6 +44,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                     t.BookingClass = m.Groups["Class"].Value;
                     t.ConfirmationNumber = m.Groups["ConfirmationNumber"].Value;
                     t.EndDateTime = DateTimeConverter.ConvertLongHostFormat(x.Element("StartDt").Value, m.Groups["EndTime"].Value);
+                    if (t.EndDateTime < t.StartDateTime)
+                        t.EndDateTime += TimeSpan.FromDays(1);
                     t.EndPoint = m.Groups["EndPoint"].Value;
                     t.EndPointDecoded = m.Groups["EndName"].Value;
                     t.EndPointStationName = m.Groups["EndName"].Value;
