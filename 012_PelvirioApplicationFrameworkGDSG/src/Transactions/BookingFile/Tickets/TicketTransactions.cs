@@ -100,12 +100,13 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Tic
             {
                 //Status comes from the first coupon that is neither open nor used, otherwise from the first coupon
                 var ticket = GetTicketSpecificNumber(item);
-                // Takes the first coupon whose status is neither OPEN nor USED. First() throws if
-                // a ticket has no coupons.
-                var getStatus = ticket.Coupons.FirstOrDefault(tkt => tkt.Status.Code != "OPEN" && tkt.Status.Code != "USED");
-                var status = getStatus != null ? getStatus.Status : ticket.Coupons.First().Status;
+                // Takes the first coupon whose status is neither OPEN nor USED. A ticket with no
+                // coupons gets no status.
+                var coupons = ticket.Coupons ?? new List<Coupon>();
+                var getStatus = coupons.FirstOrDefault(tkt => tkt.Status.Code != "OPEN" && tkt.Status.Code != "USED");
+                var status = getStatus != null ? getStatus.Status : (coupons.Any() ? coupons.First().Status : default(Status));
                 
-                retList.Add(new TicketSimple() { Amount = ticket.Price.TotalPerPersonFare, OrigPassengerAssociation = ticket.OrigPassengerAssociation, OrigSegmentAssociation = ticket.OrigSegmentAssociation, Status = status, TicketNumber = ticket.TicketNumber, TicketDate = ticket.TicketingDate, PlatingCarrier = ticket.PlatingCarrier }); 
+                retList.Add(new TicketSimple() { Amount = ticket.Price != null ? ticket.Price.TotalPerPersonFare : default(Money), OrigPassengerAssociation = ticket.OrigPassengerAssociation, OrigSegmentAssociation = ticket.OrigSegmentAssociation, Status = status, TicketNumber = ticket.TicketNumber, TicketDate = ticket.TicketingDate, PlatingCarrier = ticket.PlatingCarrier }); 
             });
             return retList;
         }
