@@ -65,9 +65,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
             // The password is upper-cased before sending, and null becomes empty.
             var pass = string.IsNullOrEmpty(password) ? string.Empty : password.ToUpper();
             GDSConnector.SendStructuredEntry(string.Format(Resources.XMLQueriesStandard.SignOn, agentSign, pass));
-            // A security message number of "0" means sign-on succeeded, and First() throws if
-            // there is no SecurityMessage.
-            var num = GDSCache.LastStructuredResponse.RawResponse.Descendants("SecurityMessage").First().Element("Num").Value;
+            // A security message number of "0" means sign-on succeeded, and a missing
+            // SecurityMessage counts as a failure.
+            var num = GDSCache.LastStructuredResponse.RawResponse.Descendants("SecurityMessage").FirstOrDefault()?.Element("Num")?.Value;
 
             if (num == "0")
                 return true;
@@ -218,7 +218,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
                     PNRName = s.Element("PNRName").Value,
                     IsPNROpen = (!string.IsNullOrEmpty(s.Element("PNRName").Value)),
                     AreaStatus = s.Element("ActiveInd").Value,
-                    UserInitials = s.Element("AgntInitials").Value,
+                    UserInitials = s.Element("AgntInitials")?.Value,
                     UserID = s.Element("AgntID").Value,
                     AAACity = s.Element("AAACity").Value
                 };
