@@ -80,10 +80,10 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                         var existingFF = frequentFlyers.FirstOrDefault(f => f.Number == membershipNumber);
                         if (existingFF != null)
                         {
-                            // For repeats ReceivingCarrierCode is required, unlike the
+                            // ReceivingCarrierCode is optional here, as in the
                             // null-checked read for new entries below.
-                            var vendorCode = ffLocalElement.Element(GDSCache.SNSGetRes + "ReceivingCarrierCode").Value;
-                            if (existingFF.Vendor.Code != vendorCode)
+                            var vendorCode = ffLocalElement.Element(GDSCache.SNSGetRes + "ReceivingCarrierCode")?.Value;
+                            if (vendorCode != null && existingFF.Vendor.Code != vendorCode)
                             {
                                 existingFF.CrossAccrualVendors.Add(new CrossAccrualVendor
                                 {
@@ -99,8 +99,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                             // text with the nameAssocId attribute.
                             var passExpressionOrValue = Passengers.Where(pax => pax.AbsNameNumber.ToString() == paxNum);
 
-                            // Where never yields null, so First() throws if no passenger matches
-                            // nameAssocId.
+                            // If no passenger matches nameAssocId, an empty name is used
+                            // instead.
                             var ff = new FrequentFlyer
                             {
                                 Number = membershipNumber,
@@ -108,8 +108,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                                 OrigPassengerAssociation = new StarString(GDSCache.AssociationsAndCharacter, paxNum),
                                 Status = new Status { Code = ffLocalElement.Element(GDSCache.SNSGetRes + "StatusCode").Value },
                                 Vendor = new Vendor { Code = ffLocalElement.Element(GDSCache.SNSGetRes + "SupplierCode").Value, },
-                                PaxName = passExpressionOrValue != null ? passExpressionOrValue.First().Name : new PassengerName(),
-                                SabreNameNumber = passExpressionOrValue != null ? passExpressionOrValue.First().SabreNameNumber : string.Empty
+                                PaxName = passExpressionOrValue.Any() ? passExpressionOrValue.First().Name : new PassengerName(),
+                                SabreNameNumber = passExpressionOrValue.Any() ? passExpressionOrValue.First().SabreNameNumber : string.Empty
                             };
 
                             var partnershipAirlineCodes = ffLocalElement.Element(GDSCache.SNSGetRes + "PartnershipAirlineCodes");
