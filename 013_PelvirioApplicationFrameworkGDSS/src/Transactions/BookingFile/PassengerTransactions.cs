@@ -145,8 +145,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                     .FirstOrDefault(predicate: td => td.OrigPassengerAssociation.Contains(value: absNameValue, markFirst: false) &&
                                                     td.DateOfBirth != null && td.DateOfBirth.Value.Year != 1)?.DateOfBirth;
 
-                // Nationality and gender take the first document in the whole booking, not this
-                // passenger's own documents.
+                // Nationality and gender take the first matching document of this passenger.
                 var newPax = new Passenger
                 {
                     OrigNumber = absNameValue, // is not the same thing as SabreNameNumber but they are related, 
@@ -158,8 +157,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                     DateOfBirth = dateOfBirth.GetValueOrDefault(),
                     FrequentFlyerDetails = frequentFlyerDetails.Where(predicate: ff => ff.OrigPassengerAssociation.Contains(value: absNameValue, markFirst: false)).ToList(),
                     TravelDocuments = travelDocuments.Where(predicate: td => td.OrigPassengerAssociation.Contains(value: absNameValue, markFirst: false)).ToList(),
-                    Nationality = travelDocuments.FirstOrDefault(predicate: td => td.DocumentType.Code == "P" || (td.DocumentType.Code == "V" && td.NationalityCountry != null))?.NationalityCountry,
-                    GenderFromPassport = travelDocuments.FirstOrDefault(predicate: td => td.Gender != null)?.Gender,
+                    Nationality = travelDocuments.FirstOrDefault(predicate: td => td.OrigPassengerAssociation.Contains(value: absNameValue, markFirst: false) &&
+                                                    (td.DocumentType.Code == "P" || (td.DocumentType.Code == "V" && td.NationalityCountry != null)))?.NationalityCountry,
+                    GenderFromPassport = travelDocuments.FirstOrDefault(predicate: td => td.OrigPassengerAssociation.Contains(value: absNameValue, markFirst: false) && td.Gender != null)?.Gender,
                     Name = new PassengerName
                     {
                         FirstName = passengerNode.Element(GDSCache.SNSGetRes + "FirstName").Value,
