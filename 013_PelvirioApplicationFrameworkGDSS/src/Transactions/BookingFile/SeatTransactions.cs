@@ -164,7 +164,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile
                 Type = "FLIGHT",
                 Location = string.Empty,
                 Status = seat.Element(GDSCache.SNSGetRes + "ActionCode") == null ? new Status() : new Status { Code = seat.Element(GDSCache.SNSGetRes + "ActionCode").Value },
-                PaxName = Passengers.Where(pax => pax.AbsNameNumber.ToString() == paxNum).First().Name
+                PaxName = Passengers.Any(pax => pax.AbsNameNumber.ToString() == paxNum) ? Passengers.First(pax => pax.AbsNameNumber.ToString() == paxNum).Name : new PassengerName()
             };
             var commentNode = seat.Element(GDSCache.SNSGetRes + "Comment");
             if (commentNode != null)
