@@ -780,7 +780,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                 // Rate Notes
                 if (!newHotel.RateNotes.Any())
                 {
-                  foreach (var rateText in ratePlanEl.Element(GDSCache.SNSOpenRes + "RateInfo").Element(GDSCache.SNSOpenRes + "AdditionalDetails").Elements(GDSCache.SNSOpenRes + "AdditionalDetail").Where(ad => ad.Attribute("Code")?.Value == "32"))
+                  foreach (var rateText in ratePlanEl.Element(GDSCache.SNSOpenRes + "RateInfo")?.Element(GDSCache.SNSOpenRes + "AdditionalDetails")?.Elements(GDSCache.SNSOpenRes + "AdditionalDetail").Where(ad => ad.Attribute("Code")?.Value == "32") ?? Enumerable.Empty<XElement>())
                   {
                     foreach (var text in rateText.Elements(GDSCache.SNSOpenRes + "Text"))
                     {
@@ -1007,7 +1007,10 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                 int numberOfDaysToAdd = (DateTime.Now.Date - startDate.Date).Days + 1; // past hotels are checked too when the booking came through too late
                 DateTime newStartDate = startDate.AddDays(numberOfDaysToAdd);
                 DateTime newEndDate = endDate.AddDays(numberOfDaysToAdd);
-                this.SendGetHotelDetailsRequest(propertyNumber, propertyContext, newStartDate, newEndDate, numOccupants, clientIDCode, rateAccessCode, hotel);
+                if (numberOfDaysToAdd != 0)
+                {
+                  this.SendGetHotelDetailsRequest(propertyNumber, propertyContext, newStartDate, newEndDate, numOccupants, clientIDCode, rateAccessCode, hotel);
+                }
               }
               else if (GDSCache.LastStructuredResponse.ErrorMessages.Any(msg => msg.Contains("Time out - Please retry") || msg.Contains("No service at requested time")))
               {
