@@ -68,7 +68,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Servi
                         var docDataSplit = ssr.OrigData.Split('/');
 
                         //Documents
-                        var docType = new TravelDocumentType() { Code = ssr.Code == "DOCS" || docDataSplit.Length == 2 ? docDataSplit[0] : docDataSplit[1] };
+                        var docType = new TravelDocumentType() { Code = ssr.Code == "DOCS" || docDataSplit.Length == 2 || docDataSplit[0] == "K" || docDataSplit[0] == "R" ? docDataSplit[0] : docDataSplit[1] };
                         // K and R keep the number in field 1; every other type keeps it in field
                         // 2, so a two-field text with another type throws and is skipped.
                         var docNumber = (docType.Code == "K" || docType.Code == "R") ? docDataSplit[1] : docDataSplit[2];
@@ -220,8 +220,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Servi
                             }
                         }
 
-                        // Passengers are matched by comparing name numbers as strings. First()
-                        // below throws if an associated number matches no passenger.
+                        // Passengers are matched by comparing name numbers as strings. An
+                        // associated number that matches no passenger leaves the request without a passenger.
                         var matchedPassengers = matchAbsNameNum != null ? Passengers.Where(pax => pax.AbsNameNumber.ToString() == matchAbsNameNum) : null;
 
                         // A missing or non-numeric serviceCount leaves NumberRequired at 0.
@@ -236,8 +236,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Servi
                             Type = serviceInfo.Type,
                             NumberRequired = serviceCount,
                             Status = ssrElement.Attribute("actionCode") == null ? new Models.General.Status() : new Models.General.Status() { Code = ssrElement.Attribute("actionCode").Value },
-                            PaxName = matchedPassengers != null ? matchedPassengers.First().Name : new Models.General.PassengerName(),
-                            SabreNameNumber = matchedPassengers != null ? matchedPassengers.First().SabreNameNumber : string.Empty,
+                            PaxName = matchedPassengers != null && matchedPassengers.Any() ? matchedPassengers.First().Name : new Models.General.PassengerName(),
+                            SabreNameNumber = matchedPassengers != null && matchedPassengers.Any() ? matchedPassengers.First().SabreNameNumber : string.Empty,
                             SabreSSRType = ssrElement.Attribute("ssrType")?.Value,
                             Vendor = ssrElement.Attribute("airlineCode") == null ? new Models.General.Vendor() : new Models.General.Vendor() { Code = ssrElement.Attribute("airlineCode").Value }
                         };
