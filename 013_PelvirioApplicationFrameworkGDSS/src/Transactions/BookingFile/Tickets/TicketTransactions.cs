@@ -414,9 +414,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Ticke
             {
                 //A/O indicator denotes an eTicket (A) or eMCO (O)
                 var airOther = sCoupon.Attribute("type")?.Value;
-                // Coupons whose type is A or O are skipped. Only coupons of other types become
+                // Coupons whose type is O are skipped. Only coupons of other types become
                 // flight coupons.
-                if (airOther == "A" || airOther == "O")
+                if (airOther == "O")
                     continue;
 
                 var couponFlight = new Flight
