@@ -1,5 +1,7 @@
 using LorviNix.Models;
 using LorviNix.ViewModels;
+using Pelvirio.ApplicationFramework.Shared.Helpers;
+using Serilog;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -9,6 +11,7 @@ namespace LorviNix.Commands
 {
 	public class RefreshCommand : ICommand
 	{
+		private static readonly ILogger _log = SerilogHelper.ZENMETRALogger.ForContext<RefreshCommand>();
 		private ItineraryGenerateOptions _model;
 		private ItineraryGenerateViewModel _vModel;
 
@@ -32,13 +35,24 @@ namespace LorviNix.Commands
 		public async void Execute(object parameter)
 		{
 			_vModel.ShowPleaseWait = true;
-			await Task.Run(() =>
+			try
 			{
-				_model.Refresh();
-			});
-			_model.CallRedraw();
-			_vModel.Refresh();
-			_vModel.ShowPleaseWait = false;
+				await Task.Run(() =>
+				{
+					_model.Refresh();
+				});
+				_model.CallRedraw();
+				_vModel.Refresh();
+			}
+			catch (Exception ex)
+			{
+				_log.Error(ex, "Refresh Error");
+				MessageBox.Show(ex.Message, "Itinerary to X - Error", MessageBoxButton.OK, MessageBoxImage.Error);
+			}
+			finally
+			{
+				_vModel.ShowPleaseWait = false;
+			}
 		}
 
 	}
