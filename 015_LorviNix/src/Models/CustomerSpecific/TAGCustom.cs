@@ -117,10 +117,10 @@ namespace LorviNix.Models.CustomerSpecific
                 // null here.
                 if (flt.Vendor.Code == "YY" && ndcEnum.Any())
                 {
-                    // The segment group matches the flight's OrigNumber repeated once or twice, so
-                    // the NDC remark is tied to this flight by segment number. When several NDC
-                    // remarks match, the last one wins.
-                    string pattern = string.Format(@"(?<CarrierCode>[A-Z]{{2}})\*(?<CarrierName>[A-Z\s]*)\/[A-Z]{{2}}\/S(?<Segment>{0}{{1,2}})", flt.OrigNumber);
+                    // The segment group matches the flight's OrigNumber exactly, not followed by
+                    // another digit, so the NDC remark is tied to this flight by segment number.
+                    // When several NDC remarks match, the last one wins.
+                    string pattern = string.Format(@"(?<CarrierCode>[A-Z]{{2}})\*(?<CarrierName>[A-Z\s]*)\/[A-Z]{{2}}\/S(?<Segment>{0})(?!\d)", flt.OrigNumber);
 
                     foreach (var yyItem in ndcEnum)
                     {
