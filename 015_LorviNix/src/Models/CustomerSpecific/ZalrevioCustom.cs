@@ -288,7 +288,8 @@ namespace LorviNix.Models.CustomerSpecific
                                         // Expects "Name - City"; with no hyphen there is only one
                                         // part, so reading index 1 throws and is caught as a
                                         // spreadsheet error warning.
-                                        var parts = altSigInfo.Split(new string[] { "-" }, StringSplitOptions.None);
+                                        var sigSeparator = altSigInfo.Contains(" - ") ? " - " : "-";
+                                        var parts = altSigInfo.Split(new string[] { sigSeparator }, StringSplitOptions.None);
                                         SignatureDetails.Name = parts?[0]?.Trim();
                                         SignatureDetails.OfficeCity = parts?[1]?.Trim();
                                     }
