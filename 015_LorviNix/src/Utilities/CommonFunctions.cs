@@ -39,7 +39,7 @@ namespace LorviNix.Utilities
         {
             _log.Information("Email Common - Generate Subject");
             // Newlines and tabs from the template are removed so the subject stays on one line.
-            return TemplateGenerator.Generate(dataDictionary, model.SelectedTemplateDefinition.EmailSubjectTemplate).Replace("\n", "").Replace("\t", "");
+            return TemplateGenerator.Generate(dataDictionary, model.SelectedTemplateDefinition.EmailSubjectTemplate).Replace("\r", "").Replace("\n", "").Replace("\t", "");
         }
 
         internal static string GetPDFName(ItineraryGenerateOptions model, Dictionary<string, object> dataDictionary)
