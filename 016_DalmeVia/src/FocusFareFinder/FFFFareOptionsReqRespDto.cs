@@ -89,7 +89,17 @@ namespace DalmeVia.FocusFareFinder
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = ID.GetHashCode();
+                foreach (string field in new[] { AccountCodes, Airlines, Cabins, Classes, EndCountries, EndPoints,
+                    FareAccountCode, FareModifierCode, FareNickName, FareEntryPrefix, PaxCode, ProfileNames,
+                    SpecificPCCOID, StartCountries, StartPoints })
+                {
+                    hash = hash * 31 + (field == null ? 0 : field.GetHashCode());
+                }
+                return hash;
+            }
         }
     }
 }
