@@ -17,12 +17,11 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
         {
             get
             {
-                // Zero is taken to mean not set, so the value is worked out from the dates.
-                // Checking in on day 1 and out on day 4 gives 3. A stay whose real count is 0 is
-                // worked out again on every read.
+                // Zero is taken to mean not set, so the value is worked out from the dates on
+                // each read and follows later date changes. Checking in on day 1 and out on day 4 gives 3.
                 if (_numberOfNights == 0)
                 {
-                    _numberOfNights = (EndDateTime.Date - StartDateTime.Date).Days;
+                    return (EndDateTime.Date - StartDateTime.Date).Days;
                 }
 
                 return _numberOfNights;
