@@ -109,6 +109,11 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                     TrainNumber = textNodes.Where(tn => tn.Value.StartsWith("NA-")).First().Value.Replace("NA-","")
                 };
 
+                // Both times use the start date; an end time earlier than the start time is
+                // moved to the following day.
+                if (newTrain.EndDateTime < newTrain.StartDateTime)
+                    newTrain.EndDateTime += TimeSpan.FromDays(1);
+
                 // IsPast is measured against EndDateTime, so a train stays current until it
                 // arrives.
                 newTrain.IsPast = System.DateTime.Now > newTrain.EndDateTime;
