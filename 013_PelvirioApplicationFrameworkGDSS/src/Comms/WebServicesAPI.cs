@@ -131,23 +131,19 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Comms
             }
             catch (Exception e)
             {
-                // Message and stack trace are placed in the XML unescaped, so characters such as
-                // '<' or '&' in them can make this Parse throw.
+                // Message and stack trace are stored as element content, so markup characters in
+                // them are escaped; a message that is an XML document is kept as its elements.
                 GDSCache.LastStructuredResponse.ErrorReturned = true;
 
                 // Store the error's message
                 var responseMessage = e.Message;
 
                 // Check if the exception message itself is actually an XML document (which means that the status is "Error")
-                if (responseMessage.Contains("<?xml"))
-                {
-                    // Format the message
-                    responseMessage = XDocument.Parse(responseMessage).ToString();
-                }
+                object message = responseMessage.Contains("<?xml") ? (object)XDocument.Parse(responseMessage).Root : responseMessage;
 
                 // Save the exception's message as the raw response
                 GDSCache.LastStructuredResponse.RawResponse =
-                    XDocument.Parse(string.Format("<Error><Message>{0}</Message><StackTrace>{1}</StackTrace></Error>", responseMessage, e.StackTrace));
+                    new XDocument(new XElement("Error", new XElement("Message", message), new XElement("StackTrace", e.StackTrace)));
             }
             finally
             {
