@@ -180,6 +180,18 @@ namespace Pelvirio.Tests.Amadeus
         }
 
         [Fact]
+        public void EndingTheBookingOnTheQueueSavesTheReceivedFrom()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                Assert.True(gds.QueueTransactions.SignIntoQueue("50", "0", string.Empty, false));
+                Assert.True(gds.QueueTransactions.EndBookingFileAndExitQueue("PELVIRIOQ"));
+                Assert.Contains("PELVIRIOQ", File.ReadAllText(Path.Combine(hub.DataFolder, "bookings", "QUE111", "PNR_Retrieve.json")));
+            }
+        }
+
+        [Fact]
         public void HistoryIsReadPageByPageUntilNoItemsAreLeft()
         {
             using (var hub = new AmadeusHubSession())
@@ -327,6 +339,8 @@ namespace Pelvirio.Tests.Amadeus
 
                 Assert.False(gds.BookingFileTransactions.RetrieveCurrentBookingFile());
                 Assert.True(gds.HostTransactions.LastStructuredResponse.ErrorReturned);
+                Assert.StartsWith("Pelvirio Hub communication failed", gds.HostTransactions.LastStructuredResponse.RawResponse.Root.Element("Message").Value);
+                Assert.False(gds.BookingFileTransactions.RetrieveSpecificBookingFile("ABC123", false, false, null));
                 Assert.StartsWith("Pelvirio Hub communication failed", gds.HostTransactions.LastStructuredResponse.RawResponse.Root.Element("Message").Value);
             }
         }

@@ -55,5 +55,18 @@ namespace Pelvirio.Tests.Common
             Assert.Equal(new[] { "3" }, missing["1"]);
             Assert.Equal(new[] { "3" }, missing["2"]);
         }
+
+        [Fact]
+        public void ACouponWithoutAStatusCodeDoesNotStopTheCheck()
+        {
+            var gds = new Mock<IGDS>();
+            gds.Setup(g => g.FlightTransactions.GetFlightsFromBookingFile()).Returns(new List<Flight> { LiveFlight(1), LiveFlight(2) });
+            gds.Setup(g => g.PassengerTransactions.GetPassengerNumbers()).Returns(new List<PassengerNumbers> { new PassengerNumbers { OrigNumber = 1 } });
+            var ticket = new Ticket();
+            ticket.Coupons = new List<Coupon> { Coupon("2", "1", null), Coupon("1", "1", "O") };
+            gds.Setup(g => g.TicketTransactions.GetTickets()).Returns(new List<Ticket> { ticket });
+
+            Assert.Equal(new[] { "2" }, TicketFunctions.GetMissingTickets(gds.Object)["1"]);
+        }
     }
 }

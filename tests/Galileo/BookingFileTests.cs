@@ -114,6 +114,8 @@ namespace Pelvirio.Tests.Galileo
                 var price = fare.PricePoints.Single();
                 Assert.Equal(1122.30m, price.Price.TotalPerPersonFare.Amount);
                 Assert.Equal(new[] { "YOWGB", "YOWGB" }, price.FareBasisCodes.Select(f => f.CodeForGDS));
+                // Reading the fares leaves the cached booking as it was.
+                Assert.Single(((System.Xml.Linq.XDocument)gds.HostTransactions.ExternalCacheData).Descendants("GenQuoteDetails"));
 
                 Assert.Equal("1234567890", gds.TicketTransactions.GetTicketNumbers().Single().TicketTenDigitNumber);
                 var ticket = gds.TicketTransactions.GetTickets().Single();

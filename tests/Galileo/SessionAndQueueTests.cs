@@ -58,6 +58,8 @@ namespace Pelvirio.Tests.Galileo
                 Assert.True(info.SessionError);
                 Assert.True(host.Gds.HostTransactions.LastStructuredResponse.ErrorReturned);
                 Assert.Equal("Error", host.Gds.HostTransactions.LastStructuredResponse.RawResponse.Root.Name.LocalName);
+                // A sign-on refused with no security message is a failed sign-on.
+                Assert.False(host.Gds.SessionTransactions.SignOn("ZAB", "SECRET"));
             }
         }
 

@@ -15,6 +15,7 @@ namespace Pelvirio.Tests.Models
             Assert.Equal("1-3.5", association.GDSString);
             Assert.Equal("1 to 3, 5", association.HumanReadableString);
             Assert.Equal("1-3,5", new StarString(",", "1-3,5").GDSString);
+            Assert.Equal("1-3", new StarString(".", "1-3.3").GDSString);
             Assert.Equal("2*4", new StarString("/", "2/4").StarredString);
             Assert.Equal("3", new StarString(".", "03").StarredString);
             Assert.Equal("ALL", new StarString(".", "").StarredString);
