@@ -125,11 +125,11 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
 
             // First() throws if the response has no QueueErrText with a Txt element, because
             // success is read from that message text.
-            var ree = GDSCache.LastStructuredResponse.RawResponse.Descendants("QueueErrText").First();
-            var reee = ree.Descendants("Txt").First();
-            var outTx = reee.Value;
+            var queueErrText = GDSCache.LastStructuredResponse.RawResponse.Descendants("QueueErrText").First();
+            var textElement = queueErrText.Descendants("Txt").First();
+            var message = textElement.Value;
 
-            if (outTx.Contains("IGNORED") || outTx.Contains("OFF"))
+            if (message.Contains("IGNORED") || message.Contains("OFF"))
             {
                 return true;
             }
