@@ -165,8 +165,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
             if (!result)
             {
                 // Ending the last booking of a queue reports QUEUE EMPTY, which is still a success.
-                var emptymsg = GDSCache.LastStructuredResponse.ErrorMessages.All(em => em.Contains("QUEUE EMPTY"));
-                result = emptymsg;
+                result = GDSCache.LastStructuredResponse.ErrorMessages.All(em => em.Contains("QUEUE EMPTY"));
             }
             return result;
         }
