@@ -169,7 +169,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
                 .Element("AAAAreaAry")
                 .Descendants("AAAAreaInfo").Where(sie => sie.Element("ActiveInd").Value == "Y").FirstOrDefault();
 
-            var outsi = new SessionInfo()
+            var sessionInfo = new SessionInfo()
             {
                 HostGDS = hostGDS,
                 CurrentlyOnQueue = genpnr.Element("QInd").Value == "Y",
@@ -185,16 +185,16 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
             // emulated office.
             if (area.Element("AAACity").Value == "QSB")
             {
-                outsi.AgencyPCC = "QSB";
-                outsi.EmulatePCC = agencyPCC;
+                sessionInfo.AgencyPCC = "QSB";
+                sessionInfo.EmulatePCC = agencyPCC;
             }
             else
             {
-                outsi.AgencyPCC = agencyPCC;
-                outsi.EmulatePCC = string.Empty;
+                sessionInfo.AgencyPCC = agencyPCC;
+                sessionInfo.EmulatePCC = string.Empty;
             }
 
-            return outsi;
+            return sessionInfo;
         }
 
         /// <summary>
@@ -203,14 +203,14 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
         /// <returns></returns>
         public List<AreaInfo> GetGDSAreaInfo()
         {
-            var out_info = new List<AreaInfo>();
+            var areas = new List<AreaInfo>();
 
             var AreaInfoResp = GDSCache.GDSPNR.Descendants("SessionInfo").Descendants("AreaInfoResp");
             var hostGDS = AreaInfoResp.First().Element("Sys").Value;
 
             foreach (var s in AreaInfoResp.Descendants("AAAAreaInfo"))
             {
-                var ais = new AreaInfo()
+                var area = new AreaInfo()
                 {
                     HostGDS = hostGDS,
                     CurrentActive = s.Element("ActiveInd").Value == "Y",
@@ -222,10 +222,10 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions
                     UserID = s.Element("AgntID").Value,
                     AAACity = s.Element("AAACity").Value
                 };
-                out_info.Add(ais);
+                areas.Add(area);
             }
 
-            return out_info;
+            return areas;
         }
 
         public string GetPelvirioSOAIDForToolbar()
