@@ -94,21 +94,21 @@ namespace LorviNix.Models.CustomerSpecific
                 // containing that text is taken, not only the "EGLOBAL PNR" ones.
                 if (eglobalEnum.Any())
                 {
-                    var egg = GeneralRemarks.FirstOrDefault(np => np.OrigData.Contains(flt.FlightNumber + flt.BookingClass + " " + flt.StartDateTime.ToString("ddMMM", EnglishCulture).ToUpper() + " " + flt.StartPointIATA.Code + " " + flt.EndPointIATA.Code));
-                    if (egg != null)
+                    var flightRemark = GeneralRemarks.FirstOrDefault(np => np.OrigData.Contains(flt.FlightNumber + flt.BookingClass + " " + flt.StartDateTime.ToString("ddMMM", EnglishCulture).ToUpper() + " " + flt.StartPointIATA.Code + " " + flt.EndPointIATA.Code));
+                    if (flightRemark != null)
                     {
                         //EGLOBAL PNR
-                        string vendorCode = egg.OrigData.Substring(0, 2);
+                        string vendorCode = flightRemark.OrigData.Substring(0, 2);
                         // The first two characters of the matched remark are used as the carrier
                         // code, and that code is then used to look up an "AIRLINE LOCATOR XX "
                         // remark.
                         flt.Vendor = new Pelvirio.ApplicationFramework.Models.General.Vendor() { Code = vendorCode };
-                        var up = GeneralRemarks.FirstOrDefault(np => np.OrigData.StartsWith("AIRLINE LOCATOR " + vendorCode + " "));
-                        if (up != null)
+                        var locatorRemark = GeneralRemarks.FirstOrDefault(np => np.OrigData.StartsWith("AIRLINE LOCATOR " + vendorCode + " "));
+                        if (locatorRemark != null)
                         {
                             // Takes the text from the last space onward, with dots removed; the
                             // leading space is kept in the locator.
-                            flt.VendorLocator = up.OrigData.Substring(up.OrigData.LastIndexOf(" ")).Replace(".", "");
+                            flt.VendorLocator = locatorRemark.OrigData.Substring(locatorRemark.OrigData.LastIndexOf(" ")).Replace(".", "");
                         }
                     }
                 }
