@@ -135,13 +135,13 @@ namespace LorviNix.Models.CustomerSpecific
                 // Ticketing requests (codes starting "TK") and "OTHS" entries are dropped from the
                 // itinerary. They are copied to a separate list first because removing from
                 // ServiceRequests while the lazy Where is enumerating it would throw.
-                var hkkEnum = flt.ServiceRequests.Where(sr => sr.Code.StartsWith("TK") || sr.Code == "OTHS");
-                if (hkkEnum.Any())
+                var droppedRequests = flt.ServiceRequests.Where(sr => sr.Code.StartsWith("TK") || sr.Code == "OTHS");
+                if (droppedRequests.Any())
                 {
                     List<Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ServiceRequests.SSR> ssrToRemove = new List<Pelvirio.ApplicationFramework.Models.GDS.BookingFile.ServiceRequests.SSR>();
-                    foreach (var hkkSSR in hkkEnum)
+                    foreach (var request in droppedRequests)
                     {
-                        ssrToRemove.Add(hkkSSR);
+                        ssrToRemove.Add(request);
                     }
 
                     foreach (var rem in ssrToRemove)
