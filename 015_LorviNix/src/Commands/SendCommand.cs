@@ -1235,7 +1235,7 @@ namespace LorviNix.Commands
         {
             _log.Information("ICS - Generate ICS Content");
 
-            var nafc = new ICSFileFunctions();
+            var icsFunctions = new ICSFileFunctions();
             string recLoc = _model.SessionInfo.GenPNRInfo.RecordLocator;
             foreach (var seg in CurrentSegments)
             {
@@ -1245,28 +1245,28 @@ namespace LorviNix.Commands
                 {
                     if (!_model.SelectedTemplateDefinition.HideFlightICS)
                     {
-                        AddICSAttachment(seg, nafc, recLoc);
+                        AddICSAttachment(seg, icsFunctions, recLoc);
                     }
                 }
                 else if (seg is Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Hotel && !String.IsNullOrEmpty(_model.SelectedTemplateDefinition.HotelTemplate))
                 {
                     if (!_model.SelectedTemplateDefinition.HideHotelICS)
                     {
-                        AddICSAttachment(seg, nafc, recLoc);
+                        AddICSAttachment(seg, icsFunctions, recLoc);
                     }
                 }
                 else if (seg is Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Car && !String.IsNullOrEmpty(_model.SelectedTemplateDefinition.CarTemplate))
                 {
                     if (!_model.SelectedTemplateDefinition.HideCarICS)
                     {
-                        AddICSAttachment(seg, nafc, recLoc);
+                        AddICSAttachment(seg, icsFunctions, recLoc);
                     }
                 }
                 else if (seg is Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Train && !String.IsNullOrEmpty(_model.SelectedTemplateDefinition.TrainTemplate))
                 {
                     if (!_model.SelectedTemplateDefinition.HideTrainICS)
                     {
-                        AddICSAttachment(seg, nafc, recLoc);
+                        AddICSAttachment(seg, icsFunctions, recLoc);
                     }
                 }
                 else if (seg is Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments.Ancillary && !String.IsNullOrEmpty(_model.SelectedTemplateDefinition.AuxTemplate))
@@ -1283,7 +1283,7 @@ namespace LorviNix.Commands
                             {
                                 if (!_model.SelectedTemplateDefinition.HideAuxICSList.Contains(aux.AncilType.ToString()))
                                 {
-                                    AddICSAttachment(seg, nafc, recLoc);
+                                    AddICSAttachment(seg, icsFunctions, recLoc);
                                 }
                             }
 
@@ -1291,15 +1291,15 @@ namespace LorviNix.Commands
                     }
                     else
                     {
-                        AddICSAttachment(seg, nafc, recLoc);
+                        AddICSAttachment(seg, icsFunctions, recLoc);
                     }
                 }
             }
         }
 
-        private void AddICSAttachment(Segment seg, ICSFileFunctions nafc, string recLoc)
+        private void AddICSAttachment(Segment seg, ICSFileFunctions icsFunctions, string recLoc)
         {
-            var ICS = nafc.CreateICSForSegment(seg, recLoc, _model.AppOpts.HotelAndCarShouldBeAllDayEventsInICS);
+            var ICS = icsFunctions.CreateICSForSegment(seg, recLoc, _model.AppOpts.HotelAndCarShouldBeAllDayEventsInICS);
             // An empty ICS result means nothing is attached for that segment.
             if (!string.IsNullOrEmpty(ICS))
             {
