@@ -126,9 +126,7 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
                 return false;
             }
 
-            var semg = (Ancillary)compareAncillary;
-
-            return this == semg;
+            return this == (Ancillary)compareAncillary;
         }
 
         /// <summary>
