@@ -23,11 +23,9 @@ namespace Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments
         {
             get
             {
-                var aaa =
-                    string.Format(
+                return string.Format(
                         "S{0}: {1}{2} {3} {4}{5} {6}", OrigNumber, Vendor.Code, FlightNumber,
                         StartDateTime.ToString("ddMMM HH:mm").ToUpper(), StartPoint, EndPoint, BookingClass);
-                return aaa;
             }
         }
 
