@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using gAS = Pelvirio.ApplicationFramework.Models.GDS.GeneralEnums;
+using GeneralEnums = Pelvirio.ApplicationFramework.Models.GDS.GeneralEnums;
 
 namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segments
 {
@@ -82,36 +82,36 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Segme
                 switch (ancType)
                 {
                     case "ATX":
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.TRANSPORT;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.TRANSPORT;
                         ancillary_tmp.SubType = "AIR TAXI";
                         break;
                     case "BUS":
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.GROUND;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.GROUND;
                         ancillary_tmp.SubType = "BUS";
                         break;
                     case "INS":
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.TRANSPORT;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.TRANSPORT;
                         ancillary_tmp.SubType = "INSURANCE";
                         break;
                     case "LAN":
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.GROUND;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.GROUND;
                         ancillary_tmp.SubType = "LAND";
                         break;
                     case "SEA":
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.TRANSPORT;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.TRANSPORT;
                         ancillary_tmp.SubType = "SEA";
                         break;
                     case "SUR":
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.GROUND;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.GROUND;
                         ancillary_tmp.SubType = "LIMO";
                         break;
                     case "TOR":
                         // Tours are classed as HOTEL.
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.HOTEL;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.HOTEL;
                         ancillary_tmp.SubType = "TOUR";
                         break;
                     default:
-                        ancillary_tmp.AncilType = gAS.AncillaryTypes.OTHER;
+                        ancillary_tmp.AncilType = GeneralEnums.AncillaryTypes.OTHER;
                         ancillary_tmp.SubType = "OTHER";
                         break;
                 }
