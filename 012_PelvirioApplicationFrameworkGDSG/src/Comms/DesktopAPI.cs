@@ -316,10 +316,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
 
         private static string GetSmartpointPipeClientPath()
         {
-            string fullName = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles),
+            return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles),
                                                          @"Travelport\Smartpoint"),
                                                         @"Travelport.Smartpoint.PipeClient.exe");
-            return fullName;
         }
 
         /// <summary>
