@@ -286,9 +286,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Rem
         /// </summary>
         public List<AccountingRmk> GetAccountingRemarks()
         {
-            List<AccountingRmk> accountingRemarks = new List<AccountingRmk>();
-
-            return accountingRemarks;
+            return new List<AccountingRmk>();
         }
 
         #endregion Accounting Remarks

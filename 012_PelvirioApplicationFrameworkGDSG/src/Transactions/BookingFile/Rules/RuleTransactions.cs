@@ -15,9 +15,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Rul
 
         public List<RuleSimple> GetRulesSimpleFromPNR(string source, string sourceReferenceNumber)
         {
-            var RulesSimple = new List<RuleSimple>();
-
-            return RulesSimple;
+            return new List<RuleSimple>();
         }
 
         #endregion Ruleized Fares

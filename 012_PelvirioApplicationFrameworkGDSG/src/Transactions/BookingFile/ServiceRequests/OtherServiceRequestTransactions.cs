@@ -17,9 +17,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Ser
         public List<Other> GetOtherServiceRequests()
         {
             // Always returns a new empty list; callers get an empty collection, never null.
-            var otherList = new List<Other>();
-
-            return otherList;
+            return new List<Other>();
         }
     }
 }

@@ -347,9 +347,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Transactions.BookingFile.Remar
         public List<Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Remarks.VendorRmk> GetVendorRemarks()
         {
             // Always returns an empty list.
-            var returnList = new List<Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Remarks.VendorRmk>();
-
-            return returnList;
+            return new List<Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Remarks.VendorRmk>();
         }
 
 
