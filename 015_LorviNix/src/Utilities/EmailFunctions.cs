@@ -264,7 +264,7 @@ namespace LorviNix.Utilities
                 _log.Information("Outlook - Process Attachments");
                 // Attachments are placed one after another past the body text. With a
                 // 1200-character body the PDF goes at 1201 and the Word document at 1202.
-                int iPosition = (int)outMsg.HTMLBody.Length + 1;
+                int iPosition = outMsg.HTMLBody.Length + 1;
                 int iAttachType = (int)Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue;
 
                 if (PdfData != null)
