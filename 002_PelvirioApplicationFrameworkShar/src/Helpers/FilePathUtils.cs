@@ -73,7 +73,7 @@ namespace Pelvirio.ApplicationFramework.Shared.Helpers
             int lenTempFolder = TempFolderPath.Length;
             int tempLength = filename.Length;
 
-            // FRAM-972: modified the condition for truncating the filename based on directory len
+            // Condition for truncating the filename based on directory len
             if (lenTempFolder + tempLength > 260)
             {
                 // This uses 255 while the check above uses 260, leaving room for the separator

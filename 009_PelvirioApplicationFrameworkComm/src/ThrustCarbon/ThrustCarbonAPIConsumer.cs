@@ -281,7 +281,6 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                         case Train TheTrain:
                         {
                             #region RailSegment
-                            // #23346 Thrust API update
                             SegmentToSend = new TCRailSegment
                             {
                                 Passengers = TheTrain.NumberOfSeatsHeld > 0 ? TheTrain.NumberOfSeatsHeld : 1,

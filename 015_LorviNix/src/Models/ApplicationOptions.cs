@@ -85,7 +85,7 @@ namespace LorviNix.Models
         /// Added to allow users to show departed segments or not
         /// so they can generate correct itineraries in this sense.
         /// <para/>
-        /// Added V1.3, Jira NTG-6798
+        /// Added V1.3
 		/// </summary>
 		public bool ShowDepartedSegmentsAutoSelected { get; set; } = true;
 

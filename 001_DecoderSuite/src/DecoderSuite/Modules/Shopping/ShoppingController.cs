@@ -104,7 +104,7 @@ namespace DecoderSuite.Modules.Shopping
             // The comment marker in the agency's HTML template turns on CO2 figures.
             var showTCCO2 = htmlTemplate.Contains("<!--$RetrieveCO2FromThrustCarbon-->");
 
-            //NRG-7954 - Check for TC String existence
+            //Check for TC String existence
             var possibleTC = Regex.Match(htmlTemplate, ZENMETRAConfigHelper.RegExFromSOA("DecoderSuiteThrustCarbonKeyword"));
             // When the keyword pattern matches the HTML template, it overrides the marker check
             // above. CO2 is then shown only if some general remark contains the captured "Keyword"
