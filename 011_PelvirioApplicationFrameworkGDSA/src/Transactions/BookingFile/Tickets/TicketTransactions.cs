@@ -62,12 +62,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       List<TicketNumber> ticketNumberList = new List<TicketNumber>();
       // If an element has no elementManagementData or segmentName, the filter throws
       // NullReferenceException, because the chain has no null checks.
-      foreach (XElement element1 in GDSCache.GDSPNR.Descendants((XName) "dataElementsMaster").Descendants((XName) "dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element((XName) "elementManagementData").Element((XName) "segmentName").Value == "FA")))
+      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA")))
       {
         // The group names read below (IssuingOffice, AirlineCode, TicketNum and the rest) must
         // exist in the configured pattern. A group the pattern lacks comes back as an empty
         // string.
-        Match match = Regex.Match(element1.Element((XName) "otherDataFreetext").Element((XName) "longFreetext").Value, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
+        Match match = Regex.Match(element1.Element("otherDataFreetext").Element("longFreetext").Value, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
         if (match.Success)
         {
           AssociationsConverter associationsConverter = new AssociationsConverter(element1);
@@ -102,9 +102,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     public List<TicketSimple> GetTicketsSimple()
     {
       List<TicketSimple> ticketSimpleList = new List<TicketSimple>();
-      foreach (XElement element1 in GDSCache.GDSPNR.Descendants((XName) "dataElementsMaster").Descendants((XName) "dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element((XName) "elementManagementData").Element((XName) "segmentName").Value == "FA")))
+      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA")))
       {
-        string str = element1.Element((XName) "otherDataFreetext").Element((XName) "longFreetext").Value;
+        string str = element1.Element("otherDataFreetext").Element("longFreetext").Value;
         Match match = Regex.Match(str, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
         if (match.Success)
         {
@@ -136,7 +136,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             },
             TicketForLowCostCarrier = match.Groups["Status"].Success && match.Groups["Status"].Value == "L",
             OrigData = str,
-            OrigNumber = Convert.ToInt32(element1.Element((XName) "elementManagementData").Element((XName) "lineNumber").Value),
+            OrigNumber = Convert.ToInt32(element1.Element("elementManagementData").Element("lineNumber").Value),
             OrigPassengerAssociation = associationsConverter.Passengers,
             OrigSegmentAssociation = associationsConverter.Segments
           });
@@ -201,9 +201,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       {
         // The external response is matched on its TicketNum attribute equal to the full ticket
         // number. Responses without that attribute never match.
-        XElement element = GDSCache.ExternalGDSETickets.Descendants((XName) "response").Where<XElement>((Func<XElement, bool>) (resp =>
+        XElement element = GDSCache.ExternalGDSETickets.Descendants("response").Where<XElement>((Func<XElement, bool>) (resp =>
         {
-          XAttribute xattribute = resp.Attribute((XName) "TicketNum");
+          XAttribute xattribute = resp.Attribute("TicketNum");
           return (xattribute != null ? xattribute.Value : (string) null) == tktNumber.FullTicketNumber;
         })).FirstOrDefault<XElement>();
         if (element != null)
@@ -223,38 +223,38 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       }
       // Only the first documentGroup is read. Without one, or without pricingInfo, the ticket
       // keeps only the number-derived fields.
-      XElement xelement1 = TicketTransactions._currentETicketResponse.Descendants((XName) "documentGroup").FirstOrDefault<XElement>();
+      XElement xelement1 = TicketTransactions._currentETicketResponse.Descendants("documentGroup").FirstOrDefault<XElement>();
       if (xelement1 != null)
       {
-        XElement xelement2 = xelement1.Element((XName) "pricingInfo");
+        XElement xelement2 = xelement1.Element("pricingInfo");
         if (xelement2 != null)
         {
-          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element((XName) "priceTicketDetails")?.Elements((XName) "indicators").ToList<XElement>());
-          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element((XName) "productDateTimeDetails")?.Element((XName) "departureDate")?.Value, "ddMMyy");
-          XElement xelement3 = xelement1.Element((XName) "passenger");
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Elements("indicators").ToList<XElement>());
+          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
+          XElement xelement3 = xelement1.Element("passenger");
           if (xelement3 != null)
             curTicket.PassengerName = new PassengerName()
             {
-              Surname = xelement3.Element((XName) "paxDetails")?.Element((XName) "surname")?.Value,
-              FirstName = xelement3.Element((XName) "otherPaxDetails")?.Element((XName) "givenName")?.Value
+              Surname = xelement3.Element("paxDetails")?.Element("surname")?.Value,
+              FirstName = xelement3.Element("otherPaxDetails")?.Element("givenName")?.Value
             };
           // Must run before the form-of-payment step, which reads the currency of
           // TotalPerPersonFare.
-          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element((XName) "fareInfo"));
-          foreach (XElement element in xelement1.Elements((XName) "taxInfo").Elements((XName) "taxDetails"))
+          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element("fareInfo"));
+          foreach (XElement element in xelement1.Elements("taxInfo").Elements("taxDetails"))
             curTicket.Price.Taxes.Add(new Tax()
             {
-              Code = element.Element((XName) "type")?.Value,
+              Code = element.Element("type")?.Value,
               Value = new Money()
               {
-                AmountAsString = element.Element((XName) "rate")?.Value,
-                Currency = element.Element((XName) "currencyCode")?.Value
+                AmountAsString = element.Element("rate")?.Value,
+                Currency = element.Element("currencyCode")?.Value
               }
             });
-          foreach (XElement element in xelement1.Elements((XName) "textData"))
+          foreach (XElement element in xelement1.Elements("textData"))
           {
-            string str1 = element.Element((XName) "freeTextQualification")?.Element((XName) "informationType")?.Value;
-            string str2 = element.Element((XName) "freeText")?.Value;
+            string str1 = element.Element("freeTextQualification")?.Element("informationType")?.Value;
+            string str2 = element.Element("freeText")?.Value;
             // Information type "10" adds an endorsement, and there may be several. Type "15" sets
             // the fare construction, so the last one wins. Other types are ignored.
             switch (str1)
@@ -270,27 +270,27 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 break;
             }
           }
-          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element((XName) "fop")?.Element((XName) "formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
+          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element("fop")?.Element("formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
           TicketTransactions.DecipherCoupon(curTicket, xelement1);
           // Runs after DecipherCoupon so that every coupon gets the ticket's current passenger
           // association.
           curTicket.Coupons.ForEach((Action<Coupon>) (c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation));
           TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
-          XElement xelement4 = xelement1.Element((XName) "originatorInfo");
+          XElement xelement4 = xelement1.Element("originatorInfo");
           if (xelement4 != null)
           {
-            curTicket.IssuingAgent = xelement4.Element((XName) "originator")?.Value;
-            curTicket.IATANumber = xelement4.Element((XName) "originIdentification")?.Element((XName) "originatorId")?.Value;
+            curTicket.IssuingAgent = xelement4.Element("originator")?.Value;
+            curTicket.IATANumber = xelement4.Element("originIdentification")?.Element("originatorId")?.Value;
             curTicket.IssuingPCC = tktNumber.TicketActionDetails?.AgencyLocation;
           }
-          XElement xelement5 = xelement1.Element((XName) "agent");
+          XElement xelement5 = xelement1.Element("agent");
           // When an agent element is present, its in-house id replaces the originator value set
           // just above as IssuingAgent.
           if (xelement5 != null)
-            curTicket.IssuingAgent = xelement5.Element((XName) "internalIdDetails")?.Element((XName) "inhouseId")?.Value;
-          XElement xelement6 = xelement1.Element((XName) "tourInfo");
+            curTicket.IssuingAgent = xelement5.Element("internalIdDetails")?.Element("inhouseId")?.Value;
+          XElement xelement6 = xelement1.Element("tourInfo");
           if (xelement6 != null)
-            curTicket.TourCode = xelement6.Element((XName) "tourInformationDetails")?.Element((XName) "tourCode")?.Value;
+            curTicket.TourCode = xelement6.Element("tourInformationDetails")?.Element("tourCode")?.Value;
         }
       }
       return curTicket;
@@ -315,38 +315,38 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         PlatingCarrier = tktNumber.AirlineVendor
       };
       GDSConnector.SendStructuredEntry(string.Format(XMLQueriesStandard.RetrieveEDoc, (object) "131", (object) tktNumber.FullTicketNumber, (object) "T"));
-      XElement xelement1 = GDSCache.LastStructuredResponse.RawResponse.Descendants((XName) "docGroup").FirstOrDefault<XElement>();
+      XElement xelement1 = GDSCache.LastStructuredResponse.RawResponse.Descendants("docGroup").FirstOrDefault<XElement>();
       if (xelement1 != null)
       {
-        XElement xelement2 = xelement1.Element((XName) "productInfo");
+        XElement xelement2 = xelement1.Element("productInfo");
         if (xelement2 != null)
         {
           // In this mode the indicators are taken from every descendant of priceTicketDetails, not
           // only from the direct indicators children.
-          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element((XName) "priceTicketDetails")?.Descendants().ToList<XElement>());
-          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element((XName) "productDateTimeDetails")?.Element((XName) "departureDate")?.Value, "ddMMyy");
-          XElement xelement3 = xelement1.Element((XName) "paxInfo");
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Descendants().ToList<XElement>());
+          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
+          XElement xelement3 = xelement1.Element("paxInfo");
           if (xelement3 != null)
             curTicket.PassengerName = new PassengerName()
             {
-              Surname = xelement3.Element((XName) "paxDetails")?.Element((XName) "surname")?.Value,
-              FirstName = xelement3.Element((XName) "otherPaxDetails")?.Element((XName) "givenName")?.Value
+              Surname = xelement3.Element("paxDetails")?.Element("surname")?.Value,
+              FirstName = xelement3.Element("otherPaxDetails")?.Element("givenName")?.Value
             };
-          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element((XName) "fareInfo"));
-          foreach (XElement element in xelement1.Elements((XName) "taxInfo").Elements((XName) "taxDetails"))
+          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element("fareInfo"));
+          foreach (XElement element in xelement1.Elements("taxInfo").Elements("taxDetails"))
             curTicket.Price.Taxes.Add(new Tax()
             {
-              Code = element.Element((XName) "type")?.Value,
+              Code = element.Element("type")?.Value,
               Value = new Money()
               {
-                AmountAsString = element.Element((XName) "rate")?.Value,
-                Currency = element.Element((XName) "currencyCode")?.Value
+                AmountAsString = element.Element("rate")?.Value,
+                Currency = element.Element("currencyCode")?.Value
               }
             });
-          foreach (XElement element in xelement1.Elements((XName) "textInfo"))
+          foreach (XElement element in xelement1.Elements("textInfo"))
           {
-            string str1 = element.Element((XName) "freeTextQualification")?.Element((XName) "informationType")?.Value;
-            string str2 = element.Element((XName) "freeText")?.Value;
+            string str1 = element.Element("freeTextQualification")?.Element("informationType")?.Value;
+            string str2 = element.Element("freeText")?.Value;
             switch (str1)
             {
               case "10":
@@ -361,20 +361,20 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             }
           }
           // Needs DecipherMonetaryDetails to have run first, for the currency.
-          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element((XName) "fop")?.Element((XName) "formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
+          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element("fop")?.Element("formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
           TicketTransactions.DecipherCoupon(curTicket, xelement1);
           curTicket.Coupons.ForEach((Action<Coupon>) (c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation));
           TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
-          XElement xelement4 = xelement1.Element((XName) "originatorInfo");
+          XElement xelement4 = xelement1.Element("originatorInfo");
           if (xelement4 != null)
           {
-            curTicket.IssuingAgent = xelement4.Element((XName) "originator")?.Value;
-            curTicket.IATANumber = xelement4.Element((XName) "originIdentification")?.Element((XName) "originatorId")?.Value;
+            curTicket.IssuingAgent = xelement4.Element("originator")?.Value;
+            curTicket.IATANumber = xelement4.Element("originIdentification")?.Element("originatorId")?.Value;
             curTicket.IssuingPCC = tktNumber.TicketActionDetails?.AgencyLocation;
           }
-          XElement xelement5 = xelement1.Element((XName) "tourInfo");
+          XElement xelement5 = xelement1.Element("tourInfo");
           if (xelement5 != null)
-            curTicket.TourCode = xelement5.Element((XName) "tourInformationDetails")?.Element((XName) "tourCode")?.Value;
+            curTicket.TourCode = xelement5.Element("tourInformationDetails")?.Element("tourCode")?.Value;
         }
       }
       return curTicket;
@@ -392,29 +392,29 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       string str4 = GDSConnector.WebServicesModeOn ? "pricingInfo" : "fareBaseInfo";
       string str5 = GDSConnector.WebServicesModeOn ? "validityDates" : "validityDateInfo";
       string str6 = GDSConnector.WebServicesModeOn ? "bookingStatus" : "statusInfo";
-      foreach (XElement element1 in docGroup.Elements((XName) str1).Elements((XName) str2))
+      foreach (XElement element1 in docGroup.Elements(str1).Elements(str2))
       {
         // A coupon without a flight element is skipped completely.
-        XElement element2 = element1.Element((XName) str3);
+        XElement element2 = element1.Element(str3);
         if (element2 != null)
         {
           Flight couponFlight = new Flight()
           {
-            StartPoint = element2.Element((XName) "boardPointDetails")?.Element((XName) "trueLocationId")?.Value,
+            StartPoint = element2.Element("boardPointDetails")?.Element("trueLocationId")?.Value,
             Vendor = new Vendor()
             {
-              Code = element2.Element((XName) "companyDetails")?.Element((XName) "marketingCompany")?.Value
+              Code = element2.Element("companyDetails")?.Element("marketingCompany")?.Value
             },
-            FlightNumber = element2.Element((XName) "flightIdentification")?.Element((XName) "flightNumber")?.Value,
-            BookingClass = element2.Element((XName) "flightIdentification")?.Element((XName) "bookingClass")?.Value,
-            StartDateTime = DateTimeConverter.ConvertHostFormat(element2.Element((XName) "flightDate")?.Element((XName) "departureDate")?.Value, element2.Element((XName) "flightDate")?.Element((XName) "departureTime")?.Value, true, false),
-            EndPoint = element2.Element((XName) "offpointDetails")?.Element((XName) "trueLocationId")?.Value
+            FlightNumber = element2.Element("flightIdentification")?.Element("flightNumber")?.Value,
+            BookingClass = element2.Element("flightIdentification")?.Element("bookingClass")?.Value,
+            StartDateTime = DateTimeConverter.ConvertHostFormat(element2.Element("flightDate")?.Element("departureDate")?.Value, element2.Element("flightDate")?.Element("departureTime")?.Value, true, false),
+            EndPoint = element2.Element("offpointDetails")?.Element("trueLocationId")?.Value
           };
           // The first booked flight that matches by flight and class is taken. Without a match,
           // the coupon gets the generic associations string and an empty vendor.
           Flight flight = TicketTransactions.Flights.FirstOrDefault<Flight>((Func<Flight, bool>) (flt => flt.MatchesFlightAndClass(couponFlight)));
           string tickDesg = (string) null;
-          string slashFare = element1.Element((XName) str4)?.Element((XName) "fareBasisDetails")?.Element((XName) "rateTariffClass")?.Value;
+          string slashFare = element1.Element(str4)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value;
           // A fare basis such as "YOW/CH" gives the ticket designator "CH". Only the part after
           // the first slash is kept.
           if (slashFare != null && slashFare.Contains('/'))
@@ -424,33 +424,33 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             CouponIsForACurrentFlight = flight != null,
             CouponFlightSummaryDetailsFromTicketImage = couponFlight,
             OrigSegmentAssociation = flight == null ? new StarString(GDSCache.AssociationsAndCharacter) : flight.OrigSegmentAssociation,
-            Number = Convert.ToInt32(element1.Element((XName) "couponInfo").Element((XName) "couponDetails").Element((XName) "cpnNumber").Value),
+            Number = Convert.ToInt32(element1.Element("couponInfo").Element("couponDetails").Element("cpnNumber").Value),
             Status = new Status()
             {
-              Code = "A-" + element1.Element((XName) "couponInfo")?.Element((XName) "couponDetails")?.Element((XName) "cpnStatus")?.Value,
+              Code = "A-" + element1.Element("couponInfo")?.Element("couponDetails")?.Element("cpnStatus")?.Value,
               Type = Status.StatusType.TicketState
             },
-            CodedStatus = element1.Element((XName) str6)?.Element((XName) "statusCode")?.Value,
+            CodedStatus = element1.Element(str6)?.Element("statusCode")?.Value,
             FareBasis = new FareBasis()
             {
-              CodeForGDS = element1.Element((XName) str4)?.Element((XName) "fareBasisDetails")?.Element((XName) "rateTariffClass")?.Value,
-              NotValidAfter = TicketTransactions.GetTicketingDates(element1.Elements((XName) str5), "A"),
-              NotValidBefore = TicketTransactions.GetTicketingDates(element1.Elements((XName) str5), "B"),
+              CodeForGDS = element1.Element(str4)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value,
+              NotValidAfter = TicketTransactions.GetTicketingDates(element1.Elements(str5), "A"),
+              NotValidBefore = TicketTransactions.GetTicketingDates(element1.Elements(str5), "B"),
               Flight = flight,
               Vendor = flight == null ? new Vendor() : flight.Vendor,
               TicketDesignator = tickDesg
             }
           };
-          XElement baggageDetails = element1.Element((XName) "baggageInfo")?.Element((XName) "baggageDetails");
+          XElement baggageDetails = element1.Element("baggageInfo")?.Element("baggageDetails");
           // Weight allowance joins the amount and the unit, so 20 and "K" give "20K". A piece
           // allowance of 2 gives "2 PC". Anything else, or no baggage data, gives "0".
-          switch (baggageDetails?.Element((XName) "quantityCode")?.Value)
+          switch (baggageDetails?.Element("quantityCode")?.Value)
           {
             case "W":
-              coupon.FareBasis.BaggageAllowance = baggageDetails.Element((XName) "freeAllowance")?.Value + baggageDetails.Element((XName) "unitQualifier")?.Value;
+              coupon.FareBasis.BaggageAllowance = baggageDetails.Element("freeAllowance")?.Value + baggageDetails.Element("unitQualifier")?.Value;
               break;
             case "N":
-              coupon.FareBasis.BaggageAllowance = baggageDetails.Element((XName) "freeAllowance")?.Value + " PC";
+              coupon.FareBasis.BaggageAllowance = baggageDetails.Element("freeAllowance")?.Value + " PC";
               break;
             default:
               coupon.FareBasis.BaggageAllowance = "0";
@@ -469,9 +469,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     {
       if (monetaryDetailsNode == null)
         return;
-      foreach (XElement element in monetaryDetailsNode.Descendants().Where<XElement>((Func<XElement, bool>) (mdn => mdn.Element((XName) "typeQualifier") != null)))
+      foreach (XElement element in monetaryDetailsNode.Descendants().Where<XElement>((Func<XElement, bool>) (mdn => mdn.Element("typeQualifier") != null)))
       {
-        string str = element.Element((XName) "typeQualifier")?.Value;
+        string str = element.Element("typeQualifier")?.Value;
         if (str != null)
         {
           switch (str.Length)
@@ -484,48 +484,48 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                   {
                     TotalAmount = new Money()
                     {
-                      AmountAsString = element.Element((XName) "amount")?.Value,
-                      Currency = element.Element((XName) "currency")?.Value
+                      AmountAsString = element.Element("amount")?.Value,
+                      Currency = element.Element("currency")?.Value
                     }
                   };
                   continue;
                 case 'E':
                   curTicket.Price.BasePerPersonFareEquivalent = new Money()
                   {
-                    AmountAsString = element.Element((XName) "amount")?.Value,
-                    Currency = element.Element((XName) "currency")?.Value
+                    AmountAsString = element.Element("amount")?.Value,
+                    Currency = element.Element("currency")?.Value
                   };
                   continue;
                 case 'F':
-                  XElement xelement1 = element.Element((XName) "amount");
+                  XElement xelement1 = element.Element("amount");
                   // decimal.Parse uses the current culture and throws on text that is not numeric.
                   // A missing amount gives zero.
                   curTicket.Price.CommissionAmount = xelement1 != null ? decimal.Parse(xelement1.Value) : Decimal.Zero;
                   continue;
                 case 'G':
-                  XElement xelement2 = element.Element((XName) "amount");
+                  XElement xelement2 = element.Element("amount");
                   // Stored as a fraction, so 7.5 becomes 0.075.
                   curTicket.Price.CommissionPercentage = (xelement2 != null ? decimal.Parse(xelement2.Value) : Decimal.Zero) / new Decimal(100);
                   continue;
                 case 'H':
                   curTicket.Price.BasePerPersonFareNet = new Money()
                   {
-                    AmountAsString = element.Element((XName) "amount")?.Value,
-                    Currency = element.Element((XName) "currency")?.Value
+                    AmountAsString = element.Element("amount")?.Value,
+                    Currency = element.Element("currency")?.Value
                   };
                   continue;
                 case 'T':
                   curTicket.Price.TotalPerPersonFare = new Money()
                   {
-                    AmountAsString = element.Element((XName) "amount")?.Value,
-                    Currency = element.Element((XName) "currency")?.Value
+                    AmountAsString = element.Element("amount")?.Value,
+                    Currency = element.Element("currency")?.Value
                   };
                   continue;
                 case 'B':
                   curTicket.Price.BasePerPersonFare = new Money()
                   {
-                    AmountAsString = element.Element((XName) "amount")?.Value,
-                    Currency = element.Element((XName) "currency")?.Value
+                    AmountAsString = element.Element("amount")?.Value,
+                    Currency = element.Element("currency")?.Value
                   };
                   continue;
                 default:
@@ -547,7 +547,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       string qualifier)
     {
       // A dateAndTimeDetails element without a qualifier child throws inside the search.
-      string str = nodesContainingDateInfo?.Descendants((XName) "dateAndTimeDetails").FirstOrDefault<XElement>((Func<XElement, bool>) (datd => datd.Element((XName) "qualifier").Value == qualifier))?.Element((XName) "date")?.Value;
+      string str = nodesContainingDateInfo?.Descendants("dateAndTimeDetails").FirstOrDefault<XElement>((Func<XElement, bool>) (datd => datd.Element("qualifier").Value == qualifier))?.Element("date")?.Value;
       if (!string.IsNullOrEmpty(str))
         return DateTimeConverter.ConvertSpecificFormat(str, "ddMMyy");
       return new DateTime();
@@ -562,11 +562,11 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       string str1 = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
       string couponGroupXmlNodeName = GDSConnector.WebServicesModeOn ? "couponGroup" : "couponInfoGroup";
       string str2 = GDSConnector.WebServicesModeOn ? "docInfo" : "ticketInfo";
-      foreach (XElement element in docGroup.Descendants((XName) str1).Where<XElement>((Func<XElement, bool>) (dg => dg.Element((XName) couponGroupXmlNodeName)?.Element((XName) "couponInfo")?.Element((XName) "couponDetails")?.Element((XName) "cpnExchangeMedia") != null)))
+      foreach (XElement element in docGroup.Descendants(str1).Where<XElement>((Func<XElement, bool>) (dg => dg.Element(couponGroupXmlNodeName)?.Element("couponInfo")?.Element("couponDetails")?.Element("cpnExchangeMedia") != null)))
       {
-        XElement xelement = element.Element((XName) str2);
+        XElement xelement = element.Element(str2);
         if (xelement != null)
-          curTicket.PreviousTicketNumber = xelement.Element((XName) "documentDetails")?.Element((XName) "number")?.Value;
+          curTicket.PreviousTicketNumber = xelement.Element("documentDetails")?.Element("number")?.Value;
       }
     }
 
@@ -577,30 +577,30 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     public List<TicketArrangement> GetTicketArrangements()
     {
       List<TicketArrangement> ticketArrangementList = new List<TicketArrangement>();
-      foreach (XElement source in GDSCache.GDSPNR.Descendants((XName) "dataElementsMaster").Descendants((XName) "dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element((XName) "elementManagementData").Element((XName) "segmentName").Value == "TK")))
+      foreach (XElement source in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element("elementManagementData").Element("segmentName").Value == "TK")))
       {
-        XElement xelement = source.Element((XName) "ticketElement")?.Element((XName) "ticket");
+        XElement xelement = source.Element("ticketElement")?.Element("ticket");
         if (xelement != null)
         {
           TicketArrangement ticketArrangement = new TicketArrangement()
           {
-            OrigNumber = Convert.ToInt32(source.Element((XName) "elementManagementData").Element((XName) "lineNumber").Value),
-            OrigData = xelement.Element((XName) "freetext")?.Value?.Trim() ?? string.Empty,
-            Type = xelement.Element((XName) "indicator").Value,
-            Vendor = xelement.Element((XName) "airlineCode") == null ? (Vendor) null : new Vendor()
+            OrigNumber = Convert.ToInt32(source.Element("elementManagementData").Element("lineNumber").Value),
+            OrigData = xelement.Element("freetext")?.Value?.Trim() ?? string.Empty,
+            Type = xelement.Element("indicator").Value,
+            Vendor = xelement.Element("airlineCode") == null ? (Vendor) null : new Vendor()
             {
-              Code = xelement.Element((XName) "airlineCode").Value
+              Code = xelement.Element("airlineCode").Value
             },
-            QueueBranch = xelement.Element((XName) "officeId")?.Value?.Trim(),
-            QueueNumber = xelement.Element((XName) "queueNumber")?.Value,
-            QueueCategory = xelement.Element((XName) "queueCategory")?.Value
+            QueueBranch = xelement.Element("officeId")?.Value?.Trim(),
+            QueueNumber = xelement.Element("queueNumber")?.Value,
+            QueueCategory = xelement.Element("queueCategory")?.Value
           };
           // Without a time element, only the date in ddMMyy form is converted. The date element
           // itself is required in both branches.
           if (ticketArrangement.Type == "OK")
-            ticketArrangement.TicketingDate = xelement.Element((XName) "time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element((XName) "date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element((XName) "date").Value, xelement.Element((XName) "time").Value, true, false);
+            ticketArrangement.TicketingDate = xelement.Element("time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element("date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element("date").Value, xelement.Element("time").Value, true, false);
           else
-            ticketArrangement.QueueDateTime = xelement.Element((XName) "time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element((XName) "date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element((XName) "date").Value, xelement.Element((XName) "time").Value, true, false);
+            ticketArrangement.QueueDateTime = xelement.Element("time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element("date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element("date").Value, xelement.Element("time").Value, true, false);
           // For a time-limit entry, a five-character office value is split into a city and an
           // airline, so "PARAF" gives City "PAR" and Vendor "AF", and QueueBranch is then cleared.
           // When QueueBranch is null, the exception is caught and the arrangement stays as built.
