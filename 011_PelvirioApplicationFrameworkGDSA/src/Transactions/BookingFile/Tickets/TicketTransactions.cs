@@ -62,7 +62,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       List<TicketNumber> ticketNumberList = new List<TicketNumber>();
       // If an element has no elementManagementData or segmentName, the filter throws
       // NullReferenceException, because the chain has no null checks.
-      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA")))
+      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA"))
       {
         // The group names read below (IssuingOffice, AirlineCode, TicketNum and the rest) must
         // exist in the configured pattern. A group the pattern lacks comes back as an empty
@@ -102,7 +102,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     public List<TicketSimple> GetTicketsSimple()
     {
       List<TicketSimple> ticketSimpleList = new List<TicketSimple>();
-      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA")))
+      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA"))
       {
         string str = element1.Element("otherDataFreetext").Element("longFreetext").Value;
         Match match = Regex.Match(str, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
@@ -158,7 +158,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     {
       TicketTransactions._flights = flights;
       List<Ticket> retList = new List<Ticket>();
-      this.GetTicketNumbers().ForEach((Action<TicketNumber>) (item => retList.Add(TicketTransactions.GetTicketSpecificNumber(item))));
+      this.GetTicketNumbers().ForEach(item => retList.Add(TicketTransactions.GetTicketSpecificNumber(item)));
       return retList;
     }
 
@@ -167,7 +167,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     /// </summary>
     public Ticket GetTicketSpecificNumber(string fullTicketNumber)
     {
-      TicketNumber tktNumber = this.GetTicketNumbers().FirstOrDefault<TicketNumber>((Func<TicketNumber, bool>) (tkt => tkt.FullTicketNumber == fullTicketNumber));
+      TicketNumber tktNumber = this.GetTicketNumbers().FirstOrDefault(tkt => tkt.FullTicketNumber == fullTicketNumber);
       if (tktNumber == null)
         return new Ticket();
       TicketTransactions._flights = (List<Flight>) null;
@@ -201,11 +201,11 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       {
         // The external response is matched on its TicketNum attribute equal to the full ticket
         // number. Responses without that attribute never match.
-        XElement element = GDSCache.ExternalGDSETickets.Descendants("response").Where<XElement>((Func<XElement, bool>) (resp =>
+        XElement element = GDSCache.ExternalGDSETickets.Descendants("response").Where(resp =>
         {
           XAttribute xattribute = resp.Attribute("TicketNum");
           return (xattribute != null ? xattribute.Value : (string) null) == tktNumber.FullTicketNumber;
-        })).FirstOrDefault<XElement>();
+        }).FirstOrDefault();
         if (element != null)
         {
           flag = false;
@@ -223,13 +223,13 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       }
       // Only the first documentGroup is read. Without one, or without pricingInfo, the ticket
       // keeps only the number-derived fields.
-      XElement xelement1 = TicketTransactions._currentETicketResponse.Descendants("documentGroup").FirstOrDefault<XElement>();
+      XElement xelement1 = TicketTransactions._currentETicketResponse.Descendants("documentGroup").FirstOrDefault();
       if (xelement1 != null)
       {
         XElement xelement2 = xelement1.Element("pricingInfo");
         if (xelement2 != null)
         {
-          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Elements("indicators").ToList<XElement>());
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Elements("indicators").ToList());
           curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
           XElement xelement3 = xelement1.Element("passenger");
           if (xelement3 != null)
@@ -274,7 +274,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
           TicketTransactions.DecipherCoupon(curTicket, xelement1);
           // Runs after DecipherCoupon so that every coupon gets the ticket's current passenger
           // association.
-          curTicket.Coupons.ForEach((Action<Coupon>) (c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation));
+          curTicket.Coupons.ForEach(c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation);
           TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
           XElement xelement4 = xelement1.Element("originatorInfo");
           if (xelement4 != null)
@@ -315,7 +315,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         PlatingCarrier = tktNumber.AirlineVendor
       };
       GDSConnector.SendStructuredEntry(string.Format(XMLQueriesStandard.RetrieveEDoc, (object) "131", (object) tktNumber.FullTicketNumber, (object) "T"));
-      XElement xelement1 = GDSCache.LastStructuredResponse.RawResponse.Descendants("docGroup").FirstOrDefault<XElement>();
+      XElement xelement1 = GDSCache.LastStructuredResponse.RawResponse.Descendants("docGroup").FirstOrDefault();
       if (xelement1 != null)
       {
         XElement xelement2 = xelement1.Element("productInfo");
@@ -323,7 +323,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         {
           // In this mode the indicators are taken from every descendant of priceTicketDetails, not
           // only from the direct indicators children.
-          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Descendants().ToList<XElement>());
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Descendants().ToList());
           curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
           XElement xelement3 = xelement1.Element("paxInfo");
           if (xelement3 != null)
@@ -363,7 +363,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
           // Needs DecipherMonetaryDetails to have run first, for the currency.
           curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element("fop")?.Element("formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
           TicketTransactions.DecipherCoupon(curTicket, xelement1);
-          curTicket.Coupons.ForEach((Action<Coupon>) (c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation));
+          curTicket.Coupons.ForEach(c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation);
           TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
           XElement xelement4 = xelement1.Element("originatorInfo");
           if (xelement4 != null)
@@ -412,7 +412,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
           };
           // The first booked flight that matches by flight and class is taken. Without a match,
           // the coupon gets the generic associations string and an empty vendor.
-          Flight flight = TicketTransactions.Flights.FirstOrDefault<Flight>((Func<Flight, bool>) (flt => flt.MatchesFlightAndClass(couponFlight)));
+          Flight flight = TicketTransactions.Flights.FirstOrDefault(flt => flt.MatchesFlightAndClass(couponFlight));
           string tickDesg = (string) null;
           string slashFare = element1.Element(str4)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value;
           // A fare basis such as "YOW/CH" gives the ticket designator "CH". Only the part after
@@ -469,7 +469,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     {
       if (monetaryDetailsNode == null)
         return;
-      foreach (XElement element in monetaryDetailsNode.Descendants().Where<XElement>((Func<XElement, bool>) (mdn => mdn.Element("typeQualifier") != null)))
+      foreach (XElement element in monetaryDetailsNode.Descendants().Where(mdn => mdn.Element("typeQualifier") != null))
       {
         string str = element.Element("typeQualifier")?.Value;
         if (str != null)
@@ -547,7 +547,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       string qualifier)
     {
       // A dateAndTimeDetails element without a qualifier child throws inside the search.
-      string str = nodesContainingDateInfo?.Descendants("dateAndTimeDetails").FirstOrDefault<XElement>((Func<XElement, bool>) (datd => datd.Element("qualifier").Value == qualifier))?.Element("date")?.Value;
+      string str = nodesContainingDateInfo?.Descendants("dateAndTimeDetails").FirstOrDefault(datd => datd.Element("qualifier").Value == qualifier)?.Element("date")?.Value;
       if (!string.IsNullOrEmpty(str))
         return DateTimeConverter.ConvertSpecificFormat(str, "ddMMyy");
       return new DateTime();
@@ -562,7 +562,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       string str1 = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
       string couponGroupXmlNodeName = GDSConnector.WebServicesModeOn ? "couponGroup" : "couponInfoGroup";
       string str2 = GDSConnector.WebServicesModeOn ? "docInfo" : "ticketInfo";
-      foreach (XElement element in docGroup.Descendants(str1).Where<XElement>((Func<XElement, bool>) (dg => dg.Element(couponGroupXmlNodeName)?.Element("couponInfo")?.Element("couponDetails")?.Element("cpnExchangeMedia") != null)))
+      foreach (XElement element in docGroup.Descendants(str1).Where(dg => dg.Element(couponGroupXmlNodeName)?.Element("couponInfo")?.Element("couponDetails")?.Element("cpnExchangeMedia") != null))
       {
         XElement xelement = element.Element(str2);
         if (xelement != null)
@@ -577,7 +577,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     public List<TicketArrangement> GetTicketArrangements()
     {
       List<TicketArrangement> ticketArrangementList = new List<TicketArrangement>();
-      foreach (XElement source in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where<XElement>((Func<XElement, bool>) (dei => dei.Element("elementManagementData").Element("segmentName").Value == "TK")))
+      foreach (XElement source in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "TK"))
       {
         XElement xelement = source.Element("ticketElement")?.Element("ticket");
         if (xelement != null)
