@@ -147,7 +147,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
 
     public List<Ticket> GetTickets()
     {
-      return this.GetTickets((List<Flight>) null, (List<Passenger>) null);
+      return this.GetTickets(null, null);
     }
 
     /// <summary>
@@ -170,7 +170,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       TicketNumber tktNumber = this.GetTicketNumbers().FirstOrDefault(tkt => tkt.FullTicketNumber == fullTicketNumber);
       if (tktNumber == null)
         return new Ticket();
-      TicketTransactions._flights = (List<Flight>) null;
+      TicketTransactions._flights = null;
       return TicketTransactions.GetTicketSpecificNumber(tktNumber);
     }
 
@@ -204,7 +204,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         XElement element = GDSCache.ExternalGDSETickets.Descendants("response").Where(resp =>
         {
           XAttribute xattribute = resp.Attribute("TicketNum");
-          return (xattribute != null ? xattribute.Value : (string) null) == tktNumber.FullTicketNumber;
+          return (xattribute != null ? xattribute.Value : null) == tktNumber.FullTicketNumber;
         }).FirstOrDefault();
         if (element != null)
         {
@@ -218,7 +218,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       {
         // Sent only when no external response matched. The reply is taken from the connector's
         // last structured response.
-        GDSConnector.SendStructuredEntry(string.Format(JSONQueriesStandard.RetrieveETicket, (object) tktNumber.FullTicketNumber));
+        GDSConnector.SendStructuredEntry(string.Format(JSONQueriesStandard.RetrieveETicket, tktNumber.FullTicketNumber));
         TicketTransactions._currentETicketResponse = GDSCache.LastStructuredResponse.RawResponse;
       }
       // Only the first documentGroup is read. Without one, or without pricingInfo, the ticket
@@ -314,7 +314,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         OrigSegmentAssociation = tktNumber.OrigSegmentAssociation,
         PlatingCarrier = tktNumber.AirlineVendor
       };
-      GDSConnector.SendStructuredEntry(string.Format(XMLQueriesStandard.RetrieveEDoc, (object) "131", (object) tktNumber.FullTicketNumber, (object) "T"));
+      GDSConnector.SendStructuredEntry(string.Format(XMLQueriesStandard.RetrieveEDoc, "131", tktNumber.FullTicketNumber, "T"));
       XElement xelement1 = GDSCache.LastStructuredResponse.RawResponse.Descendants("docGroup").FirstOrDefault();
       if (xelement1 != null)
       {
@@ -413,7 +413,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
           // The first booked flight that matches by flight and class is taken. Without a match,
           // the coupon gets the generic associations string and an empty vendor.
           Flight flight = TicketTransactions.Flights.FirstOrDefault(flt => flt.MatchesFlightAndClass(couponFlight));
-          string tickDesg = (string) null;
+          string tickDesg = null;
           string slashFare = element1.Element(str4)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value;
           // A fare basis such as "YOW/CH" gives the ticket designator "CH". Only the part after
           // the first slash is kept.
@@ -587,7 +587,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             OrigNumber = Convert.ToInt32(source.Element("elementManagementData").Element("lineNumber").Value),
             OrigData = xelement.Element("freetext")?.Value?.Trim() ?? string.Empty,
             Type = xelement.Element("indicator").Value,
-            Vendor = xelement.Element("airlineCode") == null ? (Vendor) null : new Vendor()
+            Vendor = xelement.Element("airlineCode") == null ? null : new Vendor()
             {
               Code = xelement.Element("airlineCode").Value
             },
