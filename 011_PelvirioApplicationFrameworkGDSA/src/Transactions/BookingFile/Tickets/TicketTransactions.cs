@@ -500,12 +500,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                   XElement xelement1 = element.Element("amount");
                   // decimal.Parse uses the current culture and throws on text that is not numeric.
                   // A missing amount gives zero.
-                  curTicket.Price.CommissionAmount = xelement1 != null ? decimal.Parse(xelement1.Value) : Decimal.Zero;
+                  curTicket.Price.CommissionAmount = xelement1 != null ? decimal.Parse(xelement1.Value) : 0m;
                   continue;
                 case 'G':
                   XElement xelement2 = element.Element("amount");
                   // Stored as a fraction, so 7.5 becomes 0.075.
-                  curTicket.Price.CommissionPercentage = (xelement2 != null ? decimal.Parse(xelement2.Value) : Decimal.Zero) / new Decimal(100);
+                  curTicket.Price.CommissionPercentage = (xelement2 != null ? decimal.Parse(xelement2.Value) : 0m) / 100m;
                   continue;
                 case 'H':
                   curTicket.Price.BasePerPersonFareNet = new Money()
