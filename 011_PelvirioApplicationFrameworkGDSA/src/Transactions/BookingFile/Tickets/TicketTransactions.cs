@@ -62,15 +62,15 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       List<TicketNumber> ticketNumberList = new List<TicketNumber>();
       // If an element has no elementManagementData or segmentName, the filter throws
       // NullReferenceException, because the chain has no null checks.
-      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA"))
+      foreach (XElement faElement in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA"))
       {
         // The group names read below (IssuingOffice, AirlineCode, TicketNum and the rest) must
         // exist in the configured pattern. A group the pattern lacks comes back as an empty
         // string.
-        Match match = Regex.Match(element1.Element("otherDataFreetext").Element("longFreetext").Value, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
+        Match match = Regex.Match(faElement.Element("otherDataFreetext").Element("longFreetext").Value, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
         if (match.Success)
         {
-          AssociationsConverter associationsConverter = new AssociationsConverter(element1);
+          AssociationsConverter associationsConverter = new AssociationsConverter(faElement);
           TicketActionDetails ticketActionDetails = new TicketActionDetails()
           {
             AgencyLocation = match.Groups["IssuingOffice"].Value
@@ -102,13 +102,13 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     public List<TicketSimple> GetTicketsSimple()
     {
       List<TicketSimple> ticketSimpleList = new List<TicketSimple>();
-      foreach (XElement element1 in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA"))
+      foreach (XElement faElement in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "FA"))
       {
-        string str = element1.Element("otherDataFreetext").Element("longFreetext").Value;
-        Match match = Regex.Match(str, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
+        string freeText = faElement.Element("otherDataFreetext").Element("longFreetext").Value;
+        Match match = Regex.Match(freeText, ZENMETRAConfigHelper.RegExFromSOA("Amadeus_FareFAElementTicketDetails"));
         if (match.Success)
         {
-          AssociationsConverter associationsConverter = new AssociationsConverter(element1);
+          AssociationsConverter associationsConverter = new AssociationsConverter(faElement);
           ticketSimpleList.Add(new TicketSimple()
           {
             Amount = !match.Groups["TicketValue"].Success ? new Money() : new Money()
@@ -135,8 +135,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
               Type = Status.StatusType.TicketState
             },
             TicketForLowCostCarrier = match.Groups["Status"].Success && match.Groups["Status"].Value == "L",
-            OrigData = str,
-            OrigNumber = Convert.ToInt32(element1.Element("elementManagementData").Element("lineNumber").Value),
+            OrigData = freeText,
+            OrigNumber = Convert.ToInt32(faElement.Element("elementManagementData").Element("lineNumber").Value),
             OrigPassengerAssociation = associationsConverter.Passengers,
             OrigSegmentAssociation = associationsConverter.Segments
           });
@@ -196,25 +196,25 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         PassengerType = tktNumber.TicketPassengerType,
         PlatingCarrier = tktNumber.AirlineVendor
       };
-      bool flag = true;
+      bool retrieveFromHost = true;
       if (GDSCache.ExternalGDSETickets != null)
       {
         // The external response is matched on its TicketNum attribute equal to the full ticket
         // number. Responses without that attribute never match.
-        XElement element = GDSCache.ExternalGDSETickets.Descendants("response").Where(resp =>
+        XElement externalResponse = GDSCache.ExternalGDSETickets.Descendants("response").Where(resp =>
         {
           XAttribute xattribute = resp.Attribute("TicketNum");
           return (xattribute != null ? xattribute.Value : null) == tktNumber.FullTicketNumber;
         }).FirstOrDefault();
-        if (element != null)
+        if (externalResponse != null)
         {
-          flag = false;
+          retrieveFromHost = false;
           // The matching response is copied into a document of its own, so the documentGroup
           // search below cannot pick up another ticket's data.
-          TicketTransactions._currentETicketResponse = XDocument.Parse(element.ToString());
+          TicketTransactions._currentETicketResponse = XDocument.Parse(externalResponse.ToString());
         }
       }
-      if (flag)
+      if (retrieveFromHost)
       {
         // Sent only when no external response matched. The reply is taken from the connector's
         // last structured response.
@@ -223,74 +223,74 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       }
       // Only the first documentGroup is read. Without one, or without pricingInfo, the ticket
       // keeps only the number-derived fields.
-      XElement xelement1 = TicketTransactions._currentETicketResponse.Descendants("documentGroup").FirstOrDefault();
-      if (xelement1 != null)
+      XElement documentGroup = TicketTransactions._currentETicketResponse.Descendants("documentGroup").FirstOrDefault();
+      if (documentGroup != null)
       {
-        XElement xelement2 = xelement1.Element("pricingInfo");
-        if (xelement2 != null)
+        XElement pricingInfo = documentGroup.Element("pricingInfo");
+        if (pricingInfo != null)
         {
-          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Elements("indicators").ToList());
-          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
-          XElement xelement3 = xelement1.Element("passenger");
-          if (xelement3 != null)
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(pricingInfo.Element("priceTicketDetails")?.Elements("indicators").ToList());
+          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(pricingInfo.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
+          XElement passenger = documentGroup.Element("passenger");
+          if (passenger != null)
             curTicket.PassengerName = new PassengerName()
             {
-              Surname = xelement3.Element("paxDetails")?.Element("surname")?.Value,
-              FirstName = xelement3.Element("otherPaxDetails")?.Element("givenName")?.Value
+              Surname = passenger.Element("paxDetails")?.Element("surname")?.Value,
+              FirstName = passenger.Element("otherPaxDetails")?.Element("givenName")?.Value
             };
           // Must run before the form-of-payment step, which reads the currency of
           // TotalPerPersonFare.
-          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element("fareInfo"));
-          foreach (XElement element in xelement1.Elements("taxInfo").Elements("taxDetails"))
+          TicketTransactions.DecipherMonetaryDetails(curTicket, documentGroup.Element("fareInfo"));
+          foreach (XElement taxDetails in documentGroup.Elements("taxInfo").Elements("taxDetails"))
             curTicket.Price.Taxes.Add(new Tax()
             {
-              Code = element.Element("type")?.Value,
+              Code = taxDetails.Element("type")?.Value,
               Value = new Money()
               {
-                AmountAsString = element.Element("rate")?.Value,
-                Currency = element.Element("currencyCode")?.Value
+                AmountAsString = taxDetails.Element("rate")?.Value,
+                Currency = taxDetails.Element("currencyCode")?.Value
               }
             });
-          foreach (XElement element in xelement1.Elements("textData"))
+          foreach (XElement textData in documentGroup.Elements("textData"))
           {
-            string str1 = element.Element("freeTextQualification")?.Element("informationType")?.Value;
-            string str2 = element.Element("freeText")?.Value;
+            string informationType = textData.Element("freeTextQualification")?.Element("informationType")?.Value;
+            string freeText = textData.Element("freeText")?.Value;
             // Information type "10" adds an endorsement, and there may be several. Type "15" sets
             // the fare construction, so the last one wins. Other types are ignored.
-            switch (str1)
+            switch (informationType)
             {
               case "10":
                 curTicket.Endorsements.Add(new FareEndorsement()
                 {
-                  OrigData = str2
+                  OrigData = freeText
                 });
                 break;
               case "15":
-                curTicket.FareConstruction = str2;
+                curTicket.FareConstruction = freeText;
                 break;
             }
           }
-          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element("fop")?.Element("formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
-          TicketTransactions.DecipherCoupon(curTicket, xelement1);
+          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(documentGroup.Element("fop")?.Element("formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
+          TicketTransactions.DecipherCoupon(curTicket, documentGroup);
           // Runs after DecipherCoupon so that every coupon gets the ticket's current passenger
           // association.
           curTicket.Coupons.ForEach(c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation);
-          TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
-          XElement xelement4 = xelement1.Element("originatorInfo");
-          if (xelement4 != null)
+          TicketTransactions.DecipherPreviousTicketInfo(curTicket, documentGroup);
+          XElement originatorInfo = documentGroup.Element("originatorInfo");
+          if (originatorInfo != null)
           {
-            curTicket.IssuingAgent = xelement4.Element("originator")?.Value;
-            curTicket.IATANumber = xelement4.Element("originIdentification")?.Element("originatorId")?.Value;
+            curTicket.IssuingAgent = originatorInfo.Element("originator")?.Value;
+            curTicket.IATANumber = originatorInfo.Element("originIdentification")?.Element("originatorId")?.Value;
             curTicket.IssuingPCC = tktNumber.TicketActionDetails?.AgencyLocation;
           }
-          XElement xelement5 = xelement1.Element("agent");
+          XElement agent = documentGroup.Element("agent");
           // When an agent element is present, its in-house id replaces the originator value set
           // just above as IssuingAgent.
-          if (xelement5 != null)
-            curTicket.IssuingAgent = xelement5.Element("internalIdDetails")?.Element("inhouseId")?.Value;
-          XElement xelement6 = xelement1.Element("tourInfo");
-          if (xelement6 != null)
-            curTicket.TourCode = xelement6.Element("tourInformationDetails")?.Element("tourCode")?.Value;
+          if (agent != null)
+            curTicket.IssuingAgent = agent.Element("internalIdDetails")?.Element("inhouseId")?.Value;
+          XElement tourInfo = documentGroup.Element("tourInfo");
+          if (tourInfo != null)
+            curTicket.TourCode = tourInfo.Element("tourInformationDetails")?.Element("tourCode")?.Value;
         }
       }
       return curTicket;
@@ -315,66 +315,66 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         PlatingCarrier = tktNumber.AirlineVendor
       };
       GDSConnector.SendStructuredEntry(string.Format(XMLQueriesStandard.RetrieveEDoc, "131", tktNumber.FullTicketNumber, "T"));
-      XElement xelement1 = GDSCache.LastStructuredResponse.RawResponse.Descendants("docGroup").FirstOrDefault();
-      if (xelement1 != null)
+      XElement docGroup = GDSCache.LastStructuredResponse.RawResponse.Descendants("docGroup").FirstOrDefault();
+      if (docGroup != null)
       {
-        XElement xelement2 = xelement1.Element("productInfo");
-        if (xelement2 != null)
+        XElement productInfo = docGroup.Element("productInfo");
+        if (productInfo != null)
         {
           // In this mode the indicators are taken from every descendant of priceTicketDetails, not
           // only from the direct indicators children.
-          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(xelement2.Element("priceTicketDetails")?.Descendants().ToList());
-          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(xelement2.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
-          XElement xelement3 = xelement1.Element("paxInfo");
-          if (xelement3 != null)
+          curTicket.TicketIndicators = DataTypeConverter.DecipherTicketingIndicators(productInfo.Element("priceTicketDetails")?.Descendants().ToList());
+          curTicket.TicketingDate = DateTimeConverter.ConvertSpecificFormat(productInfo.Element("productDateTimeDetails")?.Element("departureDate")?.Value, "ddMMyy");
+          XElement paxInfo = docGroup.Element("paxInfo");
+          if (paxInfo != null)
             curTicket.PassengerName = new PassengerName()
             {
-              Surname = xelement3.Element("paxDetails")?.Element("surname")?.Value,
-              FirstName = xelement3.Element("otherPaxDetails")?.Element("givenName")?.Value
+              Surname = paxInfo.Element("paxDetails")?.Element("surname")?.Value,
+              FirstName = paxInfo.Element("otherPaxDetails")?.Element("givenName")?.Value
             };
-          TicketTransactions.DecipherMonetaryDetails(curTicket, xelement1.Element("fareInfo"));
-          foreach (XElement element in xelement1.Elements("taxInfo").Elements("taxDetails"))
+          TicketTransactions.DecipherMonetaryDetails(curTicket, docGroup.Element("fareInfo"));
+          foreach (XElement taxDetails in docGroup.Elements("taxInfo").Elements("taxDetails"))
             curTicket.Price.Taxes.Add(new Tax()
             {
-              Code = element.Element("type")?.Value,
+              Code = taxDetails.Element("type")?.Value,
               Value = new Money()
               {
-                AmountAsString = element.Element("rate")?.Value,
-                Currency = element.Element("currencyCode")?.Value
+                AmountAsString = taxDetails.Element("rate")?.Value,
+                Currency = taxDetails.Element("currencyCode")?.Value
               }
             });
-          foreach (XElement element in xelement1.Elements("textInfo"))
+          foreach (XElement textInfo in docGroup.Elements("textInfo"))
           {
-            string str1 = element.Element("freeTextQualification")?.Element("informationType")?.Value;
-            string str2 = element.Element("freeText")?.Value;
-            switch (str1)
+            string informationType = textInfo.Element("freeTextQualification")?.Element("informationType")?.Value;
+            string freeText = textInfo.Element("freeText")?.Value;
+            switch (informationType)
             {
               case "10":
                 curTicket.Endorsements.Add(new FareEndorsement()
                 {
-                  OrigData = str2
+                  OrigData = freeText
                 });
                 break;
               case "15":
-                curTicket.FareConstruction = str2;
+                curTicket.FareConstruction = freeText;
                 break;
             }
           }
           // Needs DecipherMonetaryDetails to have run first, for the currency.
-          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(xelement1.Element("fop")?.Element("formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
-          TicketTransactions.DecipherCoupon(curTicket, xelement1);
+          curTicket.FormOfPayment = FOPConverter.ExtractFOPFromETicketXML(docGroup.Element("fop")?.Element("formOfPayment"), curTicket.Price.TotalPerPersonFare.Currency);
+          TicketTransactions.DecipherCoupon(curTicket, docGroup);
           curTicket.Coupons.ForEach(c => c.OrigPassengerAssociation = curTicket.CurrentPassengerAssociation);
-          TicketTransactions.DecipherPreviousTicketInfo(curTicket, xelement1);
-          XElement xelement4 = xelement1.Element("originatorInfo");
-          if (xelement4 != null)
+          TicketTransactions.DecipherPreviousTicketInfo(curTicket, docGroup);
+          XElement originatorInfo = docGroup.Element("originatorInfo");
+          if (originatorInfo != null)
           {
-            curTicket.IssuingAgent = xelement4.Element("originator")?.Value;
-            curTicket.IATANumber = xelement4.Element("originIdentification")?.Element("originatorId")?.Value;
+            curTicket.IssuingAgent = originatorInfo.Element("originator")?.Value;
+            curTicket.IATANumber = originatorInfo.Element("originIdentification")?.Element("originatorId")?.Value;
             curTicket.IssuingPCC = tktNumber.TicketActionDetails?.AgencyLocation;
           }
-          XElement xelement5 = xelement1.Element("tourInfo");
-          if (xelement5 != null)
-            curTicket.TourCode = xelement5.Element("tourInformationDetails")?.Element("tourCode")?.Value;
+          XElement tourInfo = docGroup.Element("tourInfo");
+          if (tourInfo != null)
+            curTicket.TourCode = tourInfo.Element("tourInformationDetails")?.Element("tourCode")?.Value;
         }
       }
       return curTicket;
@@ -386,35 +386,35 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     /// </summary>
     private static void DecipherCoupon(Ticket curTicket, XElement docGroup)
     {
-      string str1 = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
-      string str2 = GDSConnector.WebServicesModeOn ? "couponGroup" : "couponInfoGroup";
-      string str3 = GDSConnector.WebServicesModeOn ? "leg" : "flightInfo";
-      string str4 = GDSConnector.WebServicesModeOn ? "pricingInfo" : "fareBaseInfo";
-      string str5 = GDSConnector.WebServicesModeOn ? "validityDates" : "validityDateInfo";
-      string str6 = GDSConnector.WebServicesModeOn ? "bookingStatus" : "statusInfo";
-      foreach (XElement element1 in docGroup.Elements(str1).Elements(str2))
+      string docDetailsGroupXmlNodeName = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
+      string couponGroupXmlNodeName = GDSConnector.WebServicesModeOn ? "couponGroup" : "couponInfoGroup";
+      string legXmlNodeName = GDSConnector.WebServicesModeOn ? "leg" : "flightInfo";
+      string pricingInfoXmlNodeName = GDSConnector.WebServicesModeOn ? "pricingInfo" : "fareBaseInfo";
+      string validityDatesXmlNodeName = GDSConnector.WebServicesModeOn ? "validityDates" : "validityDateInfo";
+      string bookingStatusXmlNodeName = GDSConnector.WebServicesModeOn ? "bookingStatus" : "statusInfo";
+      foreach (XElement couponGroup in docGroup.Elements(docDetailsGroupXmlNodeName).Elements(couponGroupXmlNodeName))
       {
         // A coupon without a flight element is skipped completely.
-        XElement element2 = element1.Element(str3);
-        if (element2 != null)
+        XElement leg = couponGroup.Element(legXmlNodeName);
+        if (leg != null)
         {
           Flight couponFlight = new Flight()
           {
-            StartPoint = element2.Element("boardPointDetails")?.Element("trueLocationId")?.Value,
+            StartPoint = leg.Element("boardPointDetails")?.Element("trueLocationId")?.Value,
             Vendor = new Vendor()
             {
-              Code = element2.Element("companyDetails")?.Element("marketingCompany")?.Value
+              Code = leg.Element("companyDetails")?.Element("marketingCompany")?.Value
             },
-            FlightNumber = element2.Element("flightIdentification")?.Element("flightNumber")?.Value,
-            BookingClass = element2.Element("flightIdentification")?.Element("bookingClass")?.Value,
-            StartDateTime = DateTimeConverter.ConvertHostFormat(element2.Element("flightDate")?.Element("departureDate")?.Value, element2.Element("flightDate")?.Element("departureTime")?.Value, true, false),
-            EndPoint = element2.Element("offpointDetails")?.Element("trueLocationId")?.Value
+            FlightNumber = leg.Element("flightIdentification")?.Element("flightNumber")?.Value,
+            BookingClass = leg.Element("flightIdentification")?.Element("bookingClass")?.Value,
+            StartDateTime = DateTimeConverter.ConvertHostFormat(leg.Element("flightDate")?.Element("departureDate")?.Value, leg.Element("flightDate")?.Element("departureTime")?.Value, true, false),
+            EndPoint = leg.Element("offpointDetails")?.Element("trueLocationId")?.Value
           };
           // The first booked flight that matches by flight and class is taken. Without a match,
           // the coupon gets the generic associations string and an empty vendor.
           Flight flight = TicketTransactions.Flights.FirstOrDefault(flt => flt.MatchesFlightAndClass(couponFlight));
           string tickDesg = null;
-          string slashFare = element1.Element(str4)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value;
+          string slashFare = couponGroup.Element(pricingInfoXmlNodeName)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value;
           // A fare basis such as "YOW/CH" gives the ticket designator "CH". Only the part after
           // the first slash is kept.
           if (slashFare != null && slashFare.Contains('/'))
@@ -424,24 +424,24 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
             CouponIsForACurrentFlight = flight != null,
             CouponFlightSummaryDetailsFromTicketImage = couponFlight,
             OrigSegmentAssociation = flight == null ? new StarString(GDSCache.AssociationsAndCharacter) : flight.OrigSegmentAssociation,
-            Number = Convert.ToInt32(element1.Element("couponInfo").Element("couponDetails").Element("cpnNumber").Value),
+            Number = Convert.ToInt32(couponGroup.Element("couponInfo").Element("couponDetails").Element("cpnNumber").Value),
             Status = new Status()
             {
-              Code = "A-" + element1.Element("couponInfo")?.Element("couponDetails")?.Element("cpnStatus")?.Value,
+              Code = "A-" + couponGroup.Element("couponInfo")?.Element("couponDetails")?.Element("cpnStatus")?.Value,
               Type = Status.StatusType.TicketState
             },
-            CodedStatus = element1.Element(str6)?.Element("statusCode")?.Value,
+            CodedStatus = couponGroup.Element(bookingStatusXmlNodeName)?.Element("statusCode")?.Value,
             FareBasis = new FareBasis()
             {
-              CodeForGDS = element1.Element(str4)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value,
-              NotValidAfter = TicketTransactions.GetTicketingDates(element1.Elements(str5), "A"),
-              NotValidBefore = TicketTransactions.GetTicketingDates(element1.Elements(str5), "B"),
+              CodeForGDS = couponGroup.Element(pricingInfoXmlNodeName)?.Element("fareBasisDetails")?.Element("rateTariffClass")?.Value,
+              NotValidAfter = TicketTransactions.GetTicketingDates(couponGroup.Elements(validityDatesXmlNodeName), "A"),
+              NotValidBefore = TicketTransactions.GetTicketingDates(couponGroup.Elements(validityDatesXmlNodeName), "B"),
               Flight = flight,
               Vendor = flight == null ? new Vendor() : flight.Vendor,
               TicketDesignator = tickDesg
             }
           };
-          XElement baggageDetails = element1.Element("baggageInfo")?.Element("baggageDetails");
+          XElement baggageDetails = couponGroup.Element("baggageInfo")?.Element("baggageDetails");
           // Weight allowance joins the amount and the unit, so 20 and "K" give "20K". A piece
           // allowance of 2 gives "2 PC". Anything else, or no baggage data, gives "0".
           switch (baggageDetails?.Element("quantityCode")?.Value)
@@ -469,63 +469,63 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     {
       if (monetaryDetailsNode == null)
         return;
-      foreach (XElement element in monetaryDetailsNode.Descendants().Where(mdn => mdn.Element("typeQualifier") != null))
+      foreach (XElement monetaryDetail in monetaryDetailsNode.Descendants().Where(mdn => mdn.Element("typeQualifier") != null))
       {
-        string str = element.Element("typeQualifier")?.Value;
-        if (str != null)
+        string typeQualifier = monetaryDetail.Element("typeQualifier")?.Value;
+        if (typeQualifier != null)
         {
-          switch (str.Length)
+          switch (typeQualifier.Length)
           {
             case 1:
-              switch (str[0])
+              switch (typeQualifier[0])
               {
                 case 'C':
                   curTicket.Price.AdditionalCollectionInfo = new FareAdditionalCollection()
                   {
                     TotalAmount = new Money()
                     {
-                      AmountAsString = element.Element("amount")?.Value,
-                      Currency = element.Element("currency")?.Value
+                      AmountAsString = monetaryDetail.Element("amount")?.Value,
+                      Currency = monetaryDetail.Element("currency")?.Value
                     }
                   };
                   continue;
                 case 'E':
                   curTicket.Price.BasePerPersonFareEquivalent = new Money()
                   {
-                    AmountAsString = element.Element("amount")?.Value,
-                    Currency = element.Element("currency")?.Value
+                    AmountAsString = monetaryDetail.Element("amount")?.Value,
+                    Currency = monetaryDetail.Element("currency")?.Value
                   };
                   continue;
                 case 'F':
-                  XElement xelement1 = element.Element("amount");
+                  XElement commissionAmount = monetaryDetail.Element("amount");
                   // decimal.Parse uses the current culture and throws on text that is not numeric.
                   // A missing amount gives zero.
-                  curTicket.Price.CommissionAmount = xelement1 != null ? decimal.Parse(xelement1.Value) : 0m;
+                  curTicket.Price.CommissionAmount = commissionAmount != null ? decimal.Parse(commissionAmount.Value) : 0m;
                   continue;
                 case 'G':
-                  XElement xelement2 = element.Element("amount");
+                  XElement commissionPercentage = monetaryDetail.Element("amount");
                   // Stored as a fraction, so 7.5 becomes 0.075.
-                  curTicket.Price.CommissionPercentage = (xelement2 != null ? decimal.Parse(xelement2.Value) : 0m) / 100m;
+                  curTicket.Price.CommissionPercentage = (commissionPercentage != null ? decimal.Parse(commissionPercentage.Value) : 0m) / 100m;
                   continue;
                 case 'H':
                   curTicket.Price.BasePerPersonFareNet = new Money()
                   {
-                    AmountAsString = element.Element("amount")?.Value,
-                    Currency = element.Element("currency")?.Value
+                    AmountAsString = monetaryDetail.Element("amount")?.Value,
+                    Currency = monetaryDetail.Element("currency")?.Value
                   };
                   continue;
                 case 'T':
                   curTicket.Price.TotalPerPersonFare = new Money()
                   {
-                    AmountAsString = element.Element("amount")?.Value,
-                    Currency = element.Element("currency")?.Value
+                    AmountAsString = monetaryDetail.Element("amount")?.Value,
+                    Currency = monetaryDetail.Element("currency")?.Value
                   };
                   continue;
                 case 'B':
                   curTicket.Price.BasePerPersonFare = new Money()
                   {
-                    AmountAsString = element.Element("amount")?.Value,
-                    Currency = element.Element("currency")?.Value
+                    AmountAsString = monetaryDetail.Element("amount")?.Value,
+                    Currency = monetaryDetail.Element("currency")?.Value
                   };
                   continue;
                 default:
@@ -547,9 +547,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
       string qualifier)
     {
       // A dateAndTimeDetails element without a qualifier child throws inside the search.
-      string str = nodesContainingDateInfo?.Descendants("dateAndTimeDetails").FirstOrDefault(datd => datd.Element("qualifier").Value == qualifier)?.Element("date")?.Value;
-      if (!string.IsNullOrEmpty(str))
-        return DateTimeConverter.ConvertSpecificFormat(str, "ddMMyy");
+      string date = nodesContainingDateInfo?.Descendants("dateAndTimeDetails").FirstOrDefault(datd => datd.Element("qualifier").Value == qualifier)?.Element("date")?.Value;
+      if (!string.IsNullOrEmpty(date))
+        return DateTimeConverter.ConvertSpecificFormat(date, "ddMMyy");
       return new DateTime();
     }
 
@@ -559,14 +559,14 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     /// </summary>
     private static void DecipherPreviousTicketInfo(Ticket curTicket, XElement docGroup)
     {
-      string str1 = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
+      string docDetailsGroupXmlNodeName = GDSConnector.WebServicesModeOn ? "docDetailsGroup" : "ticketInfoGroup";
       string couponGroupXmlNodeName = GDSConnector.WebServicesModeOn ? "couponGroup" : "couponInfoGroup";
-      string str2 = GDSConnector.WebServicesModeOn ? "docInfo" : "ticketInfo";
-      foreach (XElement element in docGroup.Descendants(str1).Where(dg => dg.Element(couponGroupXmlNodeName)?.Element("couponInfo")?.Element("couponDetails")?.Element("cpnExchangeMedia") != null))
+      string docInfoXmlNodeName = GDSConnector.WebServicesModeOn ? "docInfo" : "ticketInfo";
+      foreach (XElement docDetailsGroup in docGroup.Descendants(docDetailsGroupXmlNodeName).Where(dg => dg.Element(couponGroupXmlNodeName)?.Element("couponInfo")?.Element("couponDetails")?.Element("cpnExchangeMedia") != null))
       {
-        XElement xelement = element.Element(str2);
-        if (xelement != null)
-          curTicket.PreviousTicketNumber = xelement.Element("documentDetails")?.Element("number")?.Value;
+        XElement docInfo = docDetailsGroup.Element(docInfoXmlNodeName);
+        if (docInfo != null)
+          curTicket.PreviousTicketNumber = docInfo.Element("documentDetails")?.Element("number")?.Value;
       }
     }
 
@@ -577,30 +577,30 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
     public List<TicketArrangement> GetTicketArrangements()
     {
       List<TicketArrangement> ticketArrangementList = new List<TicketArrangement>();
-      foreach (XElement source in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "TK"))
+      foreach (XElement tkElement in GDSCache.GDSPNR.Descendants("dataElementsMaster").Descendants("dataElementsIndiv").Where(dei => dei.Element("elementManagementData").Element("segmentName").Value == "TK"))
       {
-        XElement xelement = source.Element("ticketElement")?.Element("ticket");
-        if (xelement != null)
+        XElement ticket = tkElement.Element("ticketElement")?.Element("ticket");
+        if (ticket != null)
         {
           TicketArrangement ticketArrangement = new TicketArrangement()
           {
-            OrigNumber = Convert.ToInt32(source.Element("elementManagementData").Element("lineNumber").Value),
-            OrigData = xelement.Element("freetext")?.Value?.Trim() ?? string.Empty,
-            Type = xelement.Element("indicator").Value,
-            Vendor = xelement.Element("airlineCode") == null ? null : new Vendor()
+            OrigNumber = Convert.ToInt32(tkElement.Element("elementManagementData").Element("lineNumber").Value),
+            OrigData = ticket.Element("freetext")?.Value?.Trim() ?? string.Empty,
+            Type = ticket.Element("indicator").Value,
+            Vendor = ticket.Element("airlineCode") == null ? null : new Vendor()
             {
-              Code = xelement.Element("airlineCode").Value
+              Code = ticket.Element("airlineCode").Value
             },
-            QueueBranch = xelement.Element("officeId")?.Value?.Trim(),
-            QueueNumber = xelement.Element("queueNumber")?.Value,
-            QueueCategory = xelement.Element("queueCategory")?.Value
+            QueueBranch = ticket.Element("officeId")?.Value?.Trim(),
+            QueueNumber = ticket.Element("queueNumber")?.Value,
+            QueueCategory = ticket.Element("queueCategory")?.Value
           };
           // Without a time element, only the date in ddMMyy form is converted. The date element
           // itself is required in both branches.
           if (ticketArrangement.Type == "OK")
-            ticketArrangement.TicketingDate = xelement.Element("time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element("date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element("date").Value, xelement.Element("time").Value, true, false);
+            ticketArrangement.TicketingDate = ticket.Element("time") == null ? DateTimeConverter.ConvertSpecificFormat(ticket.Element("date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(ticket.Element("date").Value, ticket.Element("time").Value, true, false);
           else
-            ticketArrangement.QueueDateTime = xelement.Element("time") == null ? DateTimeConverter.ConvertSpecificFormat(xelement.Element("date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(xelement.Element("date").Value, xelement.Element("time").Value, true, false);
+            ticketArrangement.QueueDateTime = ticket.Element("time") == null ? DateTimeConverter.ConvertSpecificFormat(ticket.Element("date").Value, "ddMMyy") : DateTimeConverter.ConvertHostFormat(ticket.Element("date").Value, ticket.Element("time").Value, true, false);
           // For a time-limit entry, a five-character office value is split into a city and an
           // airline, so "PARAF" gives City "PAR" and Vendor "AF", and QueueBranch is then cleared.
           // When QueueBranch is null, the exception is caught and the arrangement stays as built.
