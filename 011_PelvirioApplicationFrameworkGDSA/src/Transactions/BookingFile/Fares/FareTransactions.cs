@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using AMBOSS=Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
-using AMBOSF=Pelvirio.ApplicationFramework.Models.GDS.BookingFile.FormOfPayment;
-using AMBOSO=Pelvirio.ApplicationFramework.Models.GDS.BookingFile;
 using Pelvirio.ApplicationFramework.GDS;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms;
@@ -15,7 +12,7 @@ using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Helpers;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Fares;
 using Pelvirio.ApplicationFramework.Models.GDS.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
-using AMBOSM=Pelvirio.ApplicationFramework.Models.General;
+using Pelvirio.ApplicationFramework.Models.General;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Segments;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.Tickets;
 using Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingFile.FormOfPayment;
@@ -51,12 +48,12 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         /// <summary>
         /// local passengers copy for local usage
         /// </summary>
-        private List<AMBOSO.Passenger> _passengers;
+        private List<Passenger> _passengers;
 
         /// <summary>
         /// local fop copy for local usage
         /// </summary>
-        private List<AMBOSF.FOPBase> _formOfPayments;
+        private List<FOPBase> _formOfPayments;
 
         /// <summary>
         /// local tour codes copy for local usage
@@ -94,7 +91,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         /// <summary>
         /// local passengers copy for local usage
         /// </summary>
-        internal List<AMBOSO.Passenger> Passengers
+        internal List<Passenger> Passengers
         {
             // Only the basic passenger data is fetched. Setting null forces a reload on the next
             // read.
@@ -374,8 +371,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 // For an infant fare, only a passenger of type "INF" with that number is accepted.
                 // Other fares take the first passenger with that number.
                 var passenger = paxType == "INF" 
-                    ? Passengers.Where(vPax => ((AMBOSO.PassengerNumbers)vPax).AbsNameNumber.ToString() == paxRealNum && vPax.Type == "INF").FirstOrDefault()
-                    : Passengers.Where(vPax => ((AMBOSO.PassengerNumbers)vPax).AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
+                    ? Passengers.Where(vPax => ((PassengerNumbers)vPax).AbsNameNumber.ToString() == paxRealNum && vPax.Type == "INF").FirstOrDefault()
+                    : Passengers.Where(vPax => ((PassengerNumbers)vPax).AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
                 if (passenger != null)
                 {
                     pricePoint.AssociatedPassengerNames.Add(passenger.Name);
@@ -460,7 +457,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 {
                     Vendor = tempFlight != null 
                         ? tempFlight.Vendor 
-                        : new AMBOSM.Vendor(),
+                        : new Vendor(),
                     NotValidAfter = GetTicketingDates(sf.Elements("validityInformation"), "A"),
                     NotValidBefore = GetTicketingDates(sf.Elements("validityInformation"), "B"),
                     FareRules = new List<FareRule>(),
@@ -531,9 +528,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 // so later code never sees a null price.
                 return new FarePrice
                 {
-                    BasePerPersonFare = new AMBOSM.Money(),
-                    Taxes = new List<AMBOSM.Tax>(),
-                    TotalPerPersonFare = new AMBOSM.Money()
+                    BasePerPersonFare = new Money(),
+                    Taxes = new List<Tax>(),
+                    TotalPerPersonFare = new Money()
                 };
             }
             // Qualifier "B" is the base fare, "E" its equivalent and "712" the total. Base and
@@ -545,33 +542,33 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
 
             var newFarePrice = new FarePrice
             {
-                BasePerPersonFare = new AMBOSM.Money
+                BasePerPersonFare = new Money
                 {
                     AmountAsString = fareInfoBase.Element("fareAmount")?.Value,
                     Currency = fareInfoBase.Element("fareCurrency")?.Value
                 },
                 BasePerPersonFareEquivalent = fareInfoEquiv == null 
-                    ? new AMBOSM.Money() 
-                    : new AMBOSM.Money
+                    ? new Money() 
+                    : new Money
                     {
                         AmountAsString = fareInfoEquiv.Element("fareAmount")?.Value,
                         Currency = fareInfoEquiv.Element("fareCurrency")?.Value
                     },
                 Taxes = GetTaxes(sf),
-                TotalPerPersonFare = new AMBOSM.Money
+                TotalPerPersonFare = new Money
                 {
                     AmountAsString = fareInfoTotal.Element("fareAmount")?.Value,
                     Currency = fareInfoTotal.Element("fareCurrency")?.Value
                 },
-                AirlineFees = new List<AMBOSM.Fee>()
+                AirlineFees = new List<Fee>()
             };
             // Qualifier "TOF" is optional and, when present, becomes the only airline fee.
             var fareInfoTOF = fareDataInformation.Elements("fareDataSupInformation").Where(fdsi => fdsi.Element("fareDataQualifier").Value == "TOF").FirstOrDefault();
             if (fareInfoTOF != null)
             {
-                var toF = new AMBOSM.Fee
+                var toF = new Fee
                 {
-                    Value = new AMBOSM.Money
+                    Value = new Money
                     {
                         AmountAsString = fareInfoTOF.Element("fareAmount")?.Value,
                         Currency = fareInfoTOF.Element("fareCurrency")?.Value
@@ -586,20 +583,20 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         /// Gets a list of taxes
         /// </summary>
         /// <param name="sf"></param>
-        private List<AMBOSM.Tax> GetTaxes(XElement sf)
+        private List<Tax> GetTaxes(XElement sf)
         {
-            var taxes = new List<AMBOSM.Tax>();
+            var taxes = new List<Tax>();
             // Descendants collects tax elements at any depth under the fare, not only direct
             // children.
             foreach (var taxSet in sf.Descendants("taxInformation"))
             {
                 var taxDetails = taxSet.Element("taxDetails");
                 var amountDetails = taxSet.Element("amountDetails");
-                taxes.Add(new AMBOSM.Tax
+                taxes.Add(new Tax
                 {
                     Code = taxDetails.Element("taxType")?.Element("isoCountry")?.Value,
                     NatureType = taxDetails.Element("taxNature")?.Value ?? string.Empty,
-                    Value = new AMBOSM.Money
+                    Value = new Money
                     {
                         AmountAsString = amountDetails.Element("fareDataMainInformation")?.Element("fareAmount")?.Value,
                         Currency = amountDetails.Element("fareDataMainInformation")?.Element("fareCurrency")?.Value
@@ -661,15 +658,15 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         /// </summary>
         /// <param name="sf">The stored fare XElement</param>
         /// <returns>Plating carrier of the sfare</returns>
-        private AMBOSM.Vendor GetPlatingCarrier(XElement sf)
+        private Vendor GetPlatingCarrier(XElement sf)
         {
             var validatingCarrier = sf.Descendants("validatingCarrier").Descendants("carrierInformation");
             if (validatingCarrier.Any())
             {
                 // Only the first validating carrier is used.
-                return new AMBOSM.Vendor { Code = validatingCarrier.First().Element("carrierCode")?.Value };
+                return new Vendor { Code = validatingCarrier.First().Element("carrierCode")?.Value };
             }
-            return new AMBOSM.Vendor();
+            return new Vendor();
         }
 
         /// <summary>
@@ -730,7 +727,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                     {
                         Vendor = fli != null 
                             ? fli.Vendor 
-                            : new AMBOSM.Vendor(),
+                            : new Vendor(),
                         FareRules = new List<FareRule>(),
                         Flight = fli,
                         CodeForGDS = fb.FareBasis,
@@ -749,7 +746,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 var farePrice = new PricePoint { FareBasisCodes = fareBasisCodes };
                 if (farePriceEl!=null)
                 {
-                    farePrice.Price = new FarePrice { TotalPerPersonFare = new AMBOSM.Money { AmountAsString = farePriceEl.Element("amount")?.Value, Currency = farePriceEl.Element("currencyCode")?.Value } };
+                    farePrice.Price = new FarePrice { TotalPerPersonFare = new Money { AmountAsString = farePriceEl.Element("amount")?.Value, Currency = farePriceEl.Element("currencyCode")?.Value } };
                 }
                 #endregion
 
@@ -763,7 +760,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                     if (passRefNum != null)
                     {
                         var paxRealNum = PaxSegReference.PaxReference[passRefNum];
-                        var pax = Passengers.Where(p => ((AMBOSO.PassengerNumbers)p).AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
+                        var pax = Passengers.Where(p => ((PassengerNumbers)p).AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
                         if (pax != null)
                         {
                             farePrice.AssociatedPassengerNames.Add(pax.Name);
