@@ -371,8 +371,8 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 // For an infant fare, only a passenger of type "INF" with that number is accepted.
                 // Other fares take the first passenger with that number.
                 var passenger = paxType == "INF" 
-                    ? Passengers.Where(vPax => ((PassengerNumbers)vPax).AbsNameNumber.ToString() == paxRealNum && vPax.Type == "INF").FirstOrDefault()
-                    : Passengers.Where(vPax => ((PassengerNumbers)vPax).AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
+                    ? Passengers.Where(vPax => vPax.AbsNameNumber.ToString() == paxRealNum && vPax.Type == "INF").FirstOrDefault()
+                    : Passengers.Where(vPax => vPax.AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
                 if (passenger != null)
                 {
                     pricePoint.AssociatedPassengerNames.Add(passenger.Name);
@@ -760,7 +760,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                     if (passRefNum != null)
                     {
                         var paxRealNum = PaxSegReference.PaxReference[passRefNum];
-                        var pax = Passengers.Where(p => ((PassengerNumbers)p).AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
+                        var pax = Passengers.Where(p => p.AbsNameNumber.ToString() == paxRealNum).FirstOrDefault();
                         if (pax != null)
                         {
                             farePrice.AssociatedPassengerNames.Add(pax.Name);
