@@ -258,7 +258,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 !WebServicesAPI.Credentials.AmadeusTransVers.ContainsKey("Ticket_DisplayTST")
                 )
             {
-                return GetStoredFaresInternal_WSFake();
+                return GetStoredFaresFromTstData();
             }
 
             // Every cached list is cleared, so this call rereads tour codes, endorsements, forms
@@ -670,10 +670,11 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
         }
 
         /// <summary>
-        /// Gets stored fares WS fake implementation
+        /// Builds reduced stored fares from the tstData elements of the booking record, for
+        /// web-service mode without the Ticket_DisplayTST transaction.
         /// </summary>
         /// <returns>The stored fares.</returns>
-        private List<StoredFare> GetStoredFaresInternal_WSFake()
+        private List<StoredFare> GetStoredFaresFromTstData()
         {
             Passengers = null;
             var result = new List<StoredFare>();
