@@ -419,16 +419,16 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             // The five codes are passed in order as minimum and maximum in filing
                             // currency, minimum and maximum in sale currency, and ticket maximum,
                             // e.g. BDF, BDG, BDM, BDX, BDT before departure.
-                            var pi1 = GetRSPrice(monetaryInfoBlock, "BDF", "BDG", "BDM", "BDX", "BDT");
+                            var beforeDeparturePricing = GetRSPrice(monetaryInfoBlock, "BDF", "BDG", "BDM", "BDX", "BDT");
                             if (doingRefund)
                             {
-                                rule.BeforeDeparture.RefundPricing = pi1;
+                                rule.BeforeDeparture.RefundPricing = beforeDeparturePricing;
                                 rule.BeforeDeparture.RefundAllowed = restrictionInfo.Allowed;
                                 rule.BeforeDeparture.RefundActionCode = restrictionInfo.ActionCode;
                             }
                             else
                             {
-                                rule.BeforeDeparture.ReissuePricing = pi1;
+                                rule.BeforeDeparture.ReissuePricing = beforeDeparturePricing;
                                 rule.BeforeDeparture.ReissueAllowed = restrictionInfo.Allowed;
                                 rule.BeforeDeparture.ReissueActionCode = restrictionInfo.ActionCode;
                             }
@@ -451,16 +451,16 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             rule.BeforeDeparture.FreeFormatTextProvided = freeFormatTextProvided;
                             break;
                         case "BNA"://No Show
-                            var pi3 = GetRSPrice(monetaryInfoBlock, "BNF", "BNG", "BNM", "BNX", "BNT");
+                            var noShowFirstFlightPricing = GetRSPrice(monetaryInfoBlock, "BNF", "BNG", "BNM", "BNX", "BNT");
                             if (doingRefund)
                             {
-                                rule.NoShowFirstFlight.RefundPricing = pi3;
+                                rule.NoShowFirstFlight.RefundPricing = noShowFirstFlightPricing;
                                 rule.NoShowFirstFlight.RefundAllowed = restrictionInfo.Allowed;
                                 rule.NoShowFirstFlight.RefundActionCode = restrictionInfo.ActionCode;
                             }
                             else
                             {
-                                rule.NoShowFirstFlight.ReissuePricing = pi3;
+                                rule.NoShowFirstFlight.ReissuePricing = noShowFirstFlightPricing;
                                 rule.NoShowFirstFlight.ReissueAllowed = restrictionInfo.Allowed;
                                 rule.NoShowFirstFlight.ReissueActionCode = restrictionInfo.ActionCode;
                             }
@@ -478,16 +478,16 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             rule.NoShowFirstFlight.FreeFormatTextProvided = freeFormatTextProvided;
                             break;
                         case "ADA"://After Departure Anytime
-                            var pi5 = GetRSPrice(monetaryInfoBlock, "ADF", "ADG", "ADM", "ADX", "ADT");
+                            var afterDeparturePricing = GetRSPrice(monetaryInfoBlock, "ADF", "ADG", "ADM", "ADX", "ADT");
                             if (doingRefund)
                             {
-                                rule.AfterDeparture.RefundPricing = pi5;
+                                rule.AfterDeparture.RefundPricing = afterDeparturePricing;
                                 rule.AfterDeparture.RefundAllowed = restrictionInfo.Allowed;
                                 rule.AfterDeparture.RefundActionCode = restrictionInfo.ActionCode;
                             }
                             else
                             {
-                                rule.AfterDeparture.ReissuePricing = pi5;
+                                rule.AfterDeparture.ReissuePricing = afterDeparturePricing;
                                 rule.AfterDeparture.ReissueAllowed = restrictionInfo.Allowed;
                                 rule.AfterDeparture.ReissueActionCode = restrictionInfo.ActionCode;
                             }
@@ -505,16 +505,16 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             rule.AfterDeparture.FreeFormatTextProvided = freeFormatTextProvided;
                             break;
                         case "ANA"://No Show Subsequent Flights
-                            var pi7 = GetRSPrice(monetaryInfoBlock, "ANF", "ANG", "ANM", "ANX", "ANT");
+                            var noShowSubsequentFlightsPricing = GetRSPrice(monetaryInfoBlock, "ANF", "ANG", "ANM", "ANX", "ANT");
                             if (doingRefund)
                             {
-                                rule.NoShowSubsequentFlights.RefundPricing = pi7;
+                                rule.NoShowSubsequentFlights.RefundPricing = noShowSubsequentFlightsPricing;
                                 rule.NoShowSubsequentFlights.RefundAllowed = restrictionInfo.Allowed;
                                 rule.NoShowSubsequentFlights.RefundActionCode = restrictionInfo.ActionCode;
                             }
                             else
                             {
-                                rule.NoShowSubsequentFlights.ReissuePricing = pi7;
+                                rule.NoShowSubsequentFlights.ReissuePricing = noShowSubsequentFlightsPricing;
                                 rule.NoShowSubsequentFlights.ReissueAllowed = restrictionInfo.Allowed;
                                 rule.NoShowSubsequentFlights.ReissueActionCode = restrictionInfo.ActionCode;
                             }
