@@ -442,8 +442,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                         case "RVA"://Revalidation
                             // Revalidation fills the same fields for refunds and changes;
                             // doingRefund is not consulted.
-                            var pi2 = GetRSPrice(monetaryInfoBlock, "BDH", "BDL", "BDI", "BDU", "BDC");
-                            rule.BeforeDeparture.RevalidationPricing = pi2;
+                            rule.BeforeDeparture.RevalidationPricing = GetRSPrice(monetaryInfoBlock, "BDH", "BDL", "BDI", "BDU", "BDC");
                             rule.BeforeDeparture.RevalidationApplicable = restrictionInfo.Allowed;
                             rule.BeforeDeparture.RevalidationActionCode = restrictionInfo.ActionCode;
                             rule.BeforeDeparture.ApplicableDate = dateInfoBlock.Where(di => di.Code == "BDV").FirstOrDefault();
@@ -469,8 +468,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             rule.NoShowFirstFlight.FreeFormatTextProvided = freeFormatTextProvided;
                             break;
                         case "BNR"://Revalidation
-                            var pi4 = GetRSPrice(monetaryInfoBlock, "BNH", "BNL", "BNI", "BNU", "BNC");
-                            rule.NoShowFirstFlight.RevalidationPricing = pi4;
+                            rule.NoShowFirstFlight.RevalidationPricing = GetRSPrice(monetaryInfoBlock, "BNH", "BNL", "BNI", "BNU", "BNC");
                             rule.NoShowFirstFlight.RevalidationApplicable = restrictionInfo.Allowed;
                             rule.NoShowFirstFlight.RevalidationActionCode = restrictionInfo.ActionCode;
                             rule.NoShowFirstFlight.ApplicableDate = dateInfoBlock.Where(di => di.Code == "BNV").FirstOrDefault();
@@ -496,8 +494,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             rule.AfterDeparture.FreeFormatTextProvided = freeFormatTextProvided;
                             break;
                         case "ADR"://Revalidation
-                            var pi6 = GetRSPrice(monetaryInfoBlock, "ADH", "ADL", "ADI", "ADU", "ADC");
-                            rule.AfterDeparture.RevalidationPricing = pi6;
+                            rule.AfterDeparture.RevalidationPricing = GetRSPrice(monetaryInfoBlock, "ADH", "ADL", "ADI", "ADU", "ADC");
                             rule.AfterDeparture.RevalidationApplicable = restrictionInfo.Allowed;
                             rule.AfterDeparture.RevalidationActionCode = restrictionInfo.ActionCode;
                             rule.AfterDeparture.ApplicableDate = dateInfoBlock.Where(di => di.Code == "ADV").FirstOrDefault();
@@ -523,8 +520,7 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                             rule.NoShowSubsequentFlights.FreeFormatTextProvided = freeFormatTextProvided;
                             break;
                         case "ANR"://Revalidation
-                            var pi8 = GetRSPrice(monetaryInfoBlock, "ANH", "ANL", "ANI", "ANU", "ANC");
-                            rule.NoShowSubsequentFlights.RevalidationPricing = pi8;
+                            rule.NoShowSubsequentFlights.RevalidationPricing = GetRSPrice(monetaryInfoBlock, "ANH", "ANL", "ANI", "ANU", "ANC");
                             rule.NoShowSubsequentFlights.RevalidationApplicable = restrictionInfo.Allowed;
                             rule.NoShowSubsequentFlights.RevalidationActionCode = restrictionInfo.ActionCode;
                             rule.NoShowSubsequentFlights.ApplicableDate = dateInfoBlock.Where(di => di.Code == "ANV").FirstOrDefault();
