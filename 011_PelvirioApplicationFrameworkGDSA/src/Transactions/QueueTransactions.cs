@@ -481,9 +481,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions
                 sbPlace.AppendFormat(XMLQueriesStandard.QueuePlaceTargetDetails, qualifier, placingOffice, place.QueueNumber, category, dateRange);
             }
 
-            var bft = new Transactions.BookingFile.GeneralInfoTransactions();
+            var generalInfo = new Transactions.BookingFile.GeneralInfoTransactions();
             // The record locator of the current booking is read before the place request is sent.
-            GDSConnector.SendStructuredEntry(String.Format(XMLQueriesStandard.QueuePlace, sbPlace.ToString(), bft.GetGeneralInfo().RecordLocator));
+            GDSConnector.SendStructuredEntry(String.Format(XMLQueriesStandard.QueuePlace, sbPlace.ToString(), generalInfo.GetGeneralInfo().RecordLocator));
 
             if (GDSCache.LastStructuredResponse.RawResponse.Descendants("errorDetailsgroup").Any())
                 return false;
