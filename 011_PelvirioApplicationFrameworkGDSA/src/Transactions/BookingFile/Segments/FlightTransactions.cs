@@ -514,10 +514,26 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 GDSConnector.SendStructuredEntry(qCode);
             }
 
-            // When the response has neither schedule layout, the segment itself is used as its
-            // only leg.
-            if (!GDSCache.LastStructuredResponse.RawResponse.Descendants("flightScheduleDetails").Any() &&
-                !GDSCache.LastStructuredResponse.RawResponse.Descendants("group2").Any())
+            // Both response layouts are handled: boardPointAndOffPointDetails and group4 hold the
+            // leg elements in order.
+            var transactionLegs = GDSCache.LastStructuredResponse.RawResponse.Descendants().Where(n =>
+                n.Name == "boardPointAndOffPointDetails" || n.Name == "group4").ToList();
+
+            var startLeg = transactionLegs.Where(bod =>
+                    bod.Element("generalFlightInfo")?.Element("boardPointDetails")?.Element("trueLocationId").Value ==
+                    currentFlight.StartPoint)
+                .FirstOrDefault();
+
+            var endLeg = transactionLegs.Where(bod =>
+                    bod.Element("generalFlightInfo")?.Element("offPointDetails")?.Element("trueLocationId").Value ==
+                    currentFlight.EndPoint)
+                .LastOrDefault();
+
+            // When the response has neither schedule layout, or no leg boards at the segment's start
+            // point or lands at its end point, the segment itself is used as its only leg.
+            if ((!GDSCache.LastStructuredResponse.RawResponse.Descendants("flightScheduleDetails").Any() &&
+                !GDSCache.LastStructuredResponse.RawResponse.Descendants("group2").Any()) ||
+                startLeg == null || endLeg == null)
             {
                 currentFlight.FlightLegs.Add(new FlightLeg
                 {
@@ -539,43 +555,9 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Transactions.BookingF
                 return;
             }
 
-            // Both response layouts are handled: boardPointAndOffPointDetails and group4 hold the
-            // leg elements in order.
-            var transactionLegs = GDSCache.LastStructuredResponse.RawResponse.Descendants().Where(n =>
-                n.Name == "boardPointAndOffPointDetails" || n.Name == "group4").ToList();
-
-            var startLeg = transactionLegs.Where(bod =>
-                    bod.Element("generalFlightInfo")?.Element("boardPointDetails")?.Element("trueLocationId").Value ==
-                    currentFlight.StartPoint)
-                .FirstOrDefault();
-
-            var endLeg = transactionLegs.Where(bod =>
-                    bod.Element("generalFlightInfo")?.Element("offPointDetails")?.Element("trueLocationId").Value ==
-                    currentFlight.EndPoint)
-                .LastOrDefault();
-
             // The range runs from the first leg boarding at the segment's start point to the last
             // leg landing at its end point, so a multi-stop response covering more of the route is
             // trimmed to the booked portion.
-            if (startLeg == null || endLeg == null)
-                currentFlight.FlightLegs.Add(new FlightLeg
-                {
-                    BookingClass = currentFlight.BookingClass,
-                    EndDateTime = currentFlight.EndDateTime,
-                    EndDayChange = currentFlight.EndDayChange,
-                    EndPoint = currentFlight.EndPoint,
-                    EndPointTerminal = currentFlight.EndPointTerminal,
-                    EquipmentCode = currentFlight.EquipmentCode,
-                    FlightNumber = currentFlight.FlightNumber,
-                    FlightMeals = new List<FlightMeal>(),
-                    Mileage = 0,
-                    Status = currentFlight.Status,
-                    StartDateTime = currentFlight.StartDateTime,
-                    StartPoint = currentFlight.StartPoint,
-                    StartPointTerminal = currentFlight.StartPointTerminal,
-                    Vendor = currentFlight.Vendor
-                });
-            else
             for (var i = transactionLegs.IndexOf(startLeg); i <= transactionLegs.IndexOf(endLeg); i++)
             {
                 var currentObj = transactionLegs.ElementAt(i);
