@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Net;
+using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
@@ -27,6 +29,10 @@ namespace Pelvirio.Tests.Shared
 
             Assert.Null(Decoders.GetCarrierInfo("Q9").CarrierName);
             Assert.Equal(string.Empty, Decoders.GetMealName("Q"));
+
+            // Several threads that miss the cache for the same code together all get the answer.
+            var together = Enumerable.Range(0, 8).AsParallel().WithDegreeOfParallelism(8).Select(_ => Decoders.GetCarrierInfo("Q7")).ToList();
+            Assert.All(together, carrier => Assert.Null(carrier.CarrierName));
         }
 
         [Fact]

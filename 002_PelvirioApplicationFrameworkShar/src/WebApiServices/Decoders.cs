@@ -1,6 +1,7 @@
 using DalmeVia.EncodeDecode;
 
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -10,15 +11,15 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
     /// <summary>
     /// Each lookup follows the same order: blank input returns an empty result without a call, the
     /// cache is created on first use, a hit is returned, otherwise the service is called and the
-    /// answer cached unless DisableCache is set. The dictionaries are static and unlocked, so they
-    /// are shared by every caller in the process and entries are never removed.
+    /// answer cached unless DisableCache is set. The dictionaries are static and concurrent, so they
+    /// are shared by every caller and thread in the process, and entries are never removed.
     /// </summary>
     public class Decoders
     {
         // used sparingly for situations where cache actually gets in the way (such as carrier name and code cache)
         public static bool DisableCache { get; set; }
 
-        private static Dictionary<string, string> FlightVendorCodeCache { get; set; }
+        private static ConcurrentDictionary<string, string> FlightVendorCodeCache { get; set; }
 
         public static string GetFlightVendorCodeFromTicketingCode(string ticketingCode)
         {
@@ -28,14 +29,14 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (FlightVendorCodeCache == null)
             {
-                FlightVendorCodeCache = new Dictionary<string, string>();
+                FlightVendorCodeCache = new ConcurrentDictionary<string, string>();
             }
 
             // Created here as well because the lookup below reads it before GetCarrierInfo may
             // ever have run.
             if (CarrierInfoCache == null)            // this cache implements better use of the cache (save repeated calls to get carrier codes, when the code is already present.
             {
-                CarrierInfoCache = new Dictionary<string, CarrierInfoRespDto>();
+                CarrierInfoCache = new ConcurrentDictionary<string, CarrierInfoRespDto>();
             }
 
             if (FlightVendorCodeCache.ContainsKey(ticketingCode))
@@ -59,7 +60,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             {
                 // The ticketing code is stored even when the returned carrier code is null, so a
                 // code that failed to resolve keeps returning null until the process restarts.
-                FlightVendorCodeCache.Add(ticketingCode, ret.CarrierCode);
+                FlightVendorCodeCache.TryAdd(ticketingCode, ret.CarrierCode);
             }
             // CarrierInfoCache is keyed by carrier code, so a null carrier code cannot be added;
             // an entry GetCarrierInfo already cached for the same carrier code is replaced.
@@ -70,7 +71,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             return ret.CarrierCode;
 
         }
-        private static Dictionary<string, CarrierInfoRespDto> CarrierInfoCache { get; set; }
+        private static ConcurrentDictionary<string, CarrierInfoRespDto> CarrierInfoCache { get; set; }
 
         public static CarrierInfoRespDto GetCarrierInfo(string carrierCode)
         {
@@ -82,7 +83,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (CarrierInfoCache == null)
             {
-                CarrierInfoCache = new Dictionary<string, CarrierInfoRespDto>();
+                CarrierInfoCache = new ConcurrentDictionary<string, CarrierInfoRespDto>();
             }
             if (CarrierInfoCache.ContainsKey(carrierCode))
             {
@@ -95,14 +96,14 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             {
                 // Cached under the code the caller passed, not under the returned carrier code, so
                 // differing spellings of one carrier are fetched and stored separately.
-                CarrierInfoCache.Add(carrierCode, ret);
+                CarrierInfoCache.TryAdd(carrierCode, ret);
             }
 
             return ret;
 
         }
 
-        private static Dictionary<string, List<CarrierInfoRespDto>> FlightVendorInSameAllianceCache { get; set; }
+        private static ConcurrentDictionary<string, List<CarrierInfoRespDto>> FlightVendorInSameAllianceCache { get; set; }
 
         public static List<CarrierInfoRespDto> GetFlightVendorsInSameAlliance(string carrierCode)
         {
@@ -112,7 +113,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (FlightVendorInSameAllianceCache == null)
             {
-                FlightVendorInSameAllianceCache = new Dictionary<string, List<CarrierInfoRespDto>>();
+                FlightVendorInSameAllianceCache = new ConcurrentDictionary<string, List<CarrierInfoRespDto>>();
             }
             if (FlightVendorInSameAllianceCache.ContainsKey(carrierCode))
             {
@@ -124,13 +125,13 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             List<CarrierInfoRespDto> ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<List<CarrierInfoRespDto>>(path, qryParams);
             if (!DisableCache)
             {
-                FlightVendorInSameAllianceCache.Add(carrierCode, ret);
+                FlightVendorInSameAllianceCache.TryAdd(carrierCode, ret);
             }
 
             return ret;
         }
 
-        private static Dictionary<string, ClassAndCabinInfoRespDto> ClassAndCabinInfoSimpleCache { get; set; }
+        private static ConcurrentDictionary<string, ClassAndCabinInfoRespDto> ClassAndCabinInfoSimpleCache { get; set; }
 
         public static void GetFlightClassAndCabinName(string carrierCode, string classCode, ref string className, ref string cabinName)
         {
@@ -142,7 +143,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (ClassAndCabinInfoSimpleCache == null)
             {
-                ClassAndCabinInfoSimpleCache = new Dictionary<string, ClassAndCabinInfoRespDto>();
+                ClassAndCabinInfoSimpleCache = new ConcurrentDictionary<string, ClassAndCabinInfoRespDto>();
             }
             // The semicolon key keeps different carrier and class pairs apart, e.g. "AA;Y"; the
             // same key shape is used in the other combined caches.
@@ -160,13 +161,13 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<ClassAndCabinInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                ClassAndCabinInfoSimpleCache.Add(key, ret);
+                ClassAndCabinInfoSimpleCache.TryAdd(key, ret);
             }
             className = ret.ClassName;
             cabinName = ret.CabinName;
         }
 
-        private static Dictionary<string, ClassAndCabinInfoRespDto> ClassAndCabinInfoCache { get; set; }
+        private static ConcurrentDictionary<string, ClassAndCabinInfoRespDto> ClassAndCabinInfoCache { get; set; }
 
         public static ClassAndCabinInfoRespDto GetFlightClassAndCabinNameExtended(string vendorCode, string classCode, string flightNumber, string codeShareCarrier, string equipmentCode, string startPointCode,
             string startCountryCode, string startContinentName, string endPointCode, string endCountryCode, string endContinentName, DateTime flightDepartureDate)
@@ -177,7 +178,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (ClassAndCabinInfoCache == null)
             {
-                ClassAndCabinInfoCache = new Dictionary<string, ClassAndCabinInfoRespDto>();
+                ClassAndCabinInfoCache = new ConcurrentDictionary<string, ClassAndCabinInfoRespDto>();
             }
 
             // Passes true so the flight number is part of the cache key, giving one entry per
@@ -186,7 +187,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             startCountryCode, startContinentName, endPointCode, endCountryCode, endContinentName, flightDepartureDate, ClassAndCabinInfoCache, true);
         }
 
-        private static Dictionary<string, ClassAndCabinInfoRespDto> FlightClassAndCabinNameExtendedForAvailabilityCache { get; set; }
+        private static ConcurrentDictionary<string, ClassAndCabinInfoRespDto> FlightClassAndCabinNameExtendedForAvailabilityCache { get; set; }
 
         public static ClassAndCabinInfoRespDto GetFlightClassAndCabinNameExtendedForAvailabilityDecoder(string vendorCode, string classCode, string flightNumber, string codeShareCarrier, string equipmentCode, string startPointCode,
             string startCountryCode, string startContinentName, string endPointCode, string endCountryCode, string endContinentName, DateTime flightDepartureDate)
@@ -197,7 +198,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (FlightClassAndCabinNameExtendedForAvailabilityCache == null)
             {
-                FlightClassAndCabinNameExtendedForAvailabilityCache = new Dictionary<string, ClassAndCabinInfoRespDto>();
+                FlightClassAndCabinNameExtendedForAvailabilityCache = new ConcurrentDictionary<string, ClassAndCabinInfoRespDto>();
             }
 
             // Passes false so the flight number stays out of the cache key while still being sent
@@ -209,7 +210,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
 
         private static ClassAndCabinInfoRespDto GetFlightClassAndCabinNameExtendedCommon(string carrier, string flightClass, string flightNumber, string codeShareCarrier, string equipmentCode, string startPointCode,
             string startCountryCode, string startContinentName, string endPointCode, string endCountryCode, string endContinentName, DateTime flightStartDate,
-            Dictionary<string, ClassAndCabinInfoRespDto> cacheToUse, bool storeFlightNumber)
+            ConcurrentDictionary<string, ClassAndCabinInfoRespDto> cacheToUse, bool storeFlightNumber)
         {
             // With storeFlightNumber false the flight number is left out of the key, so every
             // flight sharing the other fields and date reuses the first answer; the date is
@@ -246,13 +247,13 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             ClassAndCabinInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<ClassAndCabinInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                cacheToUse.Add(key, ret);
+                cacheToUse.TryAdd(key, ret);
             }
 
             return ret;
         }
 
-        private static Dictionary<string, EquipmentInfoRespDto> EquipmentInfoCache { get; set; }
+        private static ConcurrentDictionary<string, EquipmentInfoRespDto> EquipmentInfoCache { get; set; }
 
         public static EquipmentInfoRespDto GetFlightEquipmentDecode(string equipmentCode)
         {
@@ -262,7 +263,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (EquipmentInfoCache == null)
             {
-                EquipmentInfoCache = new Dictionary<string, EquipmentInfoRespDto>();
+                EquipmentInfoCache = new ConcurrentDictionary<string, EquipmentInfoRespDto>();
             }
             if (EquipmentInfoCache.ContainsKey(equipmentCode))
             {
@@ -273,12 +274,12 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             EquipmentInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<EquipmentInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                EquipmentInfoCache.Add(equipmentCode, ret);
+                EquipmentInfoCache.TryAdd(equipmentCode, ret);
             }
             return ret;
         }
 
-        private static Dictionary<string, string> FlightServiceDecodeCache { get; set; }
+        private static ConcurrentDictionary<string, string> FlightServiceDecodeCache { get; set; }
 
         public static string GetFlightServiceDecode(string serviceCode)
         {
@@ -288,7 +289,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (FlightServiceDecodeCache == null)
             {
-                FlightServiceDecodeCache = new Dictionary<string, string>();
+                FlightServiceDecodeCache = new ConcurrentDictionary<string, string>();
             }
             if (FlightServiceDecodeCache.ContainsKey(serviceCode))
             {
@@ -299,13 +300,13 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             string ret = WebApiComms.WebAPI_Get<string>(path, qryParams);
             if (!DisableCache)
             {
-                FlightServiceDecodeCache.Add(serviceCode, ret);
+                FlightServiceDecodeCache.TryAdd(serviceCode, ret);
             }
 
             return ret;
 
         }
-        private static Dictionary<string, IATAInfoRespDto> IATAInfoCache { get; set; }
+        private static ConcurrentDictionary<string, IATAInfoRespDto> IATAInfoCache { get; set; }
 
         public static IATAInfoRespDto GetIATAInfoFromIATACode(string iataCode)
         {
@@ -315,7 +316,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (IATAInfoCache == null)
             {
-                IATAInfoCache = new Dictionary<string, IATAInfoRespDto>();
+                IATAInfoCache = new ConcurrentDictionary<string, IATAInfoRespDto>();
             }
             if (IATAInfoCache.ContainsKey(iataCode))
             {
@@ -327,7 +328,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             IATAInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<IATAInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                IATAInfoCache.Add(iataCode, ret);
+                IATAInfoCache.TryAdd(iataCode, ret);
             }
             return ret;
         }
@@ -342,7 +343,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             // may ever have run.
             if (IATAInfoCache == null)            // this cache implements better use of the cache (save repeated calls to get iata/city codes, when the code is already present.
             {
-                IATAInfoCache = new Dictionary<string, IATAInfoRespDto>();
+                IATAInfoCache = new ConcurrentDictionary<string, IATAInfoRespDto>();
             }
 
             // A city whose record is already cached under any IATA code is answered from that
@@ -358,7 +359,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             return GetIATAInfoFromIATACode(cityCode).CityName;              
         }
 
-        private static Dictionary<string, string> IATANamefromIATACodeCache { get; set; }
+        private static ConcurrentDictionary<string, string> IATANamefromIATACodeCache { get; set; }
 
         public static string GetIATANamefromIATACode(string iataCode)
         {
@@ -368,7 +369,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (IATANamefromIATACodeCache == null)
             {
-                IATANamefromIATACodeCache = new Dictionary<string, string>();
+                IATANamefromIATACodeCache = new ConcurrentDictionary<string, string>();
             }
             if (IATANamefromIATACodeCache.ContainsKey(iataCode))
             {
@@ -380,13 +381,13 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             string ret = WebApiComms.WebAPI_Get<string>(path, qryParams);
             if (!DisableCache)
             {
-                IATANamefromIATACodeCache.Add(iataCode, ret);
+                IATANamefromIATACodeCache.TryAdd(iataCode, ret);
             }
             return ret;
 
         }
 
-        private static Dictionary<string, CountryInfoRespDto> CountryInfoCache { get; set; }
+        private static ConcurrentDictionary<string, CountryInfoRespDto> CountryInfoCache { get; set; }
 
         public static CountryInfoRespDto GetCountryInformation(string countryTwoOrThreeLetterCode)
         {
@@ -396,7 +397,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (CountryInfoCache == null)
             {
-                CountryInfoCache = new Dictionary<string, CountryInfoRespDto>(StringComparer.OrdinalIgnoreCase);
+                CountryInfoCache = new ConcurrentDictionary<string, CountryInfoRespDto>(StringComparer.OrdinalIgnoreCase);
             }
             if (CountryInfoCache.ContainsKey(countryTwoOrThreeLetterCode))
             {
@@ -428,7 +429,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
                 // no two-letter code comes back is the input used as the key.
                 if (string.IsNullOrEmpty(ret.TwoLetterCode))
                 {
-                    CountryInfoCache.Add(countryTwoOrThreeLetterCode, ret);
+                    CountryInfoCache.TryAdd(countryTwoOrThreeLetterCode, ret);
                 }
                 else
                 {
@@ -440,7 +441,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             return ret;
         }
 
-        private static Dictionary<string, HotelChainInfoRespDto> HotelChainInfoCache { get; set; }
+        private static ConcurrentDictionary<string, HotelChainInfoRespDto> HotelChainInfoCache { get; set; }
 
         public static string GetHotelVendorName(string chainCode, bool returnLongName)
         {
@@ -450,7 +451,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (HotelChainInfoCache == null)
             {
-                HotelChainInfoCache = new Dictionary<string, HotelChainInfoRespDto>();
+                HotelChainInfoCache = new ConcurrentDictionary<string, HotelChainInfoRespDto>();
             }
             // One cached record serves both the long and short name, so switching returnLongName
             // never triggers another call.
@@ -471,7 +472,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             HotelChainInfoRespDto respDto = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<HotelChainInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                HotelChainInfoCache.Add(chainCode, respDto);
+                HotelChainInfoCache.TryAdd(chainCode, respDto);
             }
 
             if (!returnLongName)
@@ -484,7 +485,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
         }
 
-        private static Dictionary<string, string> HotelCodeNameCache { get; set; }
+        private static ConcurrentDictionary<string, string> HotelCodeNameCache { get; set; }
 
         public static string GetHotelCodeName(string codeType, string code)
         {
@@ -495,7 +496,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
 
             if (HotelCodeNameCache == null)
             {
-                HotelCodeNameCache = new Dictionary<string, string>();
+                HotelCodeNameCache = new ConcurrentDictionary<string, string>();
             }
 
             // Code type comes first in the key so the same code under different types is cached
@@ -510,12 +511,12 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             string ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<string>(path, qryParams);
             if (!DisableCache)
             {
-                HotelCodeNameCache.Add(key, ret);
+                HotelCodeNameCache.TryAdd(key, ret);
             }
 
             return ret;
         }
-        private static Dictionary<string, CarVendorInfoRespDto> CarVendorInfoCache { get; set; }
+        private static ConcurrentDictionary<string, CarVendorInfoRespDto> CarVendorInfoCache { get; set; }
 
         public static string GetCarVendorName(string vendorCode, bool returnLongName)
         {
@@ -525,7 +526,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (CarVendorInfoCache == null)
             {
-                CarVendorInfoCache = new Dictionary<string, CarVendorInfoRespDto>();
+                CarVendorInfoCache = new ConcurrentDictionary<string, CarVendorInfoRespDto>();
             }
             if (CarVendorInfoCache.ContainsKey(vendorCode))
             {
@@ -539,7 +540,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             CarVendorInfoRespDto respDto = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<CarVendorInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                CarVendorInfoCache.Add(vendorCode, respDto);
+                CarVendorInfoCache.TryAdd(vendorCode, respDto);
             }
             return returnLongName ? respDto.LongName : respDto.ShortName;
 
@@ -635,7 +636,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             return GetCarCodeName(code, "CarRateType");
         }
 
-        private static Dictionary<string, string> CarDescriptionCache { get; set; }
+        private static ConcurrentDictionary<string, string> CarDescriptionCache { get; set; }
         /// <summary>
         /// Get a decoding of a car code
         /// </summary>
@@ -654,7 +655,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             string key = codeType + ';' + code;
             if (CarDescriptionCache == null)
             {
-                CarDescriptionCache = new Dictionary<string, string>();
+                CarDescriptionCache = new ConcurrentDictionary<string, string>();
             }
             if (CarDescriptionCache.ContainsKey(key))
             {
@@ -666,11 +667,11 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             string ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<string>(path, qryParams);
             if (!DisableCache)
             {
-                CarDescriptionCache.Add(key, ret);
+                CarDescriptionCache.TryAdd(key, ret);
             }
             return ret;
         }
-        private static Dictionary<string, RailVendorInfoRespDto> RailVendorInfoCache { get; set; }
+        private static ConcurrentDictionary<string, RailVendorInfoRespDto> RailVendorInfoCache { get; set; }
         /// <summary>
         /// Decode rail vendor name
         /// </summary>
@@ -685,7 +686,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (RailVendorInfoCache == null)
             {
-                RailVendorInfoCache = new Dictionary<string, RailVendorInfoRespDto>();
+                RailVendorInfoCache = new ConcurrentDictionary<string, RailVendorInfoRespDto>();
             }
             if (RailVendorInfoCache.ContainsKey(vendorCode))
             {
@@ -696,13 +697,13 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             RailVendorInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<RailVendorInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                RailVendorInfoCache.Add(vendorCode, ret);
+                RailVendorInfoCache.TryAdd(vendorCode, ret);
             }
             return ret;
 
         }
 
-        private static Dictionary<string, AmtrakStationInfoRespDto> AmtrakStationInfoCache { get; set; }
+        private static ConcurrentDictionary<string, AmtrakStationInfoRespDto> AmtrakStationInfoCache { get; set; }
         /// <summary>
         /// Decode rail station info
         /// </summary>
@@ -717,7 +718,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (AmtrakStationInfoCache == null)
             {
-                AmtrakStationInfoCache = new Dictionary<string, AmtrakStationInfoRespDto>();
+                AmtrakStationInfoCache = new ConcurrentDictionary<string, AmtrakStationInfoRespDto>();
             }
             if (AmtrakStationInfoCache.ContainsKey(amtrakCode))
             {
@@ -728,12 +729,12 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             AmtrakStationInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<AmtrakStationInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                AmtrakStationInfoCache.Add(amtrakCode, ret);
+                AmtrakStationInfoCache.TryAdd(amtrakCode, ret);
             }
             return ret;
 
         }
-        private static Dictionary<string, StatusInfoRespDto> StatusInfoCache { get; set; }
+        private static ConcurrentDictionary<string, StatusInfoRespDto> StatusInfoCache { get; set; }
 
         public static StatusInfoRespDto GetStatusInfo(string statusCode, string codeType)
         {
@@ -744,7 +745,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
 
             if (StatusInfoCache == null)
             {
-                StatusInfoCache = new Dictionary<string, StatusInfoRespDto>();
+                StatusInfoCache = new ConcurrentDictionary<string, StatusInfoRespDto>();
             }
             // Status code comes first in this key while codeType may be null or empty; a null
             // codeType still concatenates as empty.
@@ -758,12 +759,12 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             StatusInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<StatusInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                StatusInfoCache.Add(key, ret);
+                StatusInfoCache.TryAdd(key, ret);
             }
             return ret;
         }
 
-        private static Dictionary<string, string> MealNameCache { get; set; }
+        private static ConcurrentDictionary<string, string> MealNameCache { get; set; }
         public static string GetMealName(string mealCode)
         {
             if (string.IsNullOrEmpty(mealCode))
@@ -772,7 +773,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (MealNameCache == null)
             {
-                MealNameCache = new Dictionary<string, string>();
+                MealNameCache = new ConcurrentDictionary<string, string>();
             }
             if (MealNameCache.ContainsKey(mealCode))
             {
@@ -783,12 +784,12 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             string ret = WebApiComms.WebAPI_Get<string>(path, qryParams);
             if (!DisableCache)
             {
-                MealNameCache.Add(mealCode, ret);
+                MealNameCache.TryAdd(mealCode, ret);
             }
             return ret;
         }
 
-        private static Dictionary<string, string> SeatAttributeNameCache { get; set; }
+        private static ConcurrentDictionary<string, string> SeatAttributeNameCache { get; set; }
 
         public static string GetSeatAttributeCharacteristicName(string seatCode, string specificGDS = "ALL")
         {
@@ -798,7 +799,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
             if (SeatAttributeNameCache == null)
             {
-                SeatAttributeNameCache = new Dictionary<string, string>();
+                SeatAttributeNameCache = new ConcurrentDictionary<string, string>();
             }
             // The GDS defaults to "ALL" so callers that omit it share one cache entry per seat
             // code.
@@ -812,12 +813,12 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             string ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<string>(path, qryParams);
             if (!DisableCache)
             {
-                SeatAttributeNameCache.Add(key, ret);
+                SeatAttributeNameCache.TryAdd(key, ret);
             }
             return ret;
         }
 
-        private static Dictionary<string, SSRInfoRespDto> SSRInfoCache { get; set; }
+        private static ConcurrentDictionary<string, SSRInfoRespDto> SSRInfoCache { get; set; }
 
         public static SSRInfoRespDto GetSSRName(string ssrCode, string codeType)
         {
@@ -828,7 +829,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
 
             if (SSRInfoCache == null)
             {
-                SSRInfoCache = new Dictionary<string, SSRInfoRespDto>();
+                SSRInfoCache = new ConcurrentDictionary<string, SSRInfoRespDto>();
             }
             string key = ssrCode + ';' + codeType;
             if (SSRInfoCache.ContainsKey(key))
@@ -840,7 +841,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             SSRInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<SSRInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                SSRInfoCache.Add(key, ret);
+                SSRInfoCache.TryAdd(key, ret);
             }
             return ret;
         }
@@ -910,7 +911,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             }
         }
 
-        private static Dictionary<string, OTAInfoRespDto> OTACodeCache { get; set; }
+        private static ConcurrentDictionary<string, OTAInfoRespDto> OTACodeCache { get; set; }
 
         public static OTAInfoRespDto GetOTACodeDecode(string otaCode, string codeType)
         {
@@ -921,7 +922,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
 
             if (OTACodeCache == null)
             {
-                OTACodeCache = new Dictionary<string, OTAInfoRespDto>();
+                OTACodeCache = new ConcurrentDictionary<string, OTAInfoRespDto>();
             }
             string key = otaCode + ';' + codeType;
             if (OTACodeCache.ContainsKey(key))
@@ -933,12 +934,12 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             OTAInfoRespDto ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<OTAInfoRespDto>(path, qryParams);
             if (!DisableCache)
             {
-                OTACodeCache.Add(key, ret);
+                OTACodeCache.TryAdd(key, ret);
             }
             return ret;
         }
 
-        private static Dictionary<string, int> CurrencyDecimalPlacesCache { get; set; }
+        private static ConcurrentDictionary<string, int> CurrencyDecimalPlacesCache { get; set; }
 
         public static int GetDecimalPlacesFromCurrencyCode(string currencyCode)
         {
@@ -950,7 +951,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
 
             if (CurrencyDecimalPlacesCache == null)
             {
-                CurrencyDecimalPlacesCache = new Dictionary<string, int>();
+                CurrencyDecimalPlacesCache = new ConcurrentDictionary<string, int>();
             }
 
             if (CurrencyDecimalPlacesCache.ContainsKey(currencyCode))
@@ -965,7 +966,7 @@ namespace Pelvirio.ApplicationFramework.Shared.WebApiServices
             int ret = Pelvirio.ApplicationFramework.Shared.WebApiServices.WebApiComms.WebAPI_Get<int>(path, qryParams);
             if (!DisableCache)
             {
-                CurrencyDecimalPlacesCache.Add(currencyCode, ret);
+                CurrencyDecimalPlacesCache.TryAdd(currencyCode, ret);
             }
             return ret;
 
