@@ -47,5 +47,24 @@ namespace Pelvirio.Tests.Common
                 Assert.Equal(0.06m, hotel.ThrustCarbonTonnesOfEmissionsTotalHotels);
             }
         }
+
+        [Fact]
+        public void AvailabilityFlightsPricedAgainKeepTheErrorForTheirCabin()
+        {
+            CompanyWebApi.EnsureStarted();
+            using (var server = new StandInServer("ThrustCarbon"))
+            {
+                ThrustCarbonComms.BaseAddress = server.BaseAddress + "api/2/";
+                var flight = Flight("117", "LHR", "JFK", 5, "Y");
+                flight.CustomProperties["AvailClasses0"] = "Economy";
+                var carbon = new ThrustCarbonFunctions("ABC1", "1S", "", "");
+
+                Assert.Empty(carbon.GetCarbonEmissionsForAvailabilityFlights(new List<Flight> { flight }));
+                var errors = carbon.GetCarbonEmissionsForAvailabilityFlights(new List<Flight> { flight });
+
+                Assert.IsType<ArgumentException>(errors["CO2Economy"]);
+                Assert.Equal("Error", flight.CustomProperties["CO2Economy"]);
+            }
+        }
     }
 }

@@ -162,8 +162,8 @@ namespace Pelvirio.ApplicationFramework.Common.ThrustCarbon
                         {
                             // Only flights added before the failure are marked; if it failed while
                             // setting cabins, none are.
-                            segmentsWithoutCO2.ForEach(fwc => fwc.CustomProperties.Add("CO2" + cabin, "Error"));
-                            segmentsWithoutCO2.ForEach(fwc => fwc.CustomProperties.Add("ExceptionCO2" + cabin, ex));
+                            segmentsWithoutCO2.ForEach(fwc => fwc.CustomProperties["CO2" + cabin] = "Error");
+                            segmentsWithoutCO2.ForEach(fwc => fwc.CustomProperties["ExceptionCO2" + cabin] = ex);
                             // Keeps the first error per cabin.
                             if (!errors.ContainsKey("CO2" + cabin))
                             {
