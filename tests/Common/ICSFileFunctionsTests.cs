@@ -86,7 +86,7 @@ namespace Pelvirio.Tests.Common
         }
 
         [Fact]
-        public void TrainWithoutEndPointEndsInItsStartZoneAndRemarkBracesStayText()
+        public void TrainWithoutEndPointEndsInItsStartZoneRemarkBracesStayTextAndAnAncillaryNeedsNoLocation()
         {
             var train = new Train
             {
@@ -108,11 +108,14 @@ namespace Pelvirio.Tests.Common
             };
             transfer.AdditionalInfo.Add(new AdditionalInfo { Data = "Driver meets you {arrivals hall}" });
 
-            var events = ReadEvents(new ICSFileFunctions().CreateICSForEntirePNR(new List<Segment> { train, transfer }, "ABC123", false));
+            var insurance = new Ancillary { SubType = "Insurance", StartDateTime = new DateTime(2027, 7, 1) };
+
+            var events = ReadEvents(new ICSFileFunctions().CreateICSForEntirePNR(new List<Segment> { train, transfer, insurance }, "ABC123", false));
 
             Assert.Equal("20270701T070000Z", events[0]["DTSTART"]);
             Assert.Equal("20270701T080200Z", events[0]["DTEND"]);
             Assert.Equal("Driver meets you {arrivals hall}\n", events[1]["DESCRIPTION"].Replace("\r", ""));
+            Assert.StartsWith("Insurance: Arrangements in  (", events[2]["SUMMARY"]);
         }
     }
 }

@@ -298,7 +298,7 @@ namespace Pelvirio.ApplicationFramework.Common.General
                 {
                     if (string.IsNullOrEmpty(anc.ICSSubjectText))
                     {
-                        eventToAdd.Summary = "LIMO: Emirates Limo Service in " + anc.StartPointIATA.CityName;
+                        eventToAdd.Summary = "LIMO: Emirates Limo Service in " + anc.StartPointIATA?.CityName;
                     }
                     else
                     {
@@ -311,7 +311,7 @@ namespace Pelvirio.ApplicationFramework.Common.General
                         }
                         if (string.IsNullOrEmpty(anc.ICSDescriptionText))
                         {
-                            eventToAdd.Description = (anc.EK_ArriveOrDepart == "D" ? "Departure" : "Arrival") + " service" + System.Environment.NewLine + "From " + (anc.EK_ArriveOrDepart == "D" ? anc.EK_Info : anc.StartPointIATA.Name) + " to " + (anc.EK_ArriveOrDepart == "D" ? anc.StartPointIATA.Name : anc.EK_Info) + System.Environment.NewLine;
+                            eventToAdd.Description = (anc.EK_ArriveOrDepart == "D" ? "Departure" : "Arrival") + " service" + System.Environment.NewLine + "From " + (anc.EK_ArriveOrDepart == "D" ? anc.EK_Info : anc.StartPointIATA?.Name) + " to " + (anc.EK_ArriveOrDepart == "D" ? anc.StartPointIATA?.Name : anc.EK_Info) + System.Environment.NewLine;
                         }
                         else
                         {
@@ -322,9 +322,7 @@ namespace Pelvirio.ApplicationFramework.Common.General
 
                 if (string.IsNullOrEmpty(anc.ICSSubjectText))
                 {
-                    // Reaching this with a null StartPointIATA, which the start-time branch above
-                    // allows, throws here.
-                    eventToAdd.Summary = anc.SubType + ": Arrangements in " + anc.StartPointIATA.Name + " (" + anc.StartDateTime.ToString("ddMMMyy") + ")";
+                    eventToAdd.Summary = anc.SubType + ": Arrangements in " + anc.StartPointIATA?.Name + " (" + anc.StartDateTime.ToString("ddMMMyy") + ")";
                 }
                 else
                 {
