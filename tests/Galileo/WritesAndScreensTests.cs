@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -107,6 +108,10 @@ namespace Pelvirio.Tests.Galileo
                 Assert.Equal(new[] { 489.00m, 512.30m }, options.Select(o => o.FarePrice.Amount));
                 Assert.Equal("VS", options[0].FareFlights.Single().Vendor.Code);
                 Assert.Equal("BOWGB", options[0].FareBasisCode);
+
+                var replies = gds.HostTransactions.SendCrypticEntries(new List<string> { "TTLHRMAN15JAN", "FS15JANLHRJFK" });
+                Assert.Equal(new[] { "TTLHRMAN15JAN", "FS15JANLHRJFK" }, replies.Select(r => r.LastEntrySent));
+                Assert.NotEqual(replies[0].ToString(), replies[1].ToString());
             }
         }
     }

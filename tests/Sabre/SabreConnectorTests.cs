@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Pelvirio.ApplicationFramework.DependancyManager;
 using Pelvirio.ApplicationFramework.GDS.Sabre.Comms;
@@ -31,6 +32,10 @@ namespace Pelvirio.Tests.Sabre
                 Assert.All(areas, a => Assert.Equal("7001", a.UserID));
                 Assert.True(areas.Single(a => a.CurrentActive).AreaID == "A");
 
+                var replies = gds.HostTransactions.SendCrypticEntries(new List<string> { "BBSESSION", "*S*" });
+                Assert.StartsWith("USER ID", replies[0].ToString());
+                Assert.StartsWith("AREA AGENT", replies[1].ToString());
+
                 Assert.True(gds.SessionTransactions.EmulateGDSID(null, null, "C3D4", null));
                 Assert.False(gds.SessionTransactions.EmulateGDSID(null, null, "C3-D4", null));
             }
@@ -47,6 +52,7 @@ namespace Pelvirio.Tests.Sabre
                 Assert.Equal("1234", info.UserID);
                 Assert.Equal("A1B2", info.CurrentPCC);
                 Assert.Equal("AB", info.UserAlias);
+                Assert.Equal("USER ID", GDSSelector.GetGDS().HostTransactions.SendCrypticEntries(new List<string> { "BBSESSION", "*S*" })[0].ToString().Substring(0, 7));
             }
         }
 

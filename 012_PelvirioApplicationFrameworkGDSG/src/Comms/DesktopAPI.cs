@@ -211,8 +211,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
 		}
 
 		/// <summary>
-		/// Each entry is transmitted without paging, and the list collects whatever
-		/// GDSCache.LastCrypticResponse holds after each one.
+		/// Each entry is transmitted without paging, and the list collects a copy of
+		/// GDSCache.LastCrypticResponse after each one, since the next send clears it.
 		/// </summary>
 		public static List<CrypticResponse> SendCrypticEntries(List<string> entries)
 		{
@@ -220,7 +220,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
 			foreach (string cryptic in entries)
 			{
 				SendCrypticEntry(cryptic, true, false);
-				result.Add(GDSCache.LastCrypticResponse);
+				result.Add(new CrypticResponse() { RawResponse = GDSCache.LastCrypticResponse.RawResponse, ResponseLines = GDSCache.LastCrypticResponse.ResponseLines, ErrorReturned = GDSCache.LastCrypticResponse.ErrorReturned, LastEntrySent = GDSCache.LastCrypticResponse.LastEntrySent, SecurityToken = GDSCache.LastCrypticResponse.SecurityToken, ConnectionNameUsed = GDSCache.LastCrypticResponse.ConnectionNameUsed });
 			}
 
             return result;

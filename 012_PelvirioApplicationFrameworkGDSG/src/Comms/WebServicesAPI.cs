@@ -163,7 +163,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Comms
 			foreach (string cryptic in entries)
 			{
 				SendCrypticEntry(cryptic, true, false);
-				result.Add(GDSCache.LastCrypticResponse);
+				result.Add(new CrypticResponse() { RawResponse = GDSCache.LastCrypticResponse.RawResponse, ResponseLines = GDSCache.LastCrypticResponse.ResponseLines, ErrorReturned = GDSCache.LastCrypticResponse.ErrorReturned, LastEntrySent = GDSCache.LastCrypticResponse.LastEntrySent, SecurityToken = GDSCache.LastCrypticResponse.SecurityToken });
 			}
 
 			return result;

@@ -115,7 +115,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Comms
             foreach (var cryptic in entries)
             {
                 SendCrypticEntry(cryptic, true, false);
-                responses.Add(GDSCache.LastCrypticResponse);
+                responses.Add(new CrypticResponse() { RawResponse = GDSCache.LastCrypticResponse.RawResponse, ResponseLines = GDSCache.LastCrypticResponse.ResponseLines, ErrorReturned = GDSCache.LastCrypticResponse.ErrorReturned, LastEntrySent = GDSCache.LastCrypticResponse.LastEntrySent, SecurityToken = GDSCache.LastCrypticResponse.SecurityToken });
             }
             return responses;
         }

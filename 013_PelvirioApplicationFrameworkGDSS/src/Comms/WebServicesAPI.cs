@@ -228,8 +228,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Comms
 
         /// <summary>
         /// Entries are sent in order and each is sent even if an earlier one failed. The list holds
-        /// whatever LastCrypticResponse refers to after each send, so if Clear reuses one object,
-        /// all items are the same instance.
+        /// a copy of LastCrypticResponse after each send, since Clear reuses one object.
         /// </summary>
         public static List<CrypticResponse> SendCrypticEntries(List<string> entries) 
         {
@@ -237,7 +236,7 @@ namespace Pelvirio.ApplicationFramework.GDS.Sabre.Comms
             foreach(var cryptic in entries) 
             {
                 SendCrypticEntry(cryptic, true, false);
-                responses.Add(GDSCache.LastCrypticResponse);
+                responses.Add(new CrypticResponse() { RawResponse = GDSCache.LastCrypticResponse.RawResponse, ResponseLines = GDSCache.LastCrypticResponse.ResponseLines, ErrorReturned = GDSCache.LastCrypticResponse.ErrorReturned, LastEntrySent = GDSCache.LastCrypticResponse.LastEntrySent, SecurityToken = GDSCache.LastCrypticResponse.SecurityToken });
             }
             return responses;
         }
