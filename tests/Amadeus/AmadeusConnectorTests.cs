@@ -253,6 +253,21 @@ namespace Pelvirio.Tests.Amadeus
         }
 
         [Fact]
+        public void APageCounterThatIsBlankOnOneSideOrNeverReachedStillEndsTheCapture()
+        {
+            using (var hub = new AmadeusHubSession())
+            {
+                var gds = hub.Connect();
+                gds.HostTransactions.SendCrypticEntryToScreen("GP COUNTED", true);
+                Assert.Equal(25, gds.HostTransactions.CaptureScreenResponseFull().Count);
+
+                // The counter says three pages but the display scrolls only once.
+                gds.HostTransactions.SendCrypticEntryToScreen("GP SHORT", true);
+                Assert.Equal(">GP SHORT                      PAGE  1/ 3", gds.HostTransactions.CaptureScreenResponseFull().First());
+            }
+        }
+
+        [Fact]
         public void EntriesSentTogetherKeepTheirOwnRepliesAndTimeoutsAreNotResentForever()
         {
             using (var hub = new AmadeusHubSession())

@@ -438,18 +438,24 @@ namespace Pelvirio.ApplicationFramework.GDS.AmadeusJALRATO.Comms
                             sb.Append(hubResponse);
                             ConstructDictionary(responseDictionary, hubResponse, ref startLineForDict);
 
-                            // "END OF DISPLAY" forces pageOn equal to pagesTotal so the counter
-                            // condition no longer keeps the loop going. A page counter found on
-                            // the same reply overwrites both values just below.
-                            if (hubResponse.Contains("END OF DISPLAY"))
-                            {
-                                pageOn = pagesTotal;
-                            }
                             patternMatches = Regex.Match(hubResponse, @"\>.*PAGE\x20*((?<PageOn>\d+)|\x20+)\/\x20?((?<NumPages>\d+)|\x20+)", RegexOptions.Multiline);
                             if (patternMatches.Success)
                             {
                                 int.TryParse(patternMatches.Groups["PageOn"].Value, out pageOn);
                                 int.TryParse(patternMatches.Groups["NumPages"].Value, out pagesTotal);
+                            }
+                            else
+                            {
+                                // A reply without a page counter (a failed scroll) leaves the
+                                // prompt endings alone to decide.
+                                pageOn = pagesTotal;
+                            }
+                            // "END OF DISPLAY" forces pageOn equal to pagesTotal so the counter
+                            // condition no longer keeps the loop going, whatever counter the
+                            // same reply shows.
+                            if (hubResponse.Contains("END OF DISPLAY"))
+                            {
+                                pageOn = pagesTotal;
                             }
                         }
                     }
