@@ -97,6 +97,11 @@ namespace Pelvirio.Tests.Galileo
                 Assert.Equal("HOLIDAY INN MANHATTAN MIDTOWN", hotel.LongName);
                 Assert.Equal(new[] { "440 WEST 57TH STREET", "NEW YORK NY 10019" }, hotel.Address.AddressData);
                 Assert.Equal(new DateTime(2027, 1, 15, 15, 0, 0), hotel.StartDateTime);
+
+                // A passive car with no end or drop-off date is past once its pick-up is.
+                gds.BookingFileTransactions.RetrieveSpecificBookingFile("XYZ789", false, false, string.Empty);
+                var passive = gds.CarTransactions.GetPassiveCars().Single();
+                Assert.Equal(DateTime.Now > passive.StartDateTime, passive.IsPast);
             }
         }
 

@@ -170,8 +170,9 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
 				};
 
 				AddPassiveCarOptions(nonAir.Element("Text").Value, newPassive);
-				// Set after the options, since a drop-off date field can move the end date.
-				newPassive.IsPast = DateTime.Now > newPassive.EndDateTime;
+				// Set after the options, since a drop-off date field can move the end date. With
+				// no end date at all, the start date decides.
+				newPassive.IsPast = newPassive.EndDateTime != DateTime.MinValue ? DateTime.Now > newPassive.EndDateTime : DateTime.Now > newPassive.StartDateTime;
 				passives.Add(newPassive);
 			}
 
