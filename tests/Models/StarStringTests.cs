@@ -55,7 +55,7 @@ namespace Pelvirio.Tests.Models
             };
             Assert.Equal("3.1", new StarString("¥", "3").GDSFareEntryString(passengers));
             Assert.Equal("1.1/3.1", new StarString("¥", new[] { 1, 3 }).GDSFareEntryString(passengers));
-            Assert.Equal("1.1", new StarString("¥").GDSFareEntryString(passengers));
+            Assert.Equal("1.1/2.1/3.1", new StarString("¥").GDSFareEntryString(passengers));
             Assert.Equal("1-2", new StarString(".", "1-2").GDSFareEntryString(passengers));
         }
 

@@ -223,8 +223,8 @@ namespace Pelvirio.ApplicationFramework.Models.General
             }
             else
             {
-                // "ALL" gives "1.1".
-                gdsString.Append("1.1");
+                // "ALL" names every passenger.
+                gdsString.Append(string.Join("/", passengers.Select(ppax => ppax.SabreNameNumber)));
             }
             return gdsString.ToString();
         }
