@@ -359,11 +359,8 @@ namespace Pelvirio.ApplicationFramework.GDS.Galileo.Transactions.BookingFile.Seg
                     var flight = flightsInPage.ElementAt(i);
                     if (flight.AvailabilityAdditionalClassesEntryHasBeenMade) { continue; }
 
-                    // This is true if any custom property's text is not "Economy". In the shown
-                    // code every flight from this page carries an "AvailClasses" list, whose
-                    // ToString gives the list type name, so the test holds for every flight not
-                    // already covered by an additional-class line.
-                    bool springResult = flight.CustomProperties.Any(cp => cp.Value.ToString() != "Economy");
+                    // As on Galileo, this is true when the decoded cabins hold no "Economy".
+                    bool springResult = flight.CustomProperties.Count > 0 && flight.CustomProperties.All(cp => cp.Value.ToString() != "Economy");
 
                     if (springResult)
                     {
