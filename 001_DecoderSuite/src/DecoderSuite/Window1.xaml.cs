@@ -707,9 +707,14 @@ namespace DecoderSuite
                     {
                         obItem.FareMarkupValue = decimal.Zero;
                     }
+                    else if (decimal.TryParse(MarkUpValue.Text, out var markupValue))
+                    {
+                        obItem.FareMarkupValue = markupValue;
+                    }
                     else
                     {
-                        obItem.FareMarkupValue = Convert.ToDecimal(MarkUpValue.Text);
+                        MessageBox.Show("Markup Value entered is not a valid Amount");
+                        return;
                     }
                     obItem.FareMarkUpIsPercentage = MUPct.IsChecked.Value;
 
