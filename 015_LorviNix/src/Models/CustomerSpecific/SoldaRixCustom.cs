@@ -38,26 +38,26 @@ namespace LorviNix.Models.CustomerSpecific
                     if (CustMarkUpLine != null)
                     {
 
+                        // The office country comes from the first three letters of the PNR
+                        // office ID: CPH keeps DK, STO gives SE, and any other prefix gives
+                        // NO.
+                        String OfficeCountryCode = "DK";
+                        var OfficeCode = _model.SessionInfo.GenPNRInfo.PNROfficeID.Substring(0, 3);
+                        switch (OfficeCode)
+                        {
+                            case "CPH":
+                                break;
+                            case "STO":
+                                OfficeCountryCode = "SE";
+                                break;
+                            default:
+                                OfficeCountryCode = "NO";
+                                break;
+                        }
                         // Markup tier is index 0 when every airport of the fare is in the office's
                         // country, 1 when all are in Europe, and 2 otherwise.
                         _model.Fares.ForEach(f =>
                         {
-                            // The office country comes from the first three letters of the PNR
-                            // office ID: CPH keeps DK, STO gives SE, and any other prefix gives
-                            // NO.
-                            String OfficeCountryCode = "DK";
-                            var OfficeCode = _model.SessionInfo.GenPNRInfo.PNROfficeID.Substring(0, 3);
-                            switch (OfficeCode)
-                            {
-                                case "CPH":
-                                    break;
-                                case "STO":
-                                    OfficeCountryCode = "SE";
-                                    break;
-                                default:
-                                    OfficeCountryCode = "NO";
-                                    break;
-                            }
                             List<IATACode> _iataCodes = f.Flights.Select(flt => flt.StartPointIATA).Distinct().ToList();
                             _iataCodes.AddRange(f.Flights.Select(flt => flt.EndPointIATA).Distinct());
                             int telvonexFareListIndx = 2;
@@ -84,9 +84,8 @@ namespace LorviNix.Models.CustomerSpecific
                                 List<IATACode> _iataCodes = ofr.Flights.Select(flt => flt.StartPointIATA).Distinct().ToList();
                                 _iataCodes.AddRange(ofr.Flights.Select(flt => flt.EndPointIATA).Distinct());
                                 int telvonexFareListIndx = 2;
-                                // For offers, index 0 only needs a single country, whichever it
-                                // is.
-                                if (_iataCodes.Select(iata => iata.CountryTwoLetterCode).Distinct().Count() == 1)
+                                // As for fares, index 0 needs every airport in the office's country.
+                                if (_iataCodes.Select(iata => iata.CountryTwoLetterCode).Distinct().Count() == 1 && _iataCodes.Select(iata => iata.CountryTwoLetterCode).Distinct().First() == OfficeCountryCode)
                                 {
                                     telvonexFareListIndx = 0;
                                 }
