@@ -52,7 +52,7 @@ namespace Pelvirio.Tests.Sabre
                 Assert.Equal("1234", info.UserID);
                 Assert.Equal("A1B2", info.CurrentPCC);
                 Assert.Equal("AB", info.UserAlias);
-                Assert.Equal("USER ID", GDSSelector.GetGDS().HostTransactions.SendCrypticEntries(new List<string> { "BBSESSION", "*S*" })[0].ToString().Substring(0, 7));
+                Assert.StartsWith("USER ID", GDSSelector.GetGDS().HostTransactions.SendCrypticEntries(new List<string> { "BBSESSION", "*S*" })[0].ToString());
             }
         }
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net;
-using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Pelvirio.ApplicationFramework.Shared.Helpers;
